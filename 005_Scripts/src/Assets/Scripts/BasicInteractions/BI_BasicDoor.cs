@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class BI_BasicDoor : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace NorviMex.Tools.BasicInteractions
+{
+    public interface ICondition
+    {
+        bool CheckCondition();
+    }
+}

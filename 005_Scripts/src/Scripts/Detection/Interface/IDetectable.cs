@@ -1,0 +1,7 @@
+namespace NorviMex.Tools.BasicInteractions.Gameplays.Detection
+{
+    public interface IDetectable
+    {
+        bool TryToDetect();
+    }
+}

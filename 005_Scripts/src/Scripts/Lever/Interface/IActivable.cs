@@ -1,0 +1,6 @@
+public interface IActivable
+{
+    bool IsActivated();
+    void Activate();
+    void Deactivate();
+}

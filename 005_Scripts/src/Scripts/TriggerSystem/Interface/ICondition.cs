@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace NorviMex.Tools.BasicInteractions.TriggerSystem
+{ 
+    public interface ICondition
+    {
+        bool Check(GameObject obj);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace NorviMex.Tools.BasicInteractions.TriggerSystem
+{
+    [Serializable]
+    public class UnityEventGameObject : UnityEvent<GameObject>
+    {
+    }
+}

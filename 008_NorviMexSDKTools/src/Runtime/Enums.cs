@@ -1,0 +1,16 @@
+namespace NorviMex.Tools.Hands
+{
+    public enum HandSide
+    {
+        Both,
+        Left,
+        Right
+    }
+
+    public enum ShowEnum
+    {
+        Controller,
+        Hand,
+        None
+    }
+}

@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using NorviMex.Tools.Localization;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace NorviMex.Tools.UI
+{
+    public class CYDATO_InGameEvent : MonoBehaviour
+    {
+        public static List<CYDATO_InGameEvent> InGameEvents = new List<CYDATO_InGameEvent>();
+        public static List<int> ActiveEvents = new List<int>();
+
+        public int id;
+        public Text text;
+
+        protected UIIngameManager _manager;
+        protected LanguageCode _textCode;
+        protected bool _closeIngameMenuOnClick;
+
+        public static void AddActiveID(int id)
+        {
+            ActiveEvents.Add(id);
+
+            foreach (var evt in InGameEvents)
+            {
+                if (evt.id == id)
+                {
+                    evt.gameObject.SetActive(true);
+                    return;
+                }
+            }
+        }
+
+        public static void RemoveActiveID(int id)
+        {
+            ActiveEvents.Remove(id);
+
+            foreach (var evt in InGameEvents)
+            {
+                if (evt.id == id)
+                {
+                    evt.gameObject.SetActive(false);
+                    return;
+                }
+            }
+        }
+
+        void Awake()
+        {
+            InGameEvents.Add(this);
+        }
+
+        void OnEnable()
+        {
+            if (!ActiveEvents.Contains(id))
+            {
+                gameObject.SetActive(false);
+            }
+        }
+
+        void OnDestroy()
+        {
+            InGameEvents.Remove(this);
+            LanguageManager.LanguageChanged -= (LanguageManager.OnLanguageChanged)OnLanguageChanged;
+        }
+
+        public void Initialize(IngameEventData data, UIIngameManager manager)
+        {
+            id = data.eventID;
+            _manager = manager;
+            _closeIngameMenuOnClick = data.closeIngameMenuOnClick;
+
+            _textCode = data.eventName;
+
+            if (text != null)
+            {
+                text.text = (string)_textCode;
+            }
+
+            LanguageManager.LanguageChanged += (LanguageManager.OnLanguageChanged)OnLanguageChanged;
+        }
+
+        protected void OnLanguageChanged()
+        {
+            if (text != null)
+            {
+                text.text = (string)_textCode;
+            }
+        }
+    }
+}

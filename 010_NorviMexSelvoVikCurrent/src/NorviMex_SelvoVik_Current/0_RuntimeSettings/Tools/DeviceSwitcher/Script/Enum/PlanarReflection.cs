@@ -1,0 +1,13 @@
+using UnityEngine;
+using System;
+using Object = UnityEngine.Object;
+
+namespace NorviMex.Tools.DeviceSwitcher
+{
+	public enum PlanarReflection
+	{
+		On,
+
+		Off
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using System;
+using Object = UnityEngine.Object;
+
+namespace NorviMex.Tools.DeviceSwitcher
+{
+	public enum RenderPipelineEnum
+	{
+		URP,
+
+		HDRP,
+
+		Standard,
+	}
+}

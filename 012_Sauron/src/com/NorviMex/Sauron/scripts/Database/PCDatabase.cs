@@ -1,0 +1,26 @@
+using System.IO;
+using NorviMex.Sauron.Network.Command;
+using UnityEngine;
+
+namespace NorviMex.Sauron.Database
+{
+    internal class PCDatabase : AbstractDatabase
+    {
+        #region Constructor
+
+        public PCDatabase()
+        {
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        public override string GetDBFilePath()
+        {
+            return Path.Combine(ImplementationSelector.DeviceTemporaryFolder(), GetDBName());
+        }
+
+        #endregion
+    }
+}

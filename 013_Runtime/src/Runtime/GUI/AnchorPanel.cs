@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AnchorPanel : MonoBehaviour
+{
+    [SerializeField] private PanelPosition position;
+
+
+    public PanelPosition GetPosition () { return position; }
+}

@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using NorviMex.Sauron.Database;
+using NorviMex.Sauron.Network;
+
+public class BackendSwitcher : DefaultPanel
+{
+
+    #region Public Variables
+
+    public Button btnProd, btnDev;
+
+    #endregion
+
+    private bool? isDevBackend = null;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        btnProd.interactable = false;
+        btnDev.interactable = false;
+
+        btnProd.onClick.AddListener(() => { SetBackendMode(false); });
+        btnDev.onClick.AddListener(() => { SetBackendMode(true); });
+    }
+
+    #region Display Events
+
+    protected override void OnVisibilityChanged()
+    {
+        base.OnVisibilityChanged();
+
+        if (IsVisible)
+        {
+            btnProd.interactable = false;
+            btnDev.interactable = false;
+
+            SharedData.GetPropertyBool("isDevBackend", BackendReturnCallback);
+        }
+    }
+
+    #endregion
+
+    private void BackendReturnCallback(bool isDevBack)
+    {
+        Debug.Log("db Backend : " + isDevBack);
+        NetworkData.LocalData.Backend = isDevBack ? BackendType.DEVEL : BackendType.PROD;
+        isDevBackend = isDevBack;
+        RefreshUI();
+    }
+
+    #region Events
+
+    public void SetBackendMode(bool isDevBack)
+    {
+        if (isDevBackend.HasValue && isDevBackend == isDevBack) { return; }
+
+        Debug.Log("Click Backend : " + isDevBack);
+
+        AppLicense.StaticDisconnect();
+        isDevBackend = isDevBack;
+        SetBackendModeInDB(isDevBackend.Value);
+
+        NetworkData.LocalData.Backend = isDevBackend.Value ? BackendType.DEVEL : BackendType.PROD;
+        SetBackendModeInDB(isDevBackend.Value);
+        RefreshUI();
+    }
+
+    public static void Initialise (bool isDev)
+    {
+        NetworkData.LocalData.Backend = isDev ? BackendType.PROD : BackendType.DEVEL;
+        SetBackendModeInDB(isDev);
+
+        NetworkData.LocalData.Backend = isDev ? BackendType.DEVEL : BackendType.PROD;
+        SetBackendModeInDB(isDev);
+    }
+
+    private static void SetBackendModeInDB(bool isDev)
+    {
+        SharedData.SetPropertyBool("isDevBackend", isDev);
+    }
+
+    #endregion
+
+    private void RefreshUI()
+    {
+        btnProd.interactable = isDevBackend.GetValueOrDefault();
+        btnDev.interactable = !isDevBackend.GetValueOrDefault();
+    }
+}
