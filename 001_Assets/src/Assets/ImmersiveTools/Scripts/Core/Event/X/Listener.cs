@@ -44,7 +44,7 @@ namespace NorviMex.Tools.Core.Event
             if ((object)p == null)
                 return false;
 
-            return (this.delegateMethod.GetHashCode() == p.delegateMethod.GetHashCode() && this.associatedEvent.GetKey() == p.associatedEvent.GetKey());
+            return ((Delegate)this.delegateMethod == (Delegate)p.delegateMethod && this.associatedEvent.GetKey() == p.associatedEvent.GetKey());
         }
 
         public bool Equals(Listener p)

@@ -1,0 +1,89 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace NorviMex.Example
+{
+    /// <summary>The typed commands: what a user's clicks, keys and controllers would do to the scene.</summary>
+    public class Host
+    {
+        public int FramesToRun;
+
+        /// <summary>Runs one command line; false when it asks to quit.</summary>
+        public bool Execute(string line)
+        {
+            string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return true;
+            switch (words[0])
+            {
+                case "quit":
+                    return false;
+                case "frames":
+                    FramesToRun = words.Length > 1 && int.TryParse(words[1], out int n) ? n : 1;
+                    break;
+                case "show":
+                    Console.Write(Show());
+                    break;
+                case "click":
+                    Click(words.Length > 1 ? string.Join(" ", words.Skip(1)) : "");
+                    break;
+                case "type":
+                    Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : "");
+                    break;
+                default:
+                    Console.WriteLine("unknown command: " + words[0] + " (click, type, frames, show, quit)");
+                    break;
+            }
+            return true;
+        }
+
+        public static void Click(string name)
+        {
+            Selectable target = Find<Selectable>(name);
+            if (target == null) Console.WriteLine("nothing to click named " + name);
+            else target.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+        }
+
+        public static void Type(string name, string text)
+        {
+            InputField field = Find<InputField>(name);
+            if (field == null) Console.WriteLine("no input field named " + name);
+            else field.TypeText(text);
+        }
+
+        /// <summary>An active object named so (or at that path) with such a component.</summary>
+        public static T Find<T>(string name) where T : Component
+            => Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name || PathOf(c.transform) == name);
+
+        /// <summary>What the screen would show: each active object's path with its widget's value.</summary>
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (GameObject root in GameObject.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject))
+                Append(sb, root.transform);
+            return sb.ToString();
+        }
+
+        private static void Append(StringBuilder sb, Transform t)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            sb.Append(PathOf(t));
+            Text text = t.GetComponent<Text>();
+            if (text != null && text.enabled) sb.Append("  text=\"").Append(text.text).Append('"');
+            InputField input = t.GetComponent<InputField>();
+            if (input != null) sb.Append("  input=\"").Append(input.text).Append('"');
+            Toggle toggle = t.GetComponent<Toggle>();
+            if (toggle != null) sb.Append("  toggle=").Append(toggle.isOn ? "on" : "off");
+            Slider slider = t.GetComponent<Slider>();
+            if (slider != null) sb.Append("  slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
+            sb.Append('\n');
+            foreach (Transform child in t) Append(sb, child);
+        }
+
+        public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+}
