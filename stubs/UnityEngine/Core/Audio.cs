@@ -12,3 +12,42 @@ namespace UnityEngine
             => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
     }
 }
+
+namespace UnityEngine
+{
+    // Stand-in for Unity's AudioSource: it keeps what is set and what was played; nothing is heard.
+    public sealed class AudioSource : Behaviour
+    {
+        [SerializeField] private AudioClip m_Clip;
+        private bool m_Playing;
+        private float m_StartTime;
+
+        public AudioClip clip { get => m_Clip; set => m_Clip = value; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+
+        /// <summary>The clip last started with PlayOneShot (what was heard last).</summary>
+        public AudioClip lastOneShot { get; private set; }
+
+        public bool isPlaying
+            => m_Playing && (loop || m_Clip == null || m_Clip.length <= 0f || Time.time - m_StartTime < m_Clip.length);
+
+        public void Play()
+        {
+            m_Playing = true;
+            m_StartTime = Time.time;
+        }
+
+        public void Stop() => m_Playing = false;
+
+        public void Pause() => m_Playing = false;
+
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+
+        public void PlayOneShot(AudioClip clip, float volumeScale) => lastOneShot = clip;
+    }
+}

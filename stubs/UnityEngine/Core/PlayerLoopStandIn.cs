@@ -95,6 +95,7 @@ namespace UnityEngine
                 LoadSceneNow(pending.name, pending.mode);
                 pending.op?.Complete();
             }
+            Networking.UnityWebRequest.PollAll();
             Safe(() => EarlyUpdate?.Invoke());
             s_Context.Drain();
             foreach (MonoBehaviour mb in Behaviours())
@@ -142,6 +143,8 @@ namespace UnityEngine
             foreach (Object o in Object.s_Live.Values.ToArray()) o.DestroyNow();
             GameObject.s_All.Clear();
             Coroutines.Clear();
+            Networking.UnityWebRequest.AbortAll();
+            Input.Reset();
             s_DestroyQueue.Clear();
             s_Context.Clear();
             s_PendingScene = null;

@@ -1,0 +1,52 @@
+// Stand-in for Unity's Input: the host presses and releases keys and moves the mouse; a key is "down"
+// during the frame that follows its press, "up" during the frame that follows its release.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
+        A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
+        N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
+        Delete = 127, KeypadEnter = 271, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+        F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287, F7 = 288, F8 = 289, F9 = 290, F10 = 291, F11 = 292, F12 = 293,
+        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
+        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+    }
+
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
+        private static readonly Dictionary<KeyCode, int> s_DownFrame = new Dictionary<KeyCode, int>();
+        private static readonly Dictionary<KeyCode, int> s_UpFrame = new Dictionary<KeyCode, int>();
+
+        public static Vector3 mousePosition { get; set; }
+        public static Vector2 mouseScrollDelta { get; set; }
+        public static bool anyKey => s_Held.Count > 0;
+
+        /// <summary>The host's key press or release; seen by the scripts from the next frame.</summary>
+        public static void SimulateKey(KeyCode key, bool down)
+        {
+            if (down && s_Held.Add(key)) s_DownFrame[key] = Time.frameCount + 1;
+            else if (!down && s_Held.Remove(key)) s_UpFrame[key] = Time.frameCount + 1;
+        }
+
+        public static bool GetKey(KeyCode key) => s_Held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => s_DownFrame.TryGetValue(key, out int f) && f == Time.frameCount;
+        public static bool GetKeyUp(KeyCode key) => s_UpFrame.TryGetValue(key, out int f) && f == Time.frameCount;
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+        public static float GetAxis(string axisName) => 0f;
+
+        internal static void Reset()
+        {
+            s_Held.Clear();
+            s_DownFrame.Clear();
+            s_UpFrame.Clear();
+            mousePosition = Vector3.zero;
+        }
+    }
+}
