@@ -106,6 +106,7 @@ namespace UnityEngine
                 }
             Time.s_InFixed = true;
             foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled && mb.m_Started) Call(mb, "FixedUpdate");
+            if (Physics.autoSimulation) Physics.Simulate(Time.fixedDeltaTime);
             Safe(() => FixedStep?.Invoke());
             Coroutines.Step(Coroutines.Phase.Fixed);
             Time.s_InFixed = false;
@@ -145,6 +146,7 @@ namespace UnityEngine
             Coroutines.Clear();
             Networking.UnityWebRequest.AbortAll();
             Input.Reset();
+            Physics.Reset();
             s_DestroyQueue.Clear();
             s_Context.Clear();
             s_PendingScene = null;
