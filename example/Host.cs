@@ -34,6 +34,14 @@ namespace NorviMex.Example
                 case "type":
                     Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : "");
                     break;
+                case "key":
+                    if (words.Length > 1 && Enum.TryParse(words[1], true, out KeyCode key))
+                    {
+                        Input.SimulateKey(key, true);
+                        Input.SimulateKey(key, false);
+                    }
+                    else Console.WriteLine("unknown key: " + (words.Length > 1 ? words[1] : ""));
+                    break;
                 default:
                     Console.WriteLine("unknown command: " + words[0] + " (click, type, frames, show, quit)");
                     break;
@@ -80,6 +88,8 @@ namespace NorviMex.Example
             if (toggle != null) sb.Append("  toggle=").Append(toggle.isOn ? "on" : "off");
             Slider slider = t.GetComponent<Slider>();
             if (slider != null) sb.Append("  slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
+            AudioSource audio = t.GetComponent<AudioSource>();
+            if (audio != null && audio.clip != null) sb.Append("  clip=").Append(audio.clip.name);
             sb.Append('\n');
             foreach (Transform child in t) Append(sb, child);
         }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Application and SystemInfo: a Linux player. persistentDataPath defaults to Unity's
 // Linux folder and moves with the setting UNITY_PERSISTENT_DATA_PATH; OpenURL only logs; Quit ends the loop.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -99,6 +100,17 @@ namespace UnityEngine
             Debug.Log("Application.Quit");
             quitting?.Invoke();
             PlayerLoopStandIn.QuitRequested = true;
+        }
+
+        // The language of the process's culture (LANG), as the player reads the system's; Unknown when it has no such name.
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                CultureInfo culture = CultureInfo.CurrentUICulture;
+                if (!culture.IsNeutralCulture && !culture.Parent.Equals(CultureInfo.InvariantCulture)) culture = culture.Parent;
+                return Enum.TryParse(culture.EnglishName, out SystemLanguage language) ? language : SystemLanguage.Unknown;
+            }
         }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);

@@ -37,9 +37,11 @@ namespace NorviMex.Tools.Localization.Example
         {
             if (Input.GetKeyDown(KeyCode.F))
             {
+                LanguageManager.CurrentLanguage = "french";
             }
             else if (Input.GetKeyDown(KeyCode.E))
             {
+                LanguageManager.CurrentLanguage = "english";
             }
         }
     }
