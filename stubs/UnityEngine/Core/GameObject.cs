@@ -87,6 +87,7 @@ namespace UnityEngine
                 return transform.ConvertToRectTransform();
             }
             var component = (Component)Activator.CreateInstance(componentType, true);
+            SerializedData.FillDefaults(component);
             component.m_GameObject = this;
             m_Components.Add(component);
             if (activeInHierarchy) PlayerLoopStandIn.ComponentAdded(component);

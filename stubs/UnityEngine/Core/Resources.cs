@@ -116,6 +116,7 @@ namespace UnityEngine
                 if (assetType == null || !typeof(ScriptableObject).IsAssignableFrom(assetType) || !type.IsAssignableFrom(assetType)) return null;
                 var asset = (ScriptableObject)Activator.CreateInstance(assetType, true);
                 asset.name = name;
+                SerializedData.FillDefaults(asset);
                 SerializedData.ReadFields(root, asset, ResolveAsset, 0);
                 asset.InitAsset();
                 return asset;

@@ -10,6 +10,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var asset = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializedData.FillDefaults(asset);
             asset.InitAsset();
             return asset;
         }

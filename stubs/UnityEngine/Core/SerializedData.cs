@@ -50,6 +50,23 @@ namespace UnityEngine
         private static bool IsElementType(Type t)
             => !(t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && IsSerializableType(t);
 
+        /// <summary>As Unity's serializer leaves them: no serialized string, list, array or class field is null.</summary>
+        internal static void FillDefaults(object obj, int depth = 0)
+        {
+            foreach (FieldInfo f in Fields(obj.GetType()))
+            {
+                if (f.FieldType.IsValueType || typeof(Object).IsAssignableFrom(f.FieldType) || f.GetValue(obj) != null) continue;
+                if (f.FieldType == typeof(string)) f.SetValue(obj, "");
+                else if (f.FieldType.IsArray) f.SetValue(obj, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (depth < 7)
+                {
+                    object value = New(f.FieldType);
+                    if (!(value is IList)) FillDefaults(value, depth + 1);
+                    f.SetValue(obj, value);
+                }
+            }
+        }
+
         // ---- copies (Instantiate) ----
 
         internal static void CopyFields(object source, object target, Dictionary<Object, Object> map, int depth = 0)
