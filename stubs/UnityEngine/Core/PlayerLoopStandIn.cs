@@ -22,7 +22,6 @@ namespace UnityEngine
         private static readonly MainThreadContext s_Context = new MainThreadContext();
         private static readonly List<MethodInfo> s_AfterSceneLoad = new List<MethodInfo>();
         private static int s_Loading;
-        private static bool s_Booted;
         private static Thread s_MainThread;
         private static (string name, LoadSceneMode mode, AsyncOperation op)? s_PendingScene;
 
@@ -50,7 +49,6 @@ namespace UnityEngine
                 RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad);
             LoadSceneNow(firstScene, LoadSceneMode.Single);
             foreach (MethodInfo m in s_AfterSceneLoad) CallStatic(m);
-            s_Booted = true;
         }
 
         /// <summary>Builds a scene from a host action; Awake and OnEnable run once every object is in place.</summary>
@@ -151,7 +149,6 @@ namespace UnityEngine
             s_Context.Clear();
             s_PendingScene = null;
             s_AfterSceneLoad.Clear();
-            s_Booted = false;
             QuitRequested = false;
             EarlyUpdate = null;
             FixedStep = null;
