@@ -1,9 +1,11 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.XR;
 using Object = UnityEngine.Object;
 
 namespace NorviMex.Example
@@ -34,8 +36,12 @@ namespace NorviMex.Example
                 case "type":
                     Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : "");
                     break;
+                case "press":
+                case "release":
+                    Press(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : "", words[0] == "press");
+                    break;
                 default:
-                    Console.WriteLine("unknown command: " + words[0] + " (click, type, frames, show, quit)");
+                    Console.WriteLine("unknown command: " + words[0] + " (click, type, press, release, frames, show, quit)");
                     break;
             }
             return true;
@@ -53,6 +59,16 @@ namespace NorviMex.Example
             InputField field = Find<InputField>(name);
             if (field == null) Console.WriteLine("no input field named " + name);
             else field.TypeText(text);
+        }
+
+        /// <summary>Presses or releases a controller button (trigger, grip, primary, secondary, menu, primary2DAxisClick, ...).</summary>
+        public static void Press(string hand, string button, bool pressed)
+        {
+            FieldInfo usage = typeof(CommonUsages).GetFields().FirstOrDefault(f => f.FieldType == typeof(InputFeatureUsage<bool>)
+                && (f.Name.Equals(button, StringComparison.OrdinalIgnoreCase) || f.Name.Equals(button + "Button", StringComparison.OrdinalIgnoreCase)));
+            if ((hand != "left" && hand != "right") || usage == null)
+                Console.WriteLine("usage: press|release <left|right> <trigger|grip|primary|secondary|menu|primary2DAxisClick|secondary2DAxisClick>");
+            else InputDevices.SetButton(hand == "left" ? XRNode.LeftHand : XRNode.RightHand, ((InputFeatureUsage<bool>)usage.GetValue(null)).name, pressed);
         }
 
         /// <summary>An active object named so (or at that path) with such a component.</summary>

@@ -145,6 +145,7 @@ namespace UnityEngine
             Coroutines.Clear();
             Networking.UnityWebRequest.AbortAll();
             Input.Reset();
+            XR.InputDevices.Reset();
             s_DestroyQueue.Clear();
             s_Context.Clear();
             s_PendingScene = null;

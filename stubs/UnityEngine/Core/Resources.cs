@@ -28,6 +28,9 @@ namespace UnityEngine
         {
             path = path.Replace('\\', '/').Trim('/');
             if (s_Cache.TryGetValue((path, systemTypeInstance), out Object cached) && !Object.IsNull(cached)) return cached;
+            // One asset per file, whatever type it is asked as.
+            foreach (var entry in s_Cache)
+                if (entry.Key.Item1 == path && systemTypeInstance.IsInstanceOfType(entry.Value) && !Object.IsNull(entry.Value)) return entry.Value;
             string dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");
             if (!Directory.Exists(dir)) return null;
             string name = Path.GetFileName(path);

@@ -52,11 +52,20 @@ namespace UnityEngine.Events
             foreach (PersistentCall call in calls.ToArray())
             {
                 if (Object.IsNull(call.target) || string.IsNullOrEmpty(call.method)) continue;
-                MethodInfo m = FindMethod(call.target.GetType(), call.method, args.Length, call.argument != null);
+                Object target = call.target;
+                MethodInfo m = FindMethod(target.GetType(), call.method, args.Length, call.argument != null);
+                // A view names the object ("@Path"): the call goes to its first component that has the method.
+                if (m == null && target is GameObject go)
+                    foreach (Component c in go.GetComponents<Component>())
+                        if ((m = FindMethod(c.GetType(), call.method, args.Length, call.argument != null)) != null)
+                        {
+                            target = c;
+                            break;
+                        }
                 if (m == null) continue;
                 object[] parameters = m.GetParameters().Length == 0 ? null
                     : call.argument != null ? new[] { Convert(call.argument, m.GetParameters()[0].ParameterType) } : args;
-                try { m.Invoke(call.target, parameters); }
+                try { m.Invoke(target, parameters); }
                 catch (TargetInvocationException e) { throw e.InnerException; }
             }
             foreach (Delegate d in m_Listeners.ToArray()) d.DynamicInvoke(args);

@@ -5,6 +5,11 @@ namespace NorviMex.Tools.Errors
 {
     public class ErrorCheckBoolean : ErrorInstanceCheckable
     {
+        [SerializeField]
+        private bool triggerError;
+        [SerializeField]
+        private string dynamicMessage;
+
         public ErrorCheckBoolean() : base()
         {
             dynamicMessage = "";

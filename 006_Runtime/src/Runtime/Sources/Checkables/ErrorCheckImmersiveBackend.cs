@@ -7,7 +7,7 @@ namespace NorviMex.Tools.Errors
 {
     public class ErrorCheckImmersiveBackend : ErrorInstanceCheckable
     {
-        private const string WEBSITE = @"https://norvimex.example/backend/ping?TIMESTAMP=";
+        public string WEBSITE = @"https://norvimex.example/backend/ping?TIMESTAMP=";
         private const string DYN_MESSAGE_KEY = "%netmessage%";
         private string runtimeErrorMessage;
         public int TIMEOUT = 30;

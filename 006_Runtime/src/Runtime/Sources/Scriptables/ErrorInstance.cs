@@ -7,7 +7,7 @@ namespace NorviMex.Tools.Errors
     {
         [SerializeField]
         [Header("Error")]
-        protected ErrorData data = null;
+        protected ErrorData data;
 
         public virtual ErrorData GetData()
         {
