@@ -12,6 +12,7 @@ namespace NorviMex.Example
         {
             { "events", BuildEvents },
             { "localisation", BuildLocalisation },
+            { "errors", BuildErrors },
         };
 
         public static ICollection<string> Names => s_Builders.Keys;

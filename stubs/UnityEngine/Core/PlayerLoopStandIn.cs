@@ -145,6 +145,7 @@ namespace UnityEngine
             Networking.UnityWebRequest.AbortAll();
             Input.Reset();
             Physics.Reset();
+            XR.InputDevices.Reset();
             s_DestroyQueue.Clear();
             s_Context.Clear();
             s_PendingScene = null;
