@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using NorviMex.Example;
+using NorviMex.Tools.Errors;
+using NorviMex.Tools.VALSARIO;
 using UnityEngine;
 using Xunit;
 
@@ -17,7 +21,24 @@ namespace NorviMex.Tests
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
             PlayerLoopStandIn.Reset();
+            ReloadDomain();
             Scenes.RegisterAll();
+        }
+
+        // Unity reloads the scripts at each play: the product's statics start afresh.
+        private static void ReloadDomain()
+        {
+            Fresh(typeof(NorviMex.Tools.Localization.LanguageManager), ("_currentLanguage", null), ("LanguageChanged", null));
+            Fresh(typeof(ErrorTool), ("<History>k__BackingField", new ErrorHistory(true)), ("<IsErrorDisplayed>k__BackingField", false),
+                ("errorQueue", new List<ErrorData>()), ("_settings", null), ("uiInterface", null), ("sceneInterface", null), ("eventSystem", null));
+            Fresh(typeof(ErrorProvider), ("IsLoaded", false));
+            VALSARIO_ControllerEvents.InputsEnabled = true;
+        }
+
+        protected static void Fresh(Type type, params (string field, object value)[] fields)
+        {
+            foreach (var (field, value) in fields)
+                type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
         }
 
         /// <summary>Starts a scene of the example, as the program does, and runs its first frame.</summary>

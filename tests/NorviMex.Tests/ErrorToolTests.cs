@@ -57,17 +57,6 @@ namespace NorviMex.Tests
 
         public ErrorToolTests()
         {
-            // Each test starts as a fresh play does in Unity (domain reload): the error tool's statics at their start values.
-            var fresh = new Dictionary<string, object>
-            {
-                { "<History>k__BackingField", new ErrorHistory(true) }, { "<IsErrorDisplayed>k__BackingField", false },
-                { "errorQueue", new List<ErrorData>() }, { "_settings", null }, { "uiInterface", null }, { "sceneInterface", null },
-                { "eventSystem", null }, { "IsLoaded", false },
-            };
-            foreach (Type type in new[] { typeof(ErrorTool), typeof(ErrorProvider) })
-                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-                    if (fresh.TryGetValue(f.Name, out object value)) f.SetValue(null, value);
-            VALSARIO_ControllerEvents.InputsEnabled = true;
             Application.logMessageReceived += (text, stack, type) => m_Logs.Add(text);
         }
 

@@ -123,12 +123,5 @@ namespace NorviMex.Tools.Localization
             return cells;
         }
 
-        // The statics start afresh with each start of the player, as Unity's domain reload has it.
-        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
-        private static void ResetOnStart()
-        {
-            _currentLanguage = null;
-            LanguageChanged = null;
-        }
     }
 }
