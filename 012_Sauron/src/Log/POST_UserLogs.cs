@@ -9,5 +9,7 @@ namespace NorviMex.Sauron.Log
         {
             AddUrlVariable(mail);
         }
+
+        public override string RequestURL => "logs";
     }
 }

@@ -55,5 +55,7 @@ namespace UnityEngine.Android
         public static bool HasUserAuthorizedPermission(string permission) => true;
 
         public static void RequestUserPermission(string permission) { }
+
+        public static void RequestUserPermission(string permission, PermissionCallbacks callbacks) => callbacks?.Grant(permission);
     }
 }

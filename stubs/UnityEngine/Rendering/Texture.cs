@@ -61,6 +61,8 @@ namespace UnityEngine
 
         public byte[] EncodeToPNG() => m_Data;
 
+        public void LoadRawTextureData(byte[] data) => m_Data = data;
+
         public void Apply() { }
     }
 

@@ -19,7 +19,10 @@ namespace NorviMex.Sauron.Database
 
         public static async Task Connect(bool checkForErrors = true)
         {
-            database = new AndroidContentProviderDatabase(checkForErrors);
+            if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android)
+                database = new AndroidContentProviderDatabase(checkForErrors);
+            else
+                database = new PCDatabase();
 
             await database.CreateAndInit();
         }
@@ -118,7 +121,7 @@ namespace NorviMex.Sauron.Database
             }
             catch (Exception e)
             {
-                Sauron.Log.IFLog.Error = e.Message;
+                Log.IFLog.Error = e.Message;
 
                 Callback.Invoke();
             }

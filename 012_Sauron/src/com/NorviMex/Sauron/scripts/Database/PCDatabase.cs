@@ -18,6 +18,7 @@ namespace NorviMex.Sauron.Database
 
         public override string GetDBFilePath()
         {
+            Directory.CreateDirectory(ImplementationSelector.DeviceTemporaryFolder());
             return Path.Combine(ImplementationSelector.DeviceTemporaryFolder(), GetDBName());
         }
 

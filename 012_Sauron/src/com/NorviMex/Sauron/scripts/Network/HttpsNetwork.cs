@@ -25,7 +25,7 @@ namespace NorviMex.Sauron.Network
 
         private const string AUTORIZATION_NAME = "Authorization";
 
-        private const string ONLINE_CHECK_URL = "https://launcher-backend.example/backend/ping?$TIMESTAMP";
+        private const string ONLINE_CHECK_URL = "/ping?TIMESTAMP=";
 
         public static bool HasAuthorizationKey 
         {
@@ -167,7 +167,7 @@ namespace NorviMex.Sauron.Network
 
         private static async Task DoOnlineCheck(Action Callback)
         {
-            UnityWebRequest unityWebRequest = UnityWebRequest.Get(ONLINE_CHECK_URL + SystemApp.DateNow);
+            UnityWebRequest unityWebRequest = UnityWebRequest.Get(NetworkData.WebsiteURL + ONLINE_CHECK_URL + SystemApp.DateNow);
 
             unityWebRequest.useHttpContinue = false;
             unityWebRequest.timeout = TIMEOUT;
@@ -528,6 +528,7 @@ namespace NorviMex.Sauron.Network
         private static async void ProcessDeleteCommand<T>(DeleteCommand<T> cmd, Action callback)
         {
             UnityWebRequest request = UnityWebRequest.Delete(cmd.GetCompleteURL());
+            request.downloadHandler = new DownloadHandlerBuffer();
             request.timeout = TIMEOUT;
 
             if (HasAuthorizationKey)
