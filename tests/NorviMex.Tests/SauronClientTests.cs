@@ -157,6 +157,7 @@ namespace NorviMex.Tests
             SharedData.SetPropertyString("DeviceID", "quest 2/42", null);
 
             Run(LocalDatabase.Connect());
+            typeof(SystemApp).GetField("RAW_DEVICE_ID", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, ""); // a new run
             string loaded = null;
             SystemApp.LoadDeviceIDFromDB(v => loaded = v);
             Assert.Equal("quest 2/42", loaded);

@@ -60,6 +60,7 @@ namespace NorviMex.Tests
         void IDisposable.Dispose()
         {
             Server.Dispose();
+            typeof(Environment).GetField("s_commandLineArgs", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Environment.SetEnvironmentVariable("HOME", home);
             base.Dispose();
         }
