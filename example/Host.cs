@@ -80,6 +80,10 @@ namespace NorviMex.Example
             if (toggle != null) sb.Append("  toggle=").Append(toggle.isOn ? "on" : "off");
             Slider slider = t.GetComponent<Slider>();
             if (slider != null) sb.Append("  slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
+            Image image = t.GetComponent<Image>();
+            if (image != null && image.sprite != null) sb.Append("  sprite=").Append(image.sprite.name);
+            Renderer renderer = t.GetComponent<Renderer>();
+            if (renderer != null && renderer.sharedMaterial?.mainTexture != null) sb.Append("  texture=").Append(renderer.sharedMaterial.mainTexture.name);
             sb.Append('\n');
             foreach (Transform child in t) Append(sb, child);
         }

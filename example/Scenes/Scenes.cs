@@ -11,6 +11,7 @@ namespace NorviMex.Example
         private static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>
         {
             { "events", BuildEvents },
+            { "addressables", BuildAddressables },
         };
 
         public static ICollection<string> Names => s_Builders.Keys;

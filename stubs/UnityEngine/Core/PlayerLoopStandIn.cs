@@ -156,6 +156,7 @@ namespace UnityEngine
             Time.Reset();
             SceneManager.Reset();
             Resources.Reset();
+            AddressableAssets.Addressables.Reset();
             Application.Reset();
         }
 
@@ -199,7 +200,10 @@ namespace UnityEngine
             }
             Scene scene = SceneManager.AddScene(name, mode == LoadSceneMode.Single);
             s_SceneBuilders.TryGetValue(name, out Action build);
+            Scene active = SceneManager.s_ActiveScene;
+            SceneManager.s_ActiveScene = scene; // the objects built now belong to the loading scene
             if (build != null) BuildScene(build);
+            if (mode == LoadSceneMode.Additive) SceneManager.s_ActiveScene = active;
             SceneManager.RaiseSceneLoaded(scene, mode);
         }
 

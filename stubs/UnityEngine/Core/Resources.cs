@@ -87,7 +87,7 @@ namespace UnityEngine
             s_Holder = null;
         }
 
-        private static Object LoadFile(string file, Type type)
+        internal static Object LoadFile(string file, Type type)
         {
             string ext = Path.GetExtension(file).ToLowerInvariant();
             string name = Path.GetFileNameWithoutExtension(file);

@@ -128,7 +128,11 @@ namespace NorviMex.Tools.Core.AddSystem
 
             var sceneInstance = await LoadAsync(ModifiedAddresse, loadSceneMode);
             _ = sceneInstance.Scene; // bug with coroutine? have to call the variable in here so that the function waits it out
-            OnLoadedAssetInternal(sceneInstance);
+            _isLoading = false;
+            if (!sceneInstance.Scene.IsValid())
+                OnLoadFailed();
+            else
+                OnLoadedAssetInternal(sceneInstance);
         }
         protected async Task<SceneInstance> LoadAsync(string address, LoadSceneMode loadSceneMode)
         {

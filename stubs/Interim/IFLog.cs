@@ -1,0 +1,70 @@
+// Interim copy of 012's IFLog (its logging part, as written there) so that 007 compiles before 012 is
+// brought in; NorviMex.csproj leaves this file out as soon as 012_Sauron/src/IFLog.cs is compiled.
+using System;
+using UnityEngine;
+
+namespace NorviMex.Sauron.Log
+{
+    public static class IFLog
+    {
+        public enum FilterLevel
+        {
+            Info,
+            Warning,
+            Error
+        }
+
+        public static FilterLevel currentLogLevel = FilterLevel.Info;
+
+        private static string loggedHistory = "";
+
+        public static string History => loggedHistory;
+
+        public static void ClearHistory()
+        {
+            loggedHistory = "";
+        }
+
+        public static bool IsError => ((int)currentLogLevel <= (int)FilterLevel.Error);
+        public static bool IsWarn => ((int)currentLogLevel <= (int)FilterLevel.Warning);
+        public static bool IsInfo => ((int)currentLogLevel <= (int)FilterLevel.Info);
+
+        public static string Info
+        {
+            set
+            {
+                if (IsInfo)
+                {
+                    loggedHistory += "\nI> " + value;
+                    if (value.Length > 1000) //Cut log for short print
+                    {
+                        value = value.Remove(800, value.Length - 800) + "[END OF LOG CUT]";
+                    }
+                    Debug.Log(value);
+                }
+            }
+        }
+        public static string Warning
+        {
+            set
+            {
+                if (IsWarn)
+                {
+                    Debug.LogWarning(value);
+                    loggedHistory += "\n<color=#008000ff>W> " + value + "</color>";
+                }
+            }
+        }
+        public static string Error
+        {
+            set
+            {
+                if (IsError)
+                {
+                    Debug.LogError(value);
+                    loggedHistory += "\n<color=#ff0000ff>E> " + value + "</color>";
+                }
+            }
+        }
+    }
+}
