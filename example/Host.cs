@@ -106,6 +106,10 @@ namespace NorviMex.Example
             if (slider != null) sb.Append("  slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
             AudioSource audio = t.GetComponent<AudioSource>();
             if (audio != null && audio.clip != null) sb.Append("  clip=").Append(audio.clip.name);
+            Image image = t.GetComponent<Image>();
+            if (image != null && image.sprite != null) sb.Append("  sprite=").Append(image.sprite.name);
+            Renderer renderer = t.GetComponent<Renderer>();
+            if (renderer != null && renderer.sharedMaterial?.mainTexture != null) sb.Append("  texture=").Append(renderer.sharedMaterial.mainTexture.name);
             sb.Append('\n');
             foreach (Transform child in t) Append(sb, child);
         }
