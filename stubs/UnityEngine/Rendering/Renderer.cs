@@ -6,8 +6,11 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private Material[] m_Materials = new Material[0];
+        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] private Material[] m_Materials = new Material[0];
         private bool m_Instanced;
+
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 
         public Material sharedMaterial { get => m_Materials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
 
@@ -36,6 +39,49 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        [SerializeField] private Mesh m_Mesh;
+
+        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
+    }
+
+    public class LineRenderer : Renderer
+    {
+        [SerializeField] private Vector3[] m_Positions = new Vector3[0];
+
+        public bool useWorldSpace { get; set; } = true;
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+
+        public int positionCount
+        {
+            get => m_Positions.Length;
+            set => System.Array.Resize(ref m_Positions, value);
+        }
+
+        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
+
+        public Vector3 GetPosition(int index) => m_Positions[index];
+
+        public void SetPositions(Vector3[] positions) => m_Positions = (Vector3[])positions.Clone();
+
+        public int GetPositions(Vector3[] positions)
+        {
+            System.Array.Copy(m_Positions, positions, System.Math.Min(positions.Length, m_Positions.Length));
+            return m_Positions.Length;
+        }
+    }
+
+    // A mesh asset: only its name matters here, nothing is drawn.
+    public sealed class Mesh : Object
+    {
+    }
+
+    public class Font : Object
     {
     }
 }

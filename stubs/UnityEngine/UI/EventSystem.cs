@@ -71,3 +71,15 @@ namespace UnityEngine.EventSystems
         public GameObject pointerEnter { get; set; }
     }
 }
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface IScrollHandler : IEventSystemHandler
+    {
+        void OnScroll(PointerEventData eventData);
+    }
+}
