@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using NorviMex.Tools.VALSARIO;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.XR;
@@ -48,8 +49,14 @@ namespace NorviMex.Example
                 case "release":
                     Press(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : "", words[0] == "press");
                     break;
+                case "move":
+                    Move(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray());
+                    break;
+                case "where":
+                    Where(words.Length > 1 ? string.Join(" ", words.Skip(1)) : "");
+                    break;
                 default:
-                    Console.WriteLine("unknown command: " + words[0] + " (click, type, key, press, release, frames, show, quit)");
+                    Console.WriteLine("unknown command: " + words[0] + " (click, type, key, press, release, move, where, frames, show, quit)");
                     break;
             }
             return true;
@@ -79,6 +86,28 @@ namespace NorviMex.Example
             else InputDevices.SetButton(hand == "left" ? XRNode.LeftHand : XRNode.RightHand, ((InputFeatureUsage<bool>)usage.GetValue(null)).name, pressed);
         }
 
+        /// <summary>
+        /// Moves the player's head or a controller to a position (and rotation, in degrees) in the play area's space,
+        /// as the tracking would.
+        /// </summary>
+        public static void Move(string[] args)
+        {
+            float[] values = args.Skip(1).Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+            XRNode? node = args.Length == 0 ? (XRNode?)null : args[0] == "head" ? XRNode.Head : args[0] == "left" ? XRNode.LeftHand : args[0] == "right" ? XRNode.RightHand : (XRNode?)null;
+            if (node == null || (values.Length != 3 && values.Length != 6) || values.Any(float.IsNaN))
+                Console.WriteLine("usage: move <head|left|right> <x> <y> <z> [<x angle> <y angle> <z angle>]");
+            else InputDevices.SetPose(node.Value, new Vector3(values[0], values[1], values[2]),
+                values.Length == 6 ? Quaternion.Euler(values[3], values[4], values[5]) : Quaternion.identity);
+        }
+
+        /// <summary>Prints where an object is: its world position and rotation (in degrees).</summary>
+        public static void Where(string name)
+        {
+            Transform target = Find<Transform>(name);
+            if (target == null) Console.WriteLine("no object named " + name);
+            else Console.WriteLine(FormattableString.Invariant($"{PathOf(target)}  position=({target.position.x:0.##}, {target.position.y:0.##}, {target.position.z:0.##})  rotation=({target.eulerAngles.x:0.#}, {target.eulerAngles.y:0.#}, {target.eulerAngles.z:0.#})"));
+        }
+
         /// <summary>An active object named so (or at that path) with such a component.</summary>
         public static T Find<T>(string name) where T : Component
             => Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name || PathOf(c.transform) == name);
@@ -106,6 +135,9 @@ namespace NorviMex.Example
             if (slider != null) sb.Append("  slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
             AudioSource audio = t.GetComponent<AudioSource>();
             if (audio != null && audio.clip != null) sb.Append("  clip=").Append(audio.clip.name);
+            VALSARIO_ControllerEvents controller = t.GetComponent<VALSARIO_ControllerEvents>();
+            if (controller != null)
+                sb.Append("  pressed=").Append(string.Join(",", Enum.GetValues(typeof(VALSARIO_ControllerEvents.ButtonAlias)).Cast<VALSARIO_ControllerEvents.ButtonAlias>().Where(controller.IsButtonPressed)));
             sb.Append('\n');
             foreach (Transform child in t) Append(sb, child);
         }

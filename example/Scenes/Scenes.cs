@@ -13,6 +13,7 @@ namespace NorviMex.Example
             { "events", BuildEvents },
             { "localisation", BuildLocalisation },
             { "errors", BuildErrors },
+            { "launcher", BuildLauncher },
         };
 
         public static ICollection<string> Names => s_Builders.Keys;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's XR input devices (UnityEngine.XR): the headset and the two controllers of the host's
-// player, always connected; their buttons hold what the host sets (the example's "press" and "release").
+// player, always connected; their buttons hold what the host sets (the example's "press" and "release"), their
+// tracked poses where the host puts them (the example's "move"), and they keep the last haptic impulse sent.
 using System;
 using System.Collections.Generic;
 
@@ -27,6 +28,8 @@ namespace UnityEngine.XR
         public static InputFeatureUsage<bool> menuButton = new InputFeatureUsage<bool>("MenuButton");
         public static InputFeatureUsage<bool> primary2DAxisClick = new InputFeatureUsage<bool>("Primary2DAxisClick");
         public static InputFeatureUsage<bool> secondary2DAxisClick = new InputFeatureUsage<bool>("Secondary2DAxisClick");
+        public static InputFeatureUsage<Vector3> devicePosition = new InputFeatureUsage<Vector3>("DevicePosition");
+        public static InputFeatureUsage<Quaternion> deviceRotation = new InputFeatureUsage<Quaternion>("DeviceRotation");
     }
 
     public struct InputDevice
@@ -51,6 +54,26 @@ namespace UnityEngine.XR
             InputDevices.s_Devices[m_Node].buttons.TryGetValue(usage.name, out value);
             return true;
         }
+
+        /// <summary>The pose in the tracking space (the play area's own space).</summary>
+        public bool TryGetFeatureValue(InputFeatureUsage<Vector3> usage, out Vector3 value)
+        {
+            value = isValid ? InputDevices.s_Devices[m_Node].position : Vector3.zero;
+            return isValid;
+        }
+
+        public bool TryGetFeatureValue(InputFeatureUsage<Quaternion> usage, out Quaternion value)
+        {
+            value = isValid ? InputDevices.s_Devices[m_Node].rotation : Quaternion.identity;
+            return isValid;
+        }
+
+        public bool SendHapticImpulse(uint channel, float amplitude, float duration = 1f)
+        {
+            if (!isValid) return false;
+            InputDevices.s_Devices[m_Node].haptic = (amplitude, Time.time + duration);
+            return true;
+        }
     }
 
     public static class InputDevices
@@ -59,6 +82,9 @@ namespace UnityEngine.XR
         internal class DeviceState
         {
             public readonly Dictionary<string, bool> buttons = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
+            public Vector3 position;
+            public Quaternion rotation = Quaternion.identity;
+            public (float amplitude, float until) haptic;
         }
 
         internal static readonly Dictionary<XRNode, DeviceState> s_Devices = new Dictionary<XRNode, DeviceState>();
@@ -70,10 +96,26 @@ namespace UnityEngine.XR
         /// <summary>The host presses or releases a controller button (a CommonUsages name, e.g. "TriggerButton").</summary>
         public static void SetButton(XRNode node, string usage, bool pressed) => s_Devices[node].buttons[usage] = pressed;
 
+        /// <summary>The host moves a device: its position and rotation in the tracking space.</summary>
+        public static void SetPose(XRNode node, Vector3 position, Quaternion rotation)
+        {
+            s_Devices[node].position = position;
+            s_Devices[node].rotation = rotation;
+        }
+
+        /// <summary>The strength the device is buzzing at now (0 when still).</summary>
+        public static float GetHapticAmplitude(XRNode node)
+            => s_Devices[node].haptic.until > Time.time ? s_Devices[node].haptic.amplitude : 0f;
+
         internal static void Reset()
         {
             s_Devices.Clear();
             foreach (XRNode node in new[] { XRNode.Head, XRNode.LeftHand, XRNode.RightHand }) s_Devices[node] = new DeviceState();
+            // A player standing at the centre of the play area, the hands a little ahead.
+            SetPose(XRNode.Head, new Vector3(0f, 1.6f, 0f), Quaternion.identity);
+            SetPose(XRNode.LeftHand, new Vector3(-0.2f, 1.1f, 0.3f), Quaternion.identity);
+            SetPose(XRNode.RightHand, new Vector3(0.2f, 1.1f, 0.3f), Quaternion.identity);
+            XRSettings.enabled = true;
         }
     }
 }

@@ -118,8 +118,8 @@ namespace NorviMex.Tools.BasicInteractions
                     {
                         headLocalPosition.y = boundaries.InverseTransformPoint(head.position).y;
                     }
-                    boundaries.localPosition = -1 * headLocalPosition;
-                    Quaternion q = Quaternion.Euler(0f, -head.localRotation.y, 0f);
+                    Quaternion q = Quaternion.Euler(0f, -head.localEulerAngles.y, 0f);
+                    boundaries.localPosition = -1 * (q * headLocalPosition);
                     boundaries.localRotation = q;
                 }
             }
@@ -157,7 +157,7 @@ namespace NorviMex.Tools.BasicInteractions
         /// </summary>
         /// <param name="position">The target world position.</param>
         /// <param name="rotation">The target world rotation.</param>
-        public static void TeleportWithHeadAtCenter(Vector3 position, Quaternion? rotation)
+        public static void TeleportWithHeadAtCenter(Vector3 position, Quaternion? rotation = null)
         {
             if (VALSARIO.VALSARIO_SDKManager.instance == null || VALSARIO.VALSARIO_SDKManager.instance.loadedSetup == null)
             {
@@ -169,6 +169,7 @@ namespace NorviMex.Tools.BasicInteractions
 
             if (boundaries != null)
             {
+                boundaries.position = position;
                 if (rotation != null)
                 {
                     var rot = rotation.Value;
@@ -193,7 +194,7 @@ namespace NorviMex.Tools.BasicInteractions
         /// <param name="position">The target world position.</param>
         /// <param name="rotation">The target world rotation.</param>
         /// <param name="time">The fade animation time.</param>
-        public static void FadeAndTeleportWithHeadAtCenter(Vector3 position, Quaternion? rotation, float time = 0.6f)
+        public static void FadeAndTeleportWithHeadAtCenter(Vector3 position, Quaternion? rotation = null, float time = 0.6f)
         {
             if (VALSARIO_SDKManager.instance == null)
             {

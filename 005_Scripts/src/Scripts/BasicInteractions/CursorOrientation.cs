@@ -21,7 +21,8 @@ namespace NorviMex.Tools.BasicInteractions
 
         private void OnDestroy()
         {
-            VALSARIO_SDKManager.instance.LoadedSetupChanged -= LocateRig;
+            if (VALSARIO_SDKManager.ValidInstance())
+                VALSARIO_SDKManager.instance.LoadedSetupChanged -= LocateRig;
         }
 
         protected void LocateRig(VALSARIO_SDKManager sender, VALSARIO_SDKManager.LoadedSetupChangeEventArgs e)
@@ -36,7 +37,7 @@ namespace NorviMex.Tools.BasicInteractions
         {
             if (_headsetTransform != null && gameObject.activeSelf)
             {
-                float dif = _headsetTransform.rotation.eulerAngles.y - transform.rotation.eulerAngles.y;
+                float dif = Mathf.DeltaAngle(transform.rotation.eulerAngles.y, _headsetTransform.rotation.eulerAngles.y);
                 transform.Rotate(new Vector3(0, fidelity * dif, 0));
             }
         }

@@ -16,9 +16,16 @@ namespace NorviMex.Tools.VALSARIO
 
         public bool isValid => _inputDevice.isValid;
 
+        public string name => _inputDevice.name;
+
         public bool TryGetFeatureValue(InputFeatureUsage<bool> usage, out bool value)
         {
             return _inputDevice.TryGetFeatureValue(usage, out value);
+        }
+
+        public bool SendHapticImpulse(uint channel, float amplitude, float duration)
+        {
+            return _inputDevice.SendHapticImpulse(channel, amplitude, duration);
         }
     }
 }
