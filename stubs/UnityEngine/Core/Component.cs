@@ -50,6 +50,8 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
 
+        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
+
         public T[] GetComponentsInParent<T>() => m_GameObject.GetComponentsInParent<T>();
 
         public T[] GetComponentsInParent<T>(bool includeInactive) => m_GameObject.GetComponentsInParent<T>(includeInactive);
