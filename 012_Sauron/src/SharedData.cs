@@ -17,7 +17,7 @@ namespace NorviMex.Sauron.Database
             LocalDatabase.GetDataInTable(TABLE_NAME, key, Callback);
         }
 
-        public static void SetPropertyString(string key, string value, Action Callback)
+        public static void SetPropertyString(string key, string value, Action Callback = null)
         {
             LocalDatabase.SetDataInTable(TABLE_NAME, key, value, Callback);
         }

@@ -38,7 +38,7 @@ namespace NorviMex.Sauron.Database
             IsValid = true;
         }
 
-        public void SetData(string key, string value, Action SuccessCallback)
+        public void SetData(string key, string value, Action SuccessCallback = null)
         {
             LocalDatabase.SetDataInTable(tableName, key, value, SuccessCallback);
         }

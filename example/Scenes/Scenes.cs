@@ -14,6 +14,7 @@ namespace NorviMex.Example
             { "localisation", BuildLocalisation },
             { "errors", BuildErrors },
             { "addressables", BuildAddressables },
+            { "launcher", BuildLauncher },
         };
 
         public static ICollection<string> Names => s_Builders.Keys;

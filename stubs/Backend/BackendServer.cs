@@ -2,7 +2,8 @@
 // It listens on http://localhost:<port>/: REST under /backend, answering in the back end's envelope
 // {err, message, data} (err 0 = ok), and a websocket at the root. Its data comes from its own folder
 // (backend-data beside the program): users.json (sign-in), products.json and files/ (the products' files).
-// Licence answers always refuse. Each endpoint is one line of the route table in the constructor.
+// Sign-in gives a session token made from the user's credentials; requests send it as "Authorization: JWT <token>".
+// Licence and product-authorisation answers always refuse. Each endpoint is one line of the route table in the constructor.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Net.WebSockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -35,6 +37,9 @@ namespace NorviMex.Backend
         /// <summary>The logs users uploaded, by mail.</summary>
         public ConcurrentDictionary<string, List<string>> Logs { get; } = new ConcurrentDictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>The monitoring reports received, as sent.</summary>
+        public ConcurrentQueue<string> Monitoring { get; } = new ConcurrentQueue<string>();
+
         public BackendServer(int port = DefaultPort, string dataFolder = null)
         {
             Port = port;
@@ -49,6 +54,10 @@ namespace NorviMex.Backend
             Route("POST", "logs/{mail}", c => FindUser(c["mail"]) == null ? Answer.Error(404, "user.not.found") : StoreLogs(c["mail"], c.Body));
             Route("DELETE", "logs/{mail}", c => Answer.Wrapped(Logs.TryRemove(c["mail"], out _)));
             Route("GET", "drm/product-authorized/{id}/{activate}", c => RefuseLicence());
+            Route("POST", "drm/login", c => SignIn(c.Body));
+            Route("GET", "drm/account", c => users.FirstOrDefault(u => "JWT " + Token(u) == c.Authorization) is JsonNode u ? Answer.Wrapped(Account(u)) : Answer.Error(401, "bad.token"));
+            Route("POST", "drm/product-auth", c => RefuseLicence());
+            Route("POST", "drm/monitoring", c => { Monitoring.Enqueue(c.Body); return Answer.Wrapped(true); });
         }
 
         private void Route(string method, string pattern, Func<Call, Answer> handler) => routes.Add((method, pattern.Split('/'), handler));
@@ -96,7 +105,7 @@ namespace NorviMex.Backend
                     return;
                 }
                 string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                Answer answer = Dispatch(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body);
+                Answer answer = Dispatch(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body, context.Request.Headers["Authorization"]);
                 Console.WriteLine("[backend] " + context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " -> " + answer.Status);
                 context.Response.KeepAlive = false;
                 context.Response.StatusCode = answer.Status;
@@ -112,7 +121,7 @@ namespace NorviMex.Backend
             }
         }
 
-        private Answer Dispatch(string method, string path, string body)
+        private Answer Dispatch(string method, string path, string body, string authorization)
         {
             const string root = "/backend/";
             if (!path.StartsWith(root)) return Answer.NotFound("not.found");
@@ -127,7 +136,7 @@ namespace NorviMex.Backend
                     if (route.pattern[i].StartsWith("{")) values[route.pattern[i].Trim('{', '}')] = segments[i];
                     else match = route.pattern[i] == segments[i];
                 }
-                if (match) return route.handler(new Call(values, body));
+                if (match) return route.handler(new Call(values, body, authorization));
             }
             return Answer.NotFound("not.found");
         }
@@ -154,6 +163,21 @@ namespace NorviMex.Backend
         }
 
         private static Answer RefuseLicence() => Answer.Error(403, "licence.refused");
+
+        // The body is {mail, password}; a user of users.json gets {token, account}.
+        private Answer SignIn(string body)
+        {
+            JsonNode input;
+            try { input = JsonNode.Parse(body); }
+            catch (JsonException) { return Answer.Error(400, "login.not.json"); }
+            JsonNode user = FindUser(input?["mail"]?.ToString() ?? "");
+            if (user == null || user["password"].GetValue<string>() != input["password"]?.ToString()) return Answer.Error(401, "Wrong mail or password.");
+            return Answer.Wrapped(new JsonObject { ["token"] = Token(user), ["account"] = Account(user) });
+        }
+
+        private static string Token(JsonNode user) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(user["mail"] + ":" + user["password"])));
+
+        private static JsonObject Account(JsonNode user) => new JsonObject { ["id"] = user["id"].GetValue<int>(), ["mail"] = user["mail"].GetValue<string>(), ["groupBundleName"] = user["groupBundleName"].GetValue<string>() };
 
         // ---- websocket: each message {action, …} is answered {action, status: "successful", received: message} ----
 
@@ -199,14 +223,16 @@ namespace NorviMex.Backend
         {
             private readonly Dictionary<string, string> values;
 
-            public Call(Dictionary<string, string> values, string body)
+            public Call(Dictionary<string, string> values, string body, string authorization)
             {
                 this.values = values;
                 Body = body;
+                Authorization = authorization;
             }
 
             public string this[string name] => values[name];
             public string Body { get; }
+            public string Authorization { get; }
         }
 
         private sealed class Answer
@@ -226,7 +252,7 @@ namespace NorviMex.Backend
 
             public static Answer Plain(JsonNode data) => Json(200, data);
 
-            public static Answer Wrapped<T>(T data, string message = "") => Json(200, new JsonObject { ["err"] = 0, ["message"] = message, ["data"] = JsonValue.Create(data) });
+            public static Answer Wrapped<T>(T data, string message = "") => Json(200, new JsonObject { ["err"] = 0, ["message"] = message, ["data"] = data as JsonNode ?? JsonValue.Create(data) });
 
             public static Answer Error(int err, string message) => Json(200, new JsonObject { ["err"] = err, ["message"] = message, ["data"] = null });
 

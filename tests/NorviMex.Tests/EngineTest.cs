@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using NorviMex.Example;
+using NorviMex.Sauron.Launcher;
+using NorviMex.Sauron.Network;
+using NorviMex.Sauron.RightsManagement;
 using NorviMex.Tools.Errors;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
@@ -26,12 +29,19 @@ namespace NorviMex.Tests
         }
 
         // Unity reloads the scripts at each play: the product's statics start afresh.
-        private static void ReloadDomain()
+        protected static void ReloadDomain()
         {
             Fresh(typeof(NorviMex.Tools.Localization.LanguageManager), ("_currentLanguage", null), ("LanguageChanged", null));
             Fresh(typeof(ErrorTool), ("<History>k__BackingField", new ErrorHistory(true)), ("<IsErrorDisplayed>k__BackingField", false),
                 ("errorQueue", new List<ErrorData>()), ("_settings", null), ("uiInterface", null), ("sceneInterface", null), ("eventSystem", null));
             Fresh(typeof(ErrorProvider), ("IsLoaded", false));
+            Fresh(typeof(NorviMex.Sauron.Sauron), ("<IsInitialised>k__BackingField", false), ("<ImmersiveDRM>k__BackingField", null),
+                ("<EnableLocalUpdate>k__BackingField", false), ("<_coroutineRunner>k__BackingField", null));
+            Fresh(typeof(ImmersiveDRM), ("<USER_DATABASE>k__BackingField", null), ("<LICENSE_DATABASE>k__BackingField", null), ("<MAIL>k__BackingField", null));
+            Fresh(typeof(DRMManager), ("_instance", null));
+            Fresh(typeof(ProductLauncher), ("<launcherData>k__BackingField", null), ("currentProduct", null), ("selfUpdater", null));
+            Fresh(typeof(HttpsNetwork), ("PRIVATE_AUTHORIZATION_KEY", ""));
+            Fresh(typeof(NorviMex.Sauron.SystemApp), ("RAW_DEVICE_ID", ""), ("<RAW_SAVED_DB_DEVICE_ID>k__BackingField", null));
             VALSARIO_ControllerEvents.InputsEnabled = true;
         }
 

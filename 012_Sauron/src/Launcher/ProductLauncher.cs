@@ -46,8 +46,8 @@ namespace NorviMex.Sauron.Launcher
                     currentProduct.installationDate = SystemApp.DateNow.ToString();
 
                     var handler = ImplementationSelector.GetProductHandler(currentProduct);
-                    currentProduct.executableName = handler.FindExecutable(currentProduct.installationPath);
                     currentProduct.installationPath = Path.GetDirectoryName(UnityEngine.Application.dataPath);
+                    currentProduct.executableName = handler.FindExecutable(currentProduct.installationPath);
 
                     LocalDatabase.InsertInstalledProduct(currentProduct,
                     () => {

@@ -13,12 +13,11 @@ namespace NorviMex.Sauron.RightsManagement
         }
 
         /// <summary>
-        /// Arguments (name, default value) the DRM is set up with; null when it takes none.
-        /// None of the DRMs built yet takes any (Viveport's come with ViveportDRM).
+        /// Arguments (name, default value) the DRM is set up with; null when it takes none
         /// </summary>
         public static List<KeyValuePair<string, string>> GetArguments(this DRMEnum drm)
         {
-            return null;
+            return drm == DRMEnum.ViveportDRM ? ViveportDRM.GetArgs() : null;
         }
     }
 }

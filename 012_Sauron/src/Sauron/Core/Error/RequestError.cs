@@ -51,6 +51,10 @@ namespace NorviMex.Sauron
     
     public class RequestErrorLocal : RequestError
     {
+        public RequestErrorLocal() : this(ErrorCode.Unkown, "")
+        {
+        }
+
         public RequestErrorLocal(int code, string message) : base(false, code, message)
         {
             IFLog.Error = "[Request Local Error] " + code + " - " + message;

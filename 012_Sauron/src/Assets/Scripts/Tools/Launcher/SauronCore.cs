@@ -163,6 +163,8 @@ namespace NorviMex.Sauron
                     UnityEngine.Object.Destroy(_coroutineRunner.gameObject);
                     _coroutineRunner = null;
                 }
+                _coroutineRunner = new GameObject("CoroutineRunner").AddComponent<CoroutineRunner>();
+                UnityEngine.Object.DontDestroyOnLoad(_coroutineRunner.gameObject);
 
                 // Init Logger
                 IFLog.currentLogLevel = ProductLauncher.GetLauncherData().LoggerFilter;
@@ -172,7 +174,7 @@ namespace NorviMex.Sauron
 
                 // Init Drm and Devices
                 LauncherData launcherData = ProductLauncher.GetLauncherData();
-                if (launcherData.DRMSettings.DRMToUse.NeedDataBaseAccess()) { await LocalDatabase.Connect(autoCreateIfMissing: true); }
+                if (launcherData.DRMSettings.DRMToUse.NeedDataBaseAccess()) { await LocalDatabase.Connect(checkForErrors: true); }
                 await HttpsNetwork.Initialise();
 
                 // Setup Product Launcher

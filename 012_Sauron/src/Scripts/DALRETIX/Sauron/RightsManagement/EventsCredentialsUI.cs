@@ -1,6 +1,6 @@
 using NorviMex.Sauron.Network.Request;
 using NorviMex.Tools.Core.Event;
-using NorviMex.Tools.Core.Event.Listener;
+using static NorviMex.Tools.Core.Event.Listener;
 using UnityEngine;
 
 namespace NorviMex.Sauron

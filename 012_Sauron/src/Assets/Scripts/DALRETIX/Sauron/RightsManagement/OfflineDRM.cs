@@ -1,7 +1,7 @@
 using System;
 using NorviMex.Sauron.Database;
 using NorviMex.Sauron.Network.Request;
-using NorviMex.Tools.Core.Event.Listener;
+using static NorviMex.Tools.Core.Event.Listener;
 using UnityEngine;
 using NorviMex.Tools.Core.Event;
 using NorviMex.Sauron.Log;

@@ -1,0 +1,40 @@
+using NorviMex.Sauron;
+using NorviMex.Sauron.RightsManagement;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace NorviMex.Example
+{
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// 012's start: ExampleSauron initialises Sauron and signs in (autoLoggin), and the credentials UI asks
+        /// the mail and password (fields Mail, Password, or Pin; button SignIn) when no token is stored.
+        /// A DRMStarter, disabled so that it does not sign in too at the start, backs the buttons SignOut and SignInAgain.
+        /// </summary>
+        private static void BuildLauncherSauron()
+        {
+            Create("Sauron").AddComponent<ExampleSauron>().autoLoggin = true;
+            DRMStarter starter = Create("Account").AddComponent<DRMStarter>();
+            starter.enabled = false;
+            Create("SignOut", starter.transform).AddComponent<Button>().onClick.AddListener(starter.TryLogout);
+            Create("SignInAgain", starter.transform).AddComponent<Button>().onClick.AddListener(starter.TryLogin);
+
+            GameObject credentials = Create("Credentials");
+            CredentialsUI ui = credentials.AddComponent<CredentialsUI>();
+            GameObject panel = Create("Panel", credentials.transform);
+            GameObject mailAndPassword = Create("MailAndPassword", panel.transform);
+            GameObject pinGroup = Create("PinGroup", panel.transform);
+            InputField password = Create("Password", mailAndPassword.transform).AddComponent<InputField>();
+            password.contentType = InputField.ContentType.Password;
+            SetField(ui, "panel", panel);
+            SetField(ui, "mailAndPassword", mailAndPassword);
+            SetField(ui, "mail", Create("Mail", mailAndPassword.transform).AddComponent<InputField>());
+            SetField(ui, "password", password);
+            SetField(ui, "pinGroup", pinGroup);
+            SetField(ui, "pin", Create("Pin", pinGroup.transform).AddComponent<InputField>());
+            SetField(ui, "validate", Create("SignIn", panel.transform).AddComponent<Button>());
+            SetField(ui, "message", Create("Message", credentials.transform).AddComponent<Text>());
+        }
+    }
+}
