@@ -7,9 +7,13 @@ namespace NorviMex.Example
 {
     public static partial class Scenes
     {
-        /// <summary>The product app: the VR rig, where the scene puts the player and a cursor that follows the head.</summary>
+        /// <summary>
+        /// The product app: Sauron's start with its credentials UI, the VR rig, where the scene puts the player and a
+        /// cursor that follows the head.
+        /// </summary>
         private static void BuildLauncher()
         {
+            BuildLauncherSauron();
             BuildRig();
             GameObject start = Create("StartPoint");
             start.transform.SetPositionAndRotation(new Vector3(1f, 0f, -2f), Quaternion.Euler(0f, 90f, 0f));

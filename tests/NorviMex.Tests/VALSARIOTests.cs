@@ -9,7 +9,7 @@ using Hand = NorviMex.Tools.VALSARIO.SDK_BaseController.ControllerHand;
 
 namespace NorviMex.Tests
 {
-    public class VALSARIOTests : EngineTest
+    public class VALSARIOTests : SauronTest
     {
         private readonly Host m_Host = new Host();
 
@@ -17,6 +17,7 @@ namespace NorviMex.Tests
         {
             // The back end's ping at start is not part of these jobs (its error panel would mute the controllers).
             JsonUtility.FromJsonOverwrite("{\"onAppStartCheck\":false}", Resources.Load<ErrorInstanceCheckable>("ErrorTool/ErrorsCheckable/ImmersiveBackend"));
+            StartWith("--backendweb=local");
         }
 
         private static Transform Head => VALSARIO_SDKManager.GetLoadedSDKSetup().actualHeadset.transform;
