@@ -134,11 +134,13 @@ namespace NorviMex.Example
             Slider slider = t.GetComponent<Slider>();
             if (slider != null) sb.Append("  slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
             AudioSource audio = t.GetComponent<AudioSource>();
-            if (audio != null && audio.clip != null) sb.Append("  clip=").Append(audio.clip.name);
+            if (audio != null && audio.clip != null) sb.Append("  clip=").Append(audio.clip.name).Append(audio.isPlaying ? " (playing)" : "");
             Image image = t.GetComponent<Image>();
             if (image != null && image.sprite != null) sb.Append("  sprite=").Append(image.sprite.name);
             Renderer renderer = t.GetComponent<Renderer>();
             if (renderer != null && renderer.sharedMaterial?.mainTexture != null) sb.Append("  texture=").Append(renderer.sharedMaterial.mainTexture.name);
+            if (renderer != null && renderer.sharedMaterial != null && renderer.sharedMaterial.shaderKeywords.Length > 0)
+                sb.Append("  keywords=").Append(string.Join(",", renderer.sharedMaterial.shaderKeywords));
             VALSARIO_ControllerEvents controller = t.GetComponent<VALSARIO_ControllerEvents>();
             if (controller != null)
                 sb.Append("  pressed=").Append(string.Join(",", Enum.GetValues(typeof(VALSARIO_ControllerEvents.ButtonAlias)).Cast<VALSARIO_ControllerEvents.ButtonAlias>().Where(controller.IsButtonPressed)));

@@ -13,7 +13,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
-    public class PropertyAttribute : Attribute { }
+    public class PropertyAttribute : Attribute
+    {
+        public int order { get; set; }
+    }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : PropertyAttribute

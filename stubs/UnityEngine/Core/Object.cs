@@ -107,6 +107,7 @@ namespace UnityEngine
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so) return so.CloneAsset();
+            if (original is Material material) return new Material(material) { name = material.name + "(Clone)" };
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             GameObject clone = GameObject.CloneHierarchy(source, parent, worldPositionStays, position, rotation);
             if (original is GameObject) return clone;

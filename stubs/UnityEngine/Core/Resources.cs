@@ -1,6 +1,7 @@
 // Stand-in for Unity's Resources: reads Resources/<path> beside the program. A ScriptableObject comes from
 // <path>.json (its serialized fields, "$type" naming its class), a TextAsset from .txt/.bytes/.json, a
-// Texture2D or Sprite from .png, an AudioClip from .wav/.ogg, a GameObject (a view) from a .json that names
+// Texture2D or Sprite from .png, an AudioClip from .wav/.ogg, a Material from a .json whose "$type" is
+// UnityEngine.Material (its shader and floats), a GameObject (a view) from a .json that names
 // its objects, their components and fields ("@Child/Path" points inside the view, another string at an asset)
 // and its children.
 using System;
@@ -116,6 +117,7 @@ namespace UnityEngine
                 if (isView)
                     return type.IsAssignableFrom(typeof(GameObject)) || typeof(Component).IsAssignableFrom(type) ? LoadView(root, name, type) : null;
                 Type assetType = root.TryGetProperty("$type", out JsonElement typeName) ? FindType(typeName.GetString()) : type;
+                if (assetType == typeof(Material) && type.IsAssignableFrom(assetType)) return LoadMaterial(root, name);
                 if (assetType == null || !typeof(ScriptableObject).IsAssignableFrom(assetType) || !type.IsAssignableFrom(assetType)) return null;
                 var asset = (ScriptableObject)Activator.CreateInstance(assetType, true);
                 asset.name = name;
@@ -124,6 +126,15 @@ namespace UnityEngine
                 asset.InitAsset();
                 return asset;
             }
+        }
+
+        // A material: {"$type": "UnityEngine.Material", "shader": name, "floats": {property: value}}.
+        private static Material LoadMaterial(JsonElement root, string name)
+        {
+            var material = new Material(root.TryGetProperty("shader", out JsonElement shader) ? Shader.Find(shader.GetString()) : null) { name = name };
+            if (root.TryGetProperty("floats", out JsonElement floats))
+                foreach (JsonProperty property in floats.EnumerateObject()) material.SetFloat(property.Name, property.Value.GetSingle());
+            return material;
         }
 
         private static Object ResolveAsset(JsonElement value, Type type)

@@ -65,6 +65,9 @@ namespace NorviMex.Tools.BasicInteractions
                                 ni.Deactivate();
                         }
 
+                        if (_currentContextualizedInteractor == ci)
+                            break;
+
                         _currentContextualizedInteractor?.Deactivate();
 
                         ci.Activate();

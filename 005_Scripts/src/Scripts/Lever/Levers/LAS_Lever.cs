@@ -24,7 +24,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
 
         private float lastGrabbedTime = 0;
         private Vector3 lastHandPos;
-        private bool firstUse;
+        private bool firstUse = true;
 
         public UnityEventFloat OnLeverReleased;
         public UnityEventFloat OnValueUpdate;

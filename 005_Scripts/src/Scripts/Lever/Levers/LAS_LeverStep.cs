@@ -47,6 +47,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
             float dif = stepAngles[index] - currentAngle;
             fakeDifference = dif;
             fakeLeverBase.Rotate(new Vector3(0, 0, fakeDifference));
+            currentIndex = index;
 
             OnUngrabbed();
         }
@@ -122,6 +123,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
             fakeDifference = 0;
 
             UpdateValue();
+            base.OnUngrabbed();
 
             if (waitForRelease)
             {

@@ -44,12 +44,12 @@ namespace NorviMex.Tools.BasicInteractions
                 if (deltaAnglePrimary > 0)
                 {
                     if (rotation < maxLimit)
-                        ApplyRotation(deltaAnglePrimary);
+                        ApplyRotation(Mathf.Min(deltaAnglePrimary, maxLimit - rotation));
                 }
                 else if (deltaAnglePrimary < 0)
                 {
                     if (rotation > minLimit)
-                        ApplyRotation(deltaAnglePrimary);
+                        ApplyRotation(Mathf.Max(deltaAnglePrimary, minLimit - rotation));
                 }           
             }
         }

@@ -426,6 +426,8 @@ namespace NorviMex.Tools.BasicInteractions
                 {
                     RotateWheelGraphic(deltaAnglePrimary);
                 }
+                // The wheel stops at its limits.
+                RotateWheelGraphic(Mathf.Clamp(currentAngleWheel, -nbTurnsMaxLeft * 360, nbTurnsMaxRight * 360) - currentAngleWheel);
             }
             else if (controllerReferenceSecondary != null)
             {
