@@ -105,7 +105,8 @@ namespace NorviMex.Example
         {
             Transform target = Find<Transform>(name);
             if (target == null) Console.WriteLine("no object named " + name);
-            else Console.WriteLine(FormattableString.Invariant($"{PathOf(target)}  position=({target.position.x:0.##}, {target.position.y:0.##}, {target.position.z:0.##})  rotation=({target.eulerAngles.x:0.#}, {target.eulerAngles.y:0.#}, {target.eulerAngles.z:0.#})"));
+            else Console.WriteLine(FormattableString.Invariant($"{PathOf(target)}  position=({target.position.x:0.##}, {target.position.y:0.##}, {target.position.z:0.##})  rotation=({target.eulerAngles.x:0.#}, {target.eulerAngles.y:0.#}, {target.eulerAngles.z:0.#})")
+                + (target.localScale == Vector3.one ? "" : FormattableString.Invariant($"  scale=({target.localScale.x:0.##}, {target.localScale.y:0.##}, {target.localScale.z:0.##})")));
         }
 
         /// <summary>An active object named so (or at that path) with such a component.</summary>
@@ -135,6 +136,13 @@ namespace NorviMex.Example
             if (slider != null) sb.Append("  slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
             AudioSource audio = t.GetComponent<AudioSource>();
             if (audio != null && audio.clip != null) sb.Append("  clip=").Append(audio.clip.name).Append(audio.isPlaying ? " (playing)" : "");
+            if (audio != null && audio.lastOneShot != null) sb.Append("  heard=").Append(audio.lastOneShot.name);
+            Animator animator = t.GetComponent<Animator>();
+            if (animator != null && animator.lastTrigger != null) sb.Append("  trigger=").Append(animator.lastTrigger);
+            BNG.HandPoser poser = t.GetComponent<BNG.HandPoser>();
+            if (poser != null && poser.CurrentPose != null) sb.Append("  pose=").Append(poser.CurrentPose.name);
+            if (t.GetComponent<Renderer>() is SkinnedMeshRenderer skin)
+                sb.Append("  material=").Append(skin.sharedMaterial?.name).Append("  mesh=").Append(skin.sharedMesh?.name);
             Image image = t.GetComponent<Image>();
             if (image != null && image.sprite != null) sb.Append("  sprite=").Append(image.sprite.name);
             Renderer renderer = t.GetComponent<Renderer>();

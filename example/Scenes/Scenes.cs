@@ -16,6 +16,7 @@ namespace NorviMex.Example
             { "addressables", BuildAddressables },
             { "launcher", BuildLauncher },
             { "interactions", BuildInteractions },
+            { "hands", BuildHands },
         };
 
         public static ICollection<string> Names => s_Builders.Keys;

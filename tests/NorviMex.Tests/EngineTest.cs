@@ -7,6 +7,7 @@ using NorviMex.Sauron.Launcher;
 using NorviMex.Sauron.Network;
 using NorviMex.Sauron.RightsManagement;
 using NorviMex.Tools.Errors;
+using NorviMex.Tools.Hands;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
 using Xunit;
@@ -43,6 +44,8 @@ namespace NorviMex.Tests
             Fresh(typeof(HttpsNetwork), ("PRIVATE_AUTHORIZATION_KEY", ""));
             Fresh(typeof(NorviMex.Sauron.SystemApp), ("RAW_DEVICE_ID", ""), ("<RAW_SAVED_DB_DEVICE_ID>k__BackingField", null));
             VALSARIO_ControllerEvents.InputsEnabled = true;
+            Fresh(typeof(HandsManager), ("_localController", null), ("_networkControllers", new Dictionary<int, HandsController>()));
+            ((System.Collections.IList)typeof(HandsManager).GetField("_handCommands", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
 
         protected static void Fresh(Type type, params (string field, object value)[] fields)

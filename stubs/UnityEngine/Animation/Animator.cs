@@ -15,7 +15,14 @@ namespace UnityEngine
 
         public static int StringToHash(string name) => name.GetHashCode();
 
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        /// <summary>The trigger last set by name (the state the animator would go to next).</summary>
+        public string lastTrigger { get; private set; }
+
+        public void SetTrigger(string name)
+        {
+            lastTrigger = name;
+            SetTrigger(StringToHash(name));
+        }
         public void SetTrigger(int id) => m_Triggers.Add(id);
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => m_Triggers.Remove(id);

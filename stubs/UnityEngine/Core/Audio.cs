@@ -49,5 +49,17 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
         public void PlayOneShot(AudioClip clip, float volumeScale) => lastOneShot = clip;
+
+        /// <summary>Plays the clip from a new object at that position, which goes when the clip ends (as Unity's does).</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+        {
+            var go = new GameObject("One shot audio");
+            go.transform.position = position;
+            AudioSource source = go.AddComponent<AudioSource>();
+            source.clip = clip;
+            source.spatialBlend = 1f;
+            source.Play();
+            Destroy(go, clip.length);
+        }
     }
 }

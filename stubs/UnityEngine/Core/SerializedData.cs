@@ -33,7 +33,8 @@ namespace UnityEngine
                     bool marked = f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference));
                     if (!f.IsPublic && !marked) continue;
                     if (f.IsDefined(typeof(CompilerGeneratedAttribute)) && !marked) continue;
-                    if (IsSerializableType(f.FieldType)) fields.Add(f);
+                    // [SerializeReference] also keeps abstract and derived classes, by their own type.
+                    if (IsSerializableType(f.FieldType) || f.IsDefined(typeof(SerializeReference))) fields.Add(f);
                 }
             return s_Fields[type] = fields.ToArray();
         }
@@ -55,7 +56,7 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Fields(obj.GetType()))
             {
-                if (f.FieldType.IsValueType || typeof(Object).IsAssignableFrom(f.FieldType) || f.GetValue(obj) != null) continue;
+                if (f.FieldType.IsValueType || typeof(Object).IsAssignableFrom(f.FieldType) || f.GetValue(obj) != null || f.IsDefined(typeof(SerializeReference))) continue;
                 if (f.FieldType == typeof(string)) f.SetValue(obj, "");
                 else if (f.FieldType.IsArray) f.SetValue(obj, Array.CreateInstance(f.FieldType.GetElementType(), 0));
                 else if (depth < 7)

@@ -33,17 +33,17 @@ namespace NorviMex.Tools.BasicInteractions
 
         [Header("Right hand animations", order = 1)]
         [Tooltip("Animation pose of the right hand when touching this interactable.")]
-        [SerializeField] protected ControllerHand.AnimationPose _animationTouchRight = ControllerHand.AnimationPose.TouchingAnimation;
+        [SerializeField] protected ControllerHand.AnimationPose _animationTouchRight = ControllerHand.AnimationPose.Touch;
         [Tooltip("Animation pose of the right hand when grabbing this interactable.")]
-        [SerializeField] protected ControllerHand.AnimationPose _animationGrabRight = ControllerHand.AnimationPose.HoldingAnimation;
+        [SerializeField] protected ControllerHand.AnimationPose _animationGrabRight = ControllerHand.AnimationPose.Grab;
         [Tooltip("Animation pose of the right hand when not touching this interactable.")]
         [SerializeField] protected ControllerHand.AnimationPose _animationIdleRight;
 
         [Header("Left hand animations")]
         [Tooltip("Animation pose of the left hand when touching this interactable.")]
-        [SerializeField] protected ControllerHand.AnimationPose _animationTouchLeft = ControllerHand.AnimationPose.TouchingAnimation;
+        [SerializeField] protected ControllerHand.AnimationPose _animationTouchLeft = ControllerHand.AnimationPose.Touch;
         [Tooltip("Animation pose of the left hand when grabbing this interactable.")]
-        [SerializeField] protected ControllerHand.AnimationPose _animationGrabLeft = ControllerHand.AnimationPose.HoldingAnimation;
+        [SerializeField] protected ControllerHand.AnimationPose _animationGrabLeft = ControllerHand.AnimationPose.Grab;
         [Tooltip("Animation pose of the left hand when not touching this interactable.")]
         [SerializeField] protected ControllerHand.AnimationPose _animationIdleLeft;
 
@@ -146,11 +146,11 @@ namespace NorviMex.Tools.BasicInteractions
 
             if (interactingObject == rightHand)
             {
-                SendSignalToHand(animationRight, ControllerHand.Hand.Right);
+                SendSignalToHand(animationRight, ControllerHand.Hand.RIGHT);
             }
             else if (interactingObject == leftHand)
             {
-                SendSignalToHand(animationLeft, ControllerHand.Hand.Left);
+                SendSignalToHand(animationLeft, ControllerHand.Hand.LEFT);
             }
             else
             {

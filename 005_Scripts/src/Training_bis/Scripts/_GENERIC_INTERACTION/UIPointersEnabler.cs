@@ -55,7 +55,7 @@ namespace NorviMex.Tools.BasicInteractions
             {
                 // On mémorise l'état des mains du participant à l'initialisation
                 _originalLeftHandShowValue = HandsManager.GetLocalPlayerLeftHandReferences().currentlyShowing;
-                _originalRightHandShowValue = HandsManager.GetLocalPlayerLeftHandReferences().currentlyShowing;
+                _originalRightHandShowValue = HandsManager.GetLocalPlayerRightHandReferences().currentlyShowing;
 
                 Hide();
             }
@@ -102,7 +102,7 @@ namespace NorviMex.Tools.BasicInteractions
             _showingPointersCount = Mathf.Max(0, showUIPointers ? ++_showingPointersCount : --_showingPointersCount);
 
 
-            if (_showingPointersCount == 1)
+            if (showUIPointers && _showingPointersCount == 1)
             {
                 Show();
             }
@@ -120,7 +120,7 @@ namespace NorviMex.Tools.BasicInteractions
         {       
             // On mémorise l'état des mains du participant avant d'afficher les curseurs
             _originalLeftHandShowValue = HandsManager.GetLocalPlayerLeftHandReferences().currentlyShowing;
-            _originalRightHandShowValue = HandsManager.GetLocalPlayerLeftHandReferences().currentlyShowing;
+            _originalRightHandShowValue = HandsManager.GetLocalPlayerRightHandReferences().currentlyShowing;
 
             // On définit l'état voulu pour les mains du participant
             HandsManager.ShowLocalPlayer(_leftHandShowOnDisplay, HandSide.Left);
