@@ -3,6 +3,8 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using NorviMex.Tools.Localization;
+using NorviMex.Tools.UI;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -55,8 +57,21 @@ namespace NorviMex.Example
                 case "where":
                     Where(words.Length > 1 ? string.Join(" ", words.Skip(1)) : "");
                     break;
+                case "beacon":
+                    if (words.Length > 1 && Enum.TryParse(words[1], true, out BeaconType beacon)) CYDATOBeacon.ChangeBeaconType(beacon);
+                    else Console.WriteLine("usage: beacon <" + string.Join("|", Enum.GetNames(typeof(BeaconType))) + ">");
+                    break;
+                case "popup":
+                    if (words.Length > 2 && Enum.TryParse(words[1], true, out PopupType popup)) Get.Event.Trigger(new OnNewPopup(words[2], popup));
+                    else Console.WriteLine("usage: popup <" + string.Join("|", Enum.GetNames(typeof(PopupType))) + "> <text>");
+                    break;
+                case "tooltip":
+                    if (words.Length > 1 && words[1] == "off") Tooltip.TryResetAndHide();
+                    else if (words.Length > 1 && LanguageManager.GetCode(words[1]) >= 0) Tooltip.TrySetLocalizedText(new LanguageCode(LanguageManager.GetCode(words[1])));
+                    else Console.WriteLine("usage: tooltip <sentence key>|off");
+                    break;
                 default:
-                    Console.WriteLine("unknown command: " + words[0] + " (click, type, key, press, release, move, where, frames, show, quit)");
+                    Console.WriteLine("unknown command: " + words[0] + " (click, type, key, press, release, move, where, beacon, popup, tooltip, frames, show, quit)");
                     break;
             }
             return true;
@@ -64,7 +79,8 @@ namespace NorviMex.Example
 
         public static void Click(string name)
         {
-            Selectable target = Find<Selectable>(name);
+            // By name or path, else by the label it shows.
+            Selectable target = Find<Selectable>(name) ?? Object.FindObjectsOfType<Selectable>().FirstOrDefault(c => c.GetComponentInChildren<Text>()?.text == name);
             if (target == null) Console.WriteLine("nothing to click named " + name);
             else target.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
         }
@@ -108,9 +124,9 @@ namespace NorviMex.Example
             else Console.WriteLine(FormattableString.Invariant($"{PathOf(target)}  position=({target.position.x:0.##}, {target.position.y:0.##}, {target.position.z:0.##})  rotation=({target.eulerAngles.x:0.#}, {target.eulerAngles.y:0.#}, {target.eulerAngles.z:0.#})"));
         }
 
-        /// <summary>An active object named so (or at that path) with such a component.</summary>
+        /// <summary>An active object named so (or at that path, or at the end of its path) with such a component.</summary>
         public static T Find<T>(string name) where T : Component
-            => Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name || PathOf(c.transform) == name);
+            => Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name || PathOf(c.transform) == name || PathOf(c.transform).EndsWith("/" + name));
 
         /// <summary>What the screen would show: each active object's path with its widget's value.</summary>
         public static string Show()
@@ -135,6 +151,8 @@ namespace NorviMex.Example
             if (slider != null) sb.Append("  slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
             AudioSource audio = t.GetComponent<AudioSource>();
             if (audio != null && audio.clip != null) sb.Append("  clip=").Append(audio.clip.name);
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (group != null) sb.Append("  alpha=").Append(group.alpha.ToString("0.##", CultureInfo.InvariantCulture));
             Image image = t.GetComponent<Image>();
             if (image != null && image.sprite != null) sb.Append("  sprite=").Append(image.sprite.name);
             Renderer renderer = t.GetComponent<Renderer>();

@@ -210,7 +210,7 @@ namespace NorviMex.Tools.UI
                     {
                         string wordLine = words[word];
                         int wordCharLength = wordLine.Length;
-                        charCount += wordCharLength;
+                        charCount += (charCount > 0 ? 1 : 0) + wordCharLength;
                         if (charCount > _maxCharactersPerLine)
                         {
                             stringBuilder.Append(Environment.NewLine);

@@ -8,13 +8,12 @@ namespace NorviMex.Example
     public static partial class Scenes
     {
         /// <summary>
-        /// 012's start: ExampleSauron initialises Sauron and signs in (autoLoggin), and the credentials UI asks
-        /// the mail and password (fields Mail, Password, or Pin; button SignIn) when no token is stored.
+        /// 012's part of the start (CYDATO starts Sauron and signs in): the credentials UI asks the mail and password
+        /// (fields Mail, Password, or Pin; button SignIn) when no token is stored.
         /// A DRMStarter, disabled so that it does not sign in too at the start, backs the buttons SignOut and SignInAgain.
         /// </summary>
         private static void BuildLauncherSauron()
         {
-            Create("Sauron").AddComponent<ExampleSauron>().autoLoggin = true;
             DRMStarter starter = Create("Account").AddComponent<DRMStarter>();
             starter.enabled = false;
             Create("SignOut", starter.transform).AddComponent<Button>().onClick.AddListener(starter.TryLogout);

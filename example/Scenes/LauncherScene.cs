@@ -8,8 +8,8 @@ namespace NorviMex.Example
     public static partial class Scenes
     {
         /// <summary>
-        /// The product app: Sauron's start with its credentials UI, the VR rig, where the scene puts the player and a
-        /// cursor that follows the head.
+        /// The product app: CYDATO's start with the launcher UI, Sauron's credentials UI, the VR rig, where the scene puts
+        /// the player and a cursor that follows the head.
         /// </summary>
         private static void BuildLauncher()
         {
@@ -18,6 +18,7 @@ namespace NorviMex.Example
             GameObject start = Create("StartPoint");
             start.transform.SetPositionAndRotation(new Vector3(1f, 0f, -2f), Quaternion.Euler(0f, 90f, 0f));
             SetField(start.AddComponent<ForceTeleport>(), "_teleportAtStart", true);
+            BuildLauncherUI(start);
             Create("Cursor").AddComponent<CursorOrientation>().fidelity = 0.2f;
         }
 

@@ -7,6 +7,7 @@ using NorviMex.Sauron.Launcher;
 using NorviMex.Sauron.Network;
 using NorviMex.Sauron.RightsManagement;
 using NorviMex.Tools.Errors;
+using NorviMex.Tools.UI;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
 using Xunit;
@@ -42,6 +43,9 @@ namespace NorviMex.Tests
             Fresh(typeof(ProductLauncher), ("<launcherData>k__BackingField", null), ("currentProduct", null), ("selfUpdater", null));
             Fresh(typeof(HttpsNetwork), ("PRIVATE_AUTHORIZATION_KEY", ""));
             Fresh(typeof(NorviMex.Sauron.SystemApp), ("RAW_DEVICE_ID", ""), ("<RAW_SAVED_DB_DEVICE_ID>k__BackingField", null));
+            Fresh(typeof(CYDATOBeacon), ("CurrentBeaconType", BeaconType.Launcher));
+            Fresh(typeof(CYDATO_InGameEvent), ("InGameEvents", new List<CYDATO_InGameEvent>()), ("ActiveEvents", new List<int>()));
+            Fresh(typeof(UIMainMenuManager), ("changed", false));
             VALSARIO_ControllerEvents.InputsEnabled = true;
         }
 

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace NorviMex.Tests
 {
-    /// <summary>012's start (the launcher scene: ExampleSauron and the credentials UI), its DRMs and product launcher.</summary>
+    /// <summary>012's start (the launcher scene: CYDATO starts Sauron, and the credentials UI), its DRMs and product launcher.</summary>
     public class SauronLauncherTests : SauronTest
     {
         private bool initialised;
@@ -47,6 +47,19 @@ namespace NorviMex.Tests
             Host.Type("Password", password);
             Host.Click("SignIn");
         }
+
+        /// <summary>
+        /// The device ID as the licence app (013) stores it on the device. Without it, the monitoring CYDATO sends after its
+        /// licence check throws on a PC, inside the licence database's reader, which then stays open and locks the database.
+        /// </summary>
+        private void StoreDeviceID()
+        {
+            Run(LocalDatabase.Connect());
+            SharedData.SetPropertyString("DeviceID", "quest-7");
+        }
+
+        /// <summary>Waits for the sign-in, then for the licence check that CYDATO runs after it.</summary>
+        private static void Connected() => RunUntil(() => NorviMex.Sauron.Sauron.IsConnected() && !NorviMex.Sauron.Sauron.IsRequestRunning());
 
         /// <summary>Runs a DRM check: int.MaxValue when it lets through, otherwise the error's code.</summary>
         private static int Check(Action<Action, Action<RequestError>> check)
@@ -85,6 +98,7 @@ namespace NorviMex.Tests
         [Fact]
         public void SignInAsksCredentialsOnceThenUsesTheStoredToken()
         {
+            StoreDeviceID();
             StartLauncher();
             bool noAccount = false, account = true;
             ErrorProvider.CheckErrorByCodeSilent("SR-006", e => noAccount = e);
@@ -94,14 +108,14 @@ namespace NorviMex.Tests
             Assert.False(NorviMex.Sauron.Sauron.IsConnected());
 
             SignIn("alice-pass");
-            RunUntil(() => NorviMex.Sauron.Sauron.IsConnected());
+            Connected();
             Assert.Null(Host.Find<InputField>("Mail"));
             Assert.Equal(1, NorviMex.Sauron.Sauron.ImmersiveDRM.ACCOUNT_ID);
             ErrorProvider.CheckErrorByCodeSilent("SR-006", e => account = e);
             Assert.True(noAccount && !account);
 
             Restart();
-            RunUntil(() => NorviMex.Sauron.Sauron.IsConnected());
+            Connected();
             Assert.Null(Host.Find<InputField>("Mail"));
             Assert.Equal("alice@norvimex.example", NorviMex.Sauron.Sauron.ImmersiveDRM.accountData.Value.mail);
 
@@ -117,9 +131,10 @@ namespace NorviMex.Tests
         [Fact]
         public void DRMStarterSignsInOnStartAndFiresItsEvents()
         {
+            StoreDeviceID();
             StartLauncher();
             SignIn("alice-pass");
-            RunUntil(() => NorviMex.Sauron.Sauron.IsConnected());
+            Connected();
 
             // a scene of its own: a DRMStarter, which signs in on Start while Sauron starts
             PlayerLoopStandIn.Reset();
@@ -141,7 +156,7 @@ namespace NorviMex.Tests
         {
             StartLauncher();
             SignIn("alice-pass");
-            RunUntil(() => NorviMex.Sauron.Sauron.IsConnected());
+            Connected();
             Assert.Equal(ErrorCode.INVALID_LICENSE_UNKNOWN_OFFLINE, Check(NorviMex.Sauron.Sauron.IsAuthorized));
             Assert.Equal(ErrorCode.INVALID_LICENSE_UNKNOWN_OFFLINE, Check(NorviMex.Sauron.Sauron.IsAuthorizedPassive));
         }
@@ -151,7 +166,7 @@ namespace NorviMex.Tests
         {
             StartLauncher();
             SignIn("alice-pass");
-            RunUntil(() => NorviMex.Sauron.Sauron.IsConnected());
+            Connected();
             long now = SystemApp.DateNow, day = 86400000;
             var licences = ImmersiveDRM.LICENSE_DATABASE;
             licences.AddLicense(new LicenseData { id = 1, authorizedProducts = new[] { 51 }, canBeUsed = true, beginDate = now - day, endDate = now + day });
@@ -207,18 +222,17 @@ namespace NorviMex.Tests
         [Fact]
         public void AuthorizedProductsAndMonitoringReachTheBackend()
         {
-            Run(LocalDatabase.Connect());
-            SharedData.SetPropertyString("DeviceID", "quest-7"); // as the licence app (013) stores it on the device
+            StoreDeviceID();
             StartLauncher();
             SignIn("alice-pass");
-            RunUntil(() => NorviMex.Sauron.Sauron.IsConnected());
+            Connected();
             RequestError refused = null;
             bool sent = false;
             NorviMex.Sauron.Sauron.ImmersiveDRM.GetAuthorizedProducts(products => Assert.Fail("no product is authorised"), e => refused = e);
             NorviMex.Sauron.Sauron.ImmersiveDRM.SendMonitoring(MonitoringType.RumLog, "started", () => sent = true);
             RunUntil(() => refused != null && sent);
             Assert.Equal(403, refused.Code);
-            Assert.True(Server.Monitoring.TryDequeue(out string report));
+            string report = Assert.Single(Server.Monitoring, r => r.Contains("\"buildMessage\":\"started\"")); // CYDATO sends its own at start
             Assert.Contains("\"deviceId\":\"quest-7\",\"productId\":50", report);
             Assert.Contains("\"monitoringType\":\"RumLog\"", report);
             Assert.Contains("\"buildMessage\":\"started\"", report);

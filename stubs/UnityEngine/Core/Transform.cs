@@ -284,6 +284,18 @@ namespace UnityEngine
 
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
+        // The lower left corner's offset from the anchors (which are taken as one point): moving it resizes the rect.
+        public Vector2 offsetMin
+        {
+            get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
+            set
+            {
+                Vector2 offset = value - offsetMin;
+                sizeDelta -= offset;
+                anchoredPosition += Vector2.Scale(offset, Vector2.one - pivot);
+            }
+        }
+
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
             => sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
 

@@ -283,6 +283,9 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
+        // The opened list is not modelled: there is nothing to close.
+        public void Hide() { }
+
         public void RefreshShownValue()
         {
             OptionData shown = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : new OptionData();

@@ -25,6 +25,8 @@ namespace UnityEngine.UI
 
         public virtual Material material { get; set; }
 
+        public virtual Material materialForRendering => material;
+
         public virtual void SetAllDirty() { }
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => m_Color.a = alpha;
@@ -48,6 +50,8 @@ namespace UnityEngine.UI
             get => m_Text;
             set => m_Text = value ?? "";
         }
+
+        public Font font { get; set; }
 
         public int fontSize
         {

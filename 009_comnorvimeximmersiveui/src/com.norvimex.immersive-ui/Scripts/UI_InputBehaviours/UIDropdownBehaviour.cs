@@ -14,6 +14,7 @@ namespace NorviMex.Tools.UI
         private void OnEnable()
         {
             LanguageManager.LanguageChanged += UpdateContentStrings;
+            UpdateContentStrings();
         }
         private void OnDisable()
         {
@@ -59,6 +60,7 @@ namespace NorviMex.Tools.UI
         public override void ResetValue()
         {
             UIPlayerPrefs.SetInt(parametter.parametterID, parametter.dropdownValue);
+            LoadValue();
         }
     }
 }

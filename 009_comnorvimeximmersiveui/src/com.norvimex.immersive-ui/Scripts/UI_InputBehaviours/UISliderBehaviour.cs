@@ -75,14 +75,15 @@ namespace NorviMex.Tools.UI
             {
                 numberInputField.SetTextWithoutNotify((Mathf.Round(slider.value * 10f) / 10f).ToString());
             }
+            LoadValue();
         }
 
         public void UpdateSlider(string value)
         {
             value = value.Replace(" ", "");
-            value = value.Replace('.', ',');
+            value = value.Replace(',', '.');
             float newValue;
-            if(float.TryParse(value, out newValue))
+            if(float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out newValue))
             {
                 slider.SetValueWithoutNotify(newValue);
                 UpdateValue();

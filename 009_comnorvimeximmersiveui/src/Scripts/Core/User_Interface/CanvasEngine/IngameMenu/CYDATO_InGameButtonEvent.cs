@@ -1,5 +1,5 @@
 using NorviMex.Tools.Core.Event;
-using NorviMex.Tools.Core.Event.Listener;
+using static NorviMex.Tools.Core.Event.Listener;
 using UnityEngine.Events;
 using UnityEngine;
 

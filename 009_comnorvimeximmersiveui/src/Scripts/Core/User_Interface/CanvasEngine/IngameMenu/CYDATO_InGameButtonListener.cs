@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
 using NorviMex.Tools.Core.Event;
-using NorviMex.Tools.Core.Event.Listener;
+using static NorviMex.Tools.Core.Event.Listener;
 
 namespace NorviMex.Tools.UI
 {

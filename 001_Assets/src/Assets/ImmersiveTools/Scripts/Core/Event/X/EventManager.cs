@@ -33,6 +33,8 @@ namespace NorviMex.Tools.Core.Event
             _AddListener(_event, observer);
         }
 
+        public void AddListener<T>(Listener.EventListenerDelegate<T> observer) where T : CoreEvent, new() => _AddListener(new T(), observer);
+
         private void _AddListener(IEvent _name, object observer)
         {
             List<Listener> actionList = null;
@@ -58,6 +60,8 @@ namespace NorviMex.Tools.Core.Event
         {
             _RemoveListener(_event, observer);
         }
+
+        public void RemoveListener<T>(Listener.EventListenerDelegate<T> observer) where T : CoreEvent, new() => _RemoveListener(new T(), observer);
 
         private void _RemoveListener(IEvent _name, object observer)
         {

@@ -1,0 +1,10 @@
+namespace NorviMex.Tools.UI
+{
+    public enum PopupType
+    {
+        Good,
+        Warning,
+        Error,
+        Info
+    }
+}
