@@ -8,6 +8,7 @@ using NorviMex.Sauron.Network;
 using NorviMex.Sauron.RightsManagement;
 using NorviMex.Tools.Errors;
 using NorviMex.Tools.Hands;
+using NorviMex.Tools.UI;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
 using Xunit;
@@ -43,6 +44,9 @@ namespace NorviMex.Tests
             Fresh(typeof(ProductLauncher), ("<launcherData>k__BackingField", null), ("currentProduct", null), ("selfUpdater", null));
             Fresh(typeof(HttpsNetwork), ("PRIVATE_AUTHORIZATION_KEY", ""));
             Fresh(typeof(NorviMex.Sauron.SystemApp), ("RAW_DEVICE_ID", ""), ("<RAW_SAVED_DB_DEVICE_ID>k__BackingField", null));
+            Fresh(typeof(CYDATOBeacon), ("CurrentBeaconType", BeaconType.Launcher));
+            Fresh(typeof(CYDATO_InGameEvent), ("InGameEvents", new List<CYDATO_InGameEvent>()), ("ActiveEvents", new List<int>()));
+            Fresh(typeof(UIMainMenuManager), ("changed", false));
             VALSARIO_ControllerEvents.InputsEnabled = true;
             Fresh(typeof(HandsManager), ("_localController", null), ("_networkControllers", new Dictionary<int, HandsController>()));
             ((System.Collections.IList)typeof(HandsManager).GetField("_handCommands", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
