@@ -108,9 +108,13 @@ namespace NorviMex.Example
             else Console.WriteLine(FormattableString.Invariant($"{PathOf(target)}  position=({target.position.x:0.##}, {target.position.y:0.##}, {target.position.z:0.##})  rotation=({target.eulerAngles.x:0.#}, {target.eulerAngles.y:0.#}, {target.eulerAngles.z:0.#})"));
         }
 
-        /// <summary>An active object named so (or at that path) with such a component.</summary>
+        /// <summary>An active object named so (or at that path) with such a component; "name#n" is the n-th of that name.</summary>
         public static T Find<T>(string name) where T : Component
-            => Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name || PathOf(c.transform) == name);
+        {
+            int hash = name.LastIndexOf('#'), n = 1;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
+            return Object.FindObjectsOfType<T>().Where(c => c.name == name || PathOf(c.transform) == name).Skip(n - 1).FirstOrDefault();
+        }
 
         /// <summary>What the screen would show: each active object's path with its widget's value.</summary>
         public static string Show()

@@ -53,7 +53,7 @@ namespace NorviMex.Sauron.Database
                 Callback?.Invoke(!string.IsNullOrEmpty(str) && bool.Parse(str));
             });
         }
-        public static void SetPropertyBool(string key, bool value, Action Callback)
+        public static void SetPropertyBool(string key, bool value, Action Callback = null)
         {
             LocalDatabase.SetDataInTable(TABLE_NAME, key, value.ToString(), Callback);
         }

@@ -53,7 +53,7 @@ namespace NorviMex.Sauron.Database
             LocalDatabase.GetAllDataInTable(tableName, SuccessCallback);
         }
 
-        public void DeleteData(string key, Action SuccessCallback)
+        public void DeleteData(string key, Action SuccessCallback = null)
         {
             LocalDatabase.DeleteDataInTable(tableName, key, SuccessCallback);
         }

@@ -15,6 +15,7 @@ namespace NorviMex.Example
             { "errors", BuildErrors },
             { "addressables", BuildAddressables },
             { "launcher", BuildLauncher },
+            { "licence", BuildLicence },
         };
 
         public static ICollection<string> Names => s_Builders.Keys;

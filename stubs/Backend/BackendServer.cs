@@ -1,9 +1,9 @@
 // Stand-in for the NorviMex back-end server (the platform's REST back end and the local websocket service).
 // It listens on http://localhost:<port>/: REST under /backend, answering in the back end's envelope
 // {err, message, data} (err 0 = ok), and a websocket at the root. Its data comes from its own folder
-// (backend-data beside the program): users.json (sign-in), products.json and files/ (the products' files).
+// (backend-data beside the program): users.json (sign-in), products.json, files/ (the products' files) and drm-version.json (the licence app's last release).
 // Sign-in gives a session token made from the user's credentials; requests send it as "Authorization: JWT <token>".
-// Licence and product-authorisation answers always refuse. Each endpoint is one line of the route table in the constructor.
+// Licence, licence-link and product-authorisation answers always refuse. Each endpoint is one line of the route table in the constructor.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -58,6 +58,10 @@ namespace NorviMex.Backend
             Route("GET", "drm/account", c => users.FirstOrDefault(u => "JWT " + Token(u) == c.Authorization) is JsonNode u ? Answer.Wrapped(Account(u)) : Answer.Error(401, "bad.token"));
             Route("POST", "drm/product-auth", c => RefuseLicence());
             Route("POST", "drm/monitoring", c => { Monitoring.Enqueue(c.Body); return Answer.Wrapped(true); });
+            Route("GET", "drm/licences/{device}/{type}", c => RefuseLicence());
+            Route("POST", "drm/licence-link", c => RefuseLicence());
+            Route("GET", "drm/version", c => Answer.Wrapped(JsonNode.Parse(File.ReadAllText(Path.Combine(DataFolder, "drm-version.json")))));
+            Route("POST", "drm/forgot-password", c => ForgotPassword(c.Body));
         }
 
         private void Route(string method, string pattern, Func<Call, Answer> handler) => routes.Add((method, pattern.Split('/'), handler));
@@ -173,6 +177,15 @@ namespace NorviMex.Backend
             JsonNode user = FindUser(input?["mail"]?.ToString() ?? "");
             if (user == null || user["password"].GetValue<string>() != input["password"]?.ToString()) return Answer.Error(401, "Wrong mail or password.");
             return Answer.Wrapped(new JsonObject { ["token"] = Token(user), ["account"] = Account(user) });
+        }
+
+        // The body is {mail}; a user of users.json is sent a new-password mail.
+        private Answer ForgotPassword(string body)
+        {
+            JsonNode input;
+            try { input = JsonNode.Parse(body); }
+            catch (JsonException) { return Answer.Error(400, "forgot.not.json"); }
+            return FindUser(input?["mail"]?.ToString() ?? "") == null ? Answer.Error(404, "No account for this mail.") : Answer.Wrapped(true);
         }
 
         private static string Token(JsonNode user) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(user["mail"] + ":" + user["password"])));

@@ -43,6 +43,9 @@ namespace NorviMex.Tests
             Fresh(typeof(HttpsNetwork), ("PRIVATE_AUTHORIZATION_KEY", ""));
             Fresh(typeof(NorviMex.Sauron.SystemApp), ("RAW_DEVICE_ID", ""), ("<RAW_SAVED_DB_DEVICE_ID>k__BackingField", null));
             VALSARIO_ControllerEvents.InputsEnabled = true;
+            Fresh(typeof(AppLicense), ("OnAccountChanged", null), ("OnDeviceIDChanged", null), ("<IS_DEVELOPER_MODE>k__BackingField", false),
+                ("<DEVICE_ID>k__BackingField", null), ("<USER_MAIL>k__BackingField", null), ("<IsConnected>k__BackingField", false));
+            NetworkData.LocalData.backend = Resources.Load<ScriptableNetworkData>("Sauron/NetworkData").backend; // the licence app switches it
         }
 
         protected static void Fresh(Type type, params (string field, object value)[] fields)

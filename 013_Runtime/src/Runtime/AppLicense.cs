@@ -92,6 +92,7 @@ public class AppLicense : MonoBehaviour
         else
         {
             DEVICE_ID = obj;
+            SystemApp.SetRawDeviceID(obj);
             OnDeviceIDChanged?.Invoke();
         }
     }
@@ -193,6 +194,7 @@ public class AppLicense : MonoBehaviour
         IS_DEVELOPER_MODE = devModeValue;
 
         InterfaceController.StaticApplyState(InterfaceStateType.Backend, IS_DEVELOPER_MODE);
+        InterfaceController.StaticApplyState(InterfaceStateType.Dev, IS_DEVELOPER_MODE);
     }
 
     #region STATIC

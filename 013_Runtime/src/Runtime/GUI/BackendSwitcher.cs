@@ -45,7 +45,7 @@ public class BackendSwitcher : DefaultPanel
     private void BackendReturnCallback(bool isDevBack)
     {
         Debug.Log("db Backend : " + isDevBack);
-        NetworkData.LocalData.Backend = isDevBack ? BackendType.DEVEL : BackendType.PROD;
+        NetworkData.LocalData.Backend = isDevBack ? BackendType.Dev : BackendType.Prod;
         isDevBackend = isDevBack;
         RefreshUI();
     }
@@ -62,17 +62,17 @@ public class BackendSwitcher : DefaultPanel
         isDevBackend = isDevBack;
         SetBackendModeInDB(isDevBackend.Value);
 
-        NetworkData.LocalData.Backend = isDevBackend.Value ? BackendType.DEVEL : BackendType.PROD;
+        NetworkData.LocalData.Backend = isDevBackend.Value ? BackendType.Dev : BackendType.Prod;
         SetBackendModeInDB(isDevBackend.Value);
         RefreshUI();
     }
 
     public static void Initialise (bool isDev)
     {
-        NetworkData.LocalData.Backend = isDev ? BackendType.PROD : BackendType.DEVEL;
+        NetworkData.LocalData.Backend = isDev ? BackendType.Prod : BackendType.Dev;
         SetBackendModeInDB(isDev);
 
-        NetworkData.LocalData.Backend = isDev ? BackendType.DEVEL : BackendType.PROD;
+        NetworkData.LocalData.Backend = isDev ? BackendType.Dev : BackendType.Prod;
         SetBackendModeInDB(isDev);
     }
 

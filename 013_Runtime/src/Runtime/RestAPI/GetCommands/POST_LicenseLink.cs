@@ -12,6 +12,12 @@ public class POST_LicenseLink : PostCommand<POST_LicenseLink.Input, POST_License
         public string deviceType;
     }
 
+    // The answer is not read: only its error is
+    [Serializable]
+    public struct Response
+    {
+    }
+
     public POST_LicenseLink(Input i) : base(i)
     {
     }

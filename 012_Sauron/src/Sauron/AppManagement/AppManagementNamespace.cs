@@ -1,0 +1,7 @@
+namespace NorviMex.Sauron.AppManagement
+{
+    // The namespace is imported by the licence manager's LicenseManagerUI (013); none of its types is used.
+    internal static class AppManagementNamespace
+    {
+    }
+}
