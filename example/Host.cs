@@ -125,9 +125,16 @@ namespace NorviMex.Example
                 + (target.localScale == Vector3.one ? "" : FormattableString.Invariant($"  scale=({target.localScale.x:0.##}, {target.localScale.y:0.##}, {target.localScale.z:0.##})")));
         }
 
-        /// <summary>An active object named so (or at that path, or at the end of its path) with such a component.</summary>
+        /// <summary>
+        /// An active object named so (or at that path, or at the end of its path) with such a component; "name#n" is the
+        /// n-th of that name.
+        /// </summary>
         public static T Find<T>(string name) where T : Component
-            => Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name || PathOf(c.transform) == name || PathOf(c.transform).EndsWith("/" + name));
+        {
+            int hash = name.LastIndexOf('#'), n = 1;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
+            return Object.FindObjectsOfType<T>().Where(c => c.name == name || PathOf(c.transform) == name || PathOf(c.transform).EndsWith("/" + name)).Skip(n - 1).FirstOrDefault();
+        }
 
         /// <summary>What the screen would show: each active object's path with its widget's value.</summary>
         public static string Show()

@@ -17,6 +17,7 @@ namespace NorviMex.Example
             { "launcher", BuildLauncher },
             { "interactions", BuildInteractions },
             { "hands", BuildHands },
+            { "licence", BuildLicence },
         };
 
         public static ICollection<string> Names => s_Builders.Keys;

@@ -50,6 +50,9 @@ namespace NorviMex.Tests
             VALSARIO_ControllerEvents.InputsEnabled = true;
             Fresh(typeof(HandsManager), ("_localController", null), ("_networkControllers", new Dictionary<int, HandsController>()));
             ((System.Collections.IList)typeof(HandsManager).GetField("_handCommands", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            Fresh(typeof(AppLicense), ("OnAccountChanged", null), ("OnDeviceIDChanged", null), ("<IS_DEVELOPER_MODE>k__BackingField", false),
+                ("<DEVICE_ID>k__BackingField", null), ("<USER_MAIL>k__BackingField", null), ("<IsConnected>k__BackingField", false));
+            NetworkData.LocalData.backend = Resources.Load<ScriptableNetworkData>("Sauron/NetworkData").backend; // the licence app switches it
         }
 
         protected static void Fresh(Type type, params (string field, object value)[] fields)
