@@ -54,6 +54,12 @@ namespace NorviMex.Example
                 case "move":
                     Move(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray());
                     break;
+                case "scroll":
+                    Scroll(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : "");
+                    break;
+                case "teleport":
+                    Teleport(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray());
+                    break;
                 case "where":
                     Where(words.Length > 1 ? string.Join(" ", words.Skip(1)) : "");
                     break;
@@ -71,7 +77,7 @@ namespace NorviMex.Example
                     else Console.WriteLine("usage: tooltip <sentence key>|off");
                     break;
                 default:
-                    Console.WriteLine("unknown command: " + words[0] + " (click, type, key, press, release, move, where, beacon, popup, tooltip, frames, show, quit)");
+                    Console.WriteLine("unknown command: " + words[0] + " (click, type, key, press, release, move, scroll, teleport, where, beacon, popup, tooltip, frames, show, quit)");
                     break;
             }
             return true;
@@ -114,6 +120,44 @@ namespace NorviMex.Example
                 Console.WriteLine("usage: move <head|left|right> <x> <y> <z> [<x angle> <y angle> <z angle>]");
             else InputDevices.SetPose(node.Value, new Vector3(values[0], values[1], values[2]),
                 values.Length == 6 ? Quaternion.Euler(values[3], values[4], values[5]) : Quaternion.identity);
+        }
+
+        private UnityEngine.EventSystems.IScrollHandler m_ScrollTarget;
+        private Vector2 m_ScrollDelta;
+
+        /// <summary>
+        /// Tilts the thumbstick (x, then y) while pointing at an object: the event system sends it that scroll each frame,
+        /// until a scroll of 0 there.
+        /// </summary>
+        public void Scroll(string name, string amount)
+        {
+            float[] values = amount.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+            var target = Find<Transform>(name)?.GetComponent<UnityEngine.EventSystems.IScrollHandler>();
+            if (target == null || values.Length == 0 || values.Length > 2 || values.Any(float.IsNaN))
+            {
+                Console.WriteLine("usage: scroll <object with a scroll handler> <x> [<y>]");
+                return;
+            }
+            m_ScrollTarget = target;
+            m_ScrollDelta = new Vector2(values[0], values.Length > 1 ? values[1] : 0f);
+            PlayerLoopStandIn.EarlyUpdate -= SendScroll;
+            PlayerLoopStandIn.EarlyUpdate += SendScroll;
+        }
+
+        private void SendScroll()
+        {
+            if (m_ScrollTarget == null || (m_ScrollTarget is Component c && c == null)) return;
+            m_ScrollTarget.OnScroll(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { scrollDelta = m_ScrollDelta });
+            if (m_ScrollDelta == Vector2.zero) m_ScrollTarget = null;
+        }
+
+        /// <summary>Takes the player there (x y z) with the play area's teleporter, as a teleport pointer would.</summary>
+        public static void Teleport(string[] args)
+        {
+            float[] values = args.Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+            VALSARIO_BasicTeleport teleporter = VALSARIO_ObjectCache.registeredTeleporters.FirstOrDefault();
+            if (teleporter == null || values.Length != 3 || values.Any(float.IsNaN)) Console.WriteLine("usage: teleport <x> <y> <z> (in a scene with a teleporter)");
+            else teleporter.Teleport(new Vector3(values[0], values[1], values[2]));
         }
 
         /// <summary>Prints where an object is: its world position and rotation (in degrees).</summary>
@@ -159,6 +203,8 @@ namespace NorviMex.Example
             if (poser != null && poser.CurrentPose != null) sb.Append("  pose=").Append(poser.CurrentPose.name);
             if (t.GetComponent<Renderer>() is SkinnedMeshRenderer skin)
                 sb.Append("  material=").Append(skin.sharedMaterial?.name).Append("  mesh=").Append(skin.sharedMesh?.name);
+            Canvas canvas = t.GetComponent<Canvas>();
+            if (canvas != null && canvas.worldCamera != null) sb.Append("  camera=").Append(canvas.worldCamera.name);
             CanvasGroup group = t.GetComponent<CanvasGroup>();
             if (group != null) sb.Append("  alpha=").Append(group.alpha.ToString("0.##", CultureInfo.InvariantCulture));
             Image image = t.GetComponent<Image>();

@@ -9,17 +9,18 @@ namespace NorviMex.Example
     {
         /// <summary>
         /// The product app: CYDATO's start with the launcher UI, Sauron's credentials UI, the VR rig, where the scene puts
-        /// the player and a cursor that follows the head.
+        /// the player, a cursor that follows the head, and the VR panels.
         /// </summary>
         private static void BuildLauncher()
         {
             BuildLauncherSauron();
-            BuildRig();
+            VALSARIO_SDKSetup setup = BuildRig().GetComponentInChildren<VALSARIO_SDKSetup>();
             GameObject start = Create("StartPoint");
             start.transform.SetPositionAndRotation(new Vector3(1f, 0f, -2f), Quaternion.Euler(0f, 90f, 0f));
             SetField(start.AddComponent<ForceTeleport>(), "_teleportAtStart", true);
             BuildLauncherUI(start);
             Create("Cursor").AddComponent<CursorOrientation>().fidelity = 0.2f;
+            BuildLauncherPanels(setup);
         }
 
         /// <summary>

@@ -19,6 +19,8 @@ namespace UnityEngine.EventSystems
 
         public bool alreadySelecting { get; private set; }
 
+        public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
+
         public void SetSelectedGameObject(GameObject selected)
         {
             alreadySelecting = true;
@@ -41,6 +43,13 @@ namespace UnityEngine.EventSystems
 
     public abstract class BaseInputModule : UIBehaviour
     {
+        public BaseInput input => GetComponent<BaseInput>() ?? gameObject.AddComponent<BaseInput>();
+    }
+
+    // What an input module reads its input from; there is no touch screen here.
+    public class BaseInput : UIBehaviour
+    {
+        public virtual bool touchSupported => false;
     }
 
     public class StandaloneInputModule : BaseInputModule

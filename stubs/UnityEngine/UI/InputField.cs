@@ -52,6 +52,16 @@ namespace UnityEngine.UI
             set => m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length);
         }
 
+        public enum InputType { Standard = 0, AutoCorrect = 1, Password = 2 }
+
+        // How an on-screen keyboard would show and type; there is none here (see TouchScreenKeyboard).
+        public bool shouldHideMobileInput { get; set; }
+        public TouchScreenKeyboardType keyboardType { get; set; }
+        public InputType inputType { get; set; }
+
+        // The input module's input, which tells whether a touch screen is there.
+        protected BaseInput input => EventSystem.current != null && EventSystem.current.currentInputModule != null ? EventSystem.current.currentInputModule.input : null;
+
         public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         protected virtual void SetText(string value, bool sendCallback)

@@ -63,10 +63,10 @@ namespace NorviMex.Tools.UI
                     _leftHand = VALSARIO_SDKManager.instance.loadedSetup.actualLeftController.transform;
                     _rightHand = VALSARIO_SDKManager.instance.loadedSetup.actualRightController.transform;
                     SetControllerHand(_controllerHandForToggle);
+                    RefreshTransformToAttachTo();
                 }
                 VALSARIO_SDKManager.instance.LoadedSetupChanged += OnLoadedSetupChanged;
             }
-            _stickRenderer.enabled = false;
         }
 
         private void OnEnable()
