@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
 using NorviMex.Example;
@@ -20,7 +19,7 @@ namespace NorviMex.Tests
         private sealed class LocalServer : IDisposable
         {
             private readonly HttpListener m_Listener = new HttpListener();
-            public readonly string Url = "http://localhost:" + FreePort() + "/";
+            public readonly string Url = "http://localhost:" + NorviMex.Backend.BackendServer.FreePort() + "/";
             public string LastBody;
 
             public LocalServer(int status)
@@ -39,15 +38,6 @@ namespace NorviMex.Tests
                         context.Response.Close();
                     }
                 });
-            }
-
-            public static int FreePort()
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                return port;
             }
 
             public void Dispose() => m_Listener.Close();
@@ -193,7 +183,7 @@ namespace NorviMex.Tests
 
                 var backend = Checkable<ErrorCheckImmersiveBackend>("ImmersiveBackend", "{\"WEBSITE\":\"" + site.Url + "backend/ping?TIMESTAMP=\"}");
                 Assert.False(Check(backend));
-                JsonUtility.FromJsonOverwrite("{\"WEBSITE\":\"http://localhost:" + LocalServer.FreePort() + "/ping?TIMESTAMP=\"}", backend);
+                JsonUtility.FromJsonOverwrite("{\"WEBSITE\":\"http://localhost:" + NorviMex.Backend.BackendServer.FreePort() + "/ping?TIMESTAMP=\"}", backend);
                 Assert.True(Check(backend));
                 Assert.Equal("Cannot connect to destination host", backend.GetDynamicValue().GetArray()[0].value);
             }
@@ -267,7 +257,7 @@ namespace NorviMex.Tests
                 {
                     var sent = new List<bool>();
                     history.SendToBackend(backend.Url + "logs", sent.Add);
-                    history.SendToBackend("http://localhost:" + LocalServer.FreePort() + "/logs", sent.Add);
+                    history.SendToBackend("http://localhost:" + NorviMex.Backend.BackendServer.FreePort() + "/logs", sent.Add);
                     Assert.True(PlayerLoopStandIn.RunUntil(() => sent.Count == 2));
                     Assert.Contains(true, sent);
                     Assert.Contains(false, sent);
