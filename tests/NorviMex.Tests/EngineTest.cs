@@ -61,6 +61,12 @@ namespace NorviMex.Tests
                 type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
         }
 
+        // The back end's ping at start is not part of the rig's jobs (its error panel would mute the controllers).
+        protected static void SkipBackendPingAtStart()
+        {
+            JsonUtility.FromJsonOverwrite("{\"onAppStartCheck\":false}", Resources.Load<ErrorInstanceCheckable>("ErrorTool/ErrorsCheckable/ImmersiveBackend"));
+        }
+
         /// <summary>Starts a scene of the example, as the program does, and runs its first frame.</summary>
         protected static void Start(string scene)
         {

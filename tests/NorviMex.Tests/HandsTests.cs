@@ -1,6 +1,5 @@
 using NorviMex.Example;
 using NorviMex.Tools.BasicInteractions;
-using NorviMex.Tools.Errors;
 using NorviMex.Tools.Hands;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
@@ -17,8 +16,7 @@ namespace NorviMex.Tests
 
         public HandsTests()
         {
-            // The back end's ping at start is not part of these jobs (its error panel would mute the controllers).
-            JsonUtility.FromJsonOverwrite("{\"onAppStartCheck\":false}", Resources.Load<ErrorInstanceCheckable>("ErrorTool/ErrorsCheckable/ImmersiveBackend"));
+            SkipBackendPingAtStart();
             Start("hands");
         }
 

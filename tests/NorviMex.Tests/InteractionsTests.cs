@@ -6,7 +6,6 @@ using NorviMex.Tools.BasicInteractions;
 using NorviMex.Tools.BasicInteractions.Gameplays.Detection;
 using NorviMex.Tools.BasicInteractions.Lever;
 using NorviMex.Tools.BasicInteractions.TriggerSystem;
-using NorviMex.Tools.Errors;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
 using Xunit;
@@ -21,8 +20,7 @@ namespace NorviMex.Tests
 
         public InteractionsTests()
         {
-            // The back end's ping at start is not part of these jobs (its error panel would mute the controllers).
-            JsonUtility.FromJsonOverwrite("{\"onAppStartCheck\":false}", Resources.Load<ErrorInstanceCheckable>("ErrorTool/ErrorsCheckable/ImmersiveBackend"));
+            SkipBackendPingAtStart();
             Start("interactions");
         }
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using NorviMex.Example;
-using NorviMex.Tools.Errors;
 using NorviMex.Tools.UI;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
@@ -19,8 +18,7 @@ namespace NorviMex.Tests
 
         public LauncherPanelsTests()
         {
-            // The back end's ping at start is not part of these jobs (its error panel would mute the controllers).
-            JsonUtility.FromJsonOverwrite("{\"onAppStartCheck\":false}", Resources.Load<ErrorInstanceCheckable>("ErrorTool/ErrorsCheckable/ImmersiveBackend"));
+            SkipBackendPingAtStart();
             StartWith("--backendweb=local");
         }
 

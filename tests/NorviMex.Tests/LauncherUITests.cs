@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using NorviMex.Example;
 using NorviMex.Sauron.Database;
-using NorviMex.Tools.Errors;
 using NorviMex.Tools.Localization;
 using NorviMex.Tools.UI;
 using UnityEngine;
@@ -22,8 +21,7 @@ namespace NorviMex.Tests
 
         public LauncherUITests()
         {
-            // The back end's ping at start is not part of these jobs (its error panel would mute the controllers).
-            JsonUtility.FromJsonOverwrite("{\"onAppStartCheck\":false}", Resources.Load<ErrorInstanceCheckable>("ErrorTool/ErrorsCheckable/ImmersiveBackend"));
+            SkipBackendPingAtStart();
             StartWith("--backendweb=local");
         }
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using NorviMex.Example;
 using NorviMex.Tools.BasicInteractions;
-using NorviMex.Tools.Errors;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
 using Xunit;
@@ -15,8 +14,7 @@ namespace NorviMex.Tests
 
         public VALSARIOTests()
         {
-            // The back end's ping at start is not part of these jobs (its error panel would mute the controllers).
-            JsonUtility.FromJsonOverwrite("{\"onAppStartCheck\":false}", Resources.Load<ErrorInstanceCheckable>("ErrorTool/ErrorsCheckable/ImmersiveBackend"));
+            SkipBackendPingAtStart();
             StartWith("--backendweb=local");
         }
 
