@@ -163,8 +163,6 @@ namespace NorviMex.Sauron
                     UnityEngine.Object.Destroy(_coroutineRunner.gameObject);
                     _coroutineRunner = null;
                 }
-                _coroutineRunner = new GameObject("CoroutineRunner").AddComponent<CoroutineRunner>();
-                UnityEngine.Object.DontDestroyOnLoad(_coroutineRunner.gameObject);
 
                 // Init Logger
                 IFLog.currentLogLevel = ProductLauncher.GetLauncherData().LoggerFilter;
