@@ -44,7 +44,7 @@ namespace NorviMex.Tools.Core.Event
             if ((object)p == null)
                 return false;
 
-            return ((Delegate)this.delegateMethod == (Delegate)p.delegateMethod && this.associatedEvent.GetKey() == p.associatedEvent.GetKey());
+            return Equals(p);
         }
 
         public bool Equals(Listener p)
