@@ -5,11 +5,11 @@ using UnityEngine.UI;
 namespace NorviMex.Tools.UI
 {
     /// <summary>
-    /// An InputField whose inner workings (kept private in Unity's) its subclasses can override and call: selection,
+    /// An InputField whose inner workings (kept private in Unity's) its subclasses override and call: selection,
     /// the start of editing, the choice of the on-screen keyboard, the caret moves and the label. While editing, the
     /// label shows the caret as "|".
     /// </summary>
-    public class InputFieldCustom : InputField
+    public abstract class InputFieldCustom : InputField
     {
         protected TouchScreenKeyboard m_Keyboard;
         protected bool m_TouchKeyboardAllowsInPlaceEditing;
@@ -18,15 +18,9 @@ namespace NorviMex.Tools.UI
         protected bool m_WasCanceled;
         private bool m_CaretVisible;
 
-        protected virtual void OnEnable()
-        {
-            UpdateLabel();
-        }
+        protected abstract void OnEnable();
 
-        protected virtual void OnDisable()
-        {
-            DeactivateInputField();
-        }
+        protected abstract void OnDisable();
 
         public virtual void OnSelect(BaseEventData eventData)
         {
@@ -41,31 +35,13 @@ namespace NorviMex.Tools.UI
             UpdateLabel();
         }
 
-        // No on-screen keyboard here: the text is edited in the field itself.
-        protected virtual bool TouchScreenKeyboardShouldBeUsed()
-        {
-            return false;
-        }
+        protected abstract bool TouchScreenKeyboardShouldBeUsed();
 
-        protected virtual bool InPlaceEditing()
-        {
-            return true;
-        }
+        protected abstract bool InPlaceEditing();
 
-        protected virtual bool InPlaceEditingChanged()
-        {
-            return false;
-        }
+        protected abstract bool InPlaceEditingChanged();
 
-        protected virtual void ActivateInputFieldInternal()
-        {
-            ActivateInputField();
-            m_AllowInput = true;
-            m_OriginalText = text;
-            m_WasCanceled = false;
-            SetCaretVisible();
-            UpdateLabel();
-        }
+        protected abstract void ActivateInputFieldInternal();
 
         protected void SetCaretVisible()
         {
