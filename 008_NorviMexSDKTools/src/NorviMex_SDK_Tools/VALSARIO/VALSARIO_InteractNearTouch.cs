@@ -16,6 +16,8 @@ namespace NorviMex.Tools.VALSARIO
         public event ObjectInteractEventHandler ControllerNearUntouchInteractableObject;
 
         protected List<VALSARIO_InteractableObject> nearTouchedObjects = new List<VALSARIO_InteractableObject>();
+        // The list each physics step fills: the previous step's, once it is compared.
+        private List<VALSARIO_InteractableObject> nearNow = new List<VALSARIO_InteractableObject>();
 
         protected virtual void OnDisable()
         {
@@ -24,7 +26,8 @@ namespace NorviMex.Tools.VALSARIO
 
         protected virtual void FixedUpdate()
         {
-            var near = new List<VALSARIO_InteractableObject>();
+            List<VALSARIO_InteractableObject> near = nearNow;
+            near.Clear();
             foreach (Collider collider in Physics.OverlapSphere(transform.position, colliderRadius))
             {
                 VALSARIO_InteractableObject interactable = collider.GetComponentInParent<VALSARIO_InteractableObject>();
@@ -33,6 +36,7 @@ namespace NorviMex.Tools.VALSARIO
                     near.Add(interactable);
                 }
             }
+            nearNow = nearTouchedObjects;
             SetNearTouchedObjects(near);
         }
 

@@ -46,6 +46,10 @@ namespace NorviMex.Tools.VALSARIO
 
         protected virtual void OnTriggerStay(Collider collider)
         {
+            if (touchedColliders.Contains(collider))
+            {
+                return;
+            }
             VALSARIO_InteractableObject interactable = collider.GetComponentInParent<VALSARIO_InteractableObject>();
             if (interactable == null || !interactable.isActiveAndEnabled)
             {
