@@ -85,8 +85,8 @@ namespace NorviMex.Example
 
         public static void Click(string name)
         {
-            // By name or path, else by the label it shows.
-            Selectable target = Find<Selectable>(name) ?? Object.FindObjectsOfType<Selectable>().FirstOrDefault(c => c.GetComponentInChildren<Text>()?.text == name);
+            // By name or path, else by the label it shows (the nearest one around that label).
+            Selectable target = Find<Selectable>(name) ?? Object.FindObjectsOfType<Text>().Where(t => t.text == name).Select(t => t.GetComponentInParent<Selectable>()).FirstOrDefault(c => c != null);
             if (target == null) Console.WriteLine("nothing to click named " + name);
             else target.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
         }
