@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using NorviMex.Backend;
 using NorviMex.Tools.Core.AddSystem;
 using UnityEngine;
 using UnityEngine.Events;
@@ -29,16 +29,14 @@ namespace NorviMex.Tests
             PlayerLoopStandIn.RegisterScene("Room", () => new GameObject("RoomContent"));
             PlayerLoopStandIn.RegisterScene("Hall", () => new GameObject("HallContent"));
             ImmersiveAddressable.Initialise(false, "", groupBundleName, null);
-            Await(ImmersiveAddressable.LoadCatalogAsync(Path.Combine(Data, "catalog.json")));
+            Run(ImmersiveAddressable.LoadCatalogAsync(Path.Combine(Data, "catalog.json")));
         }
 
         private static T Await<T>(Task<T> task)
         {
-            Await((Task)task);
+            Run(task);
             return task.Result;
         }
-
-        private static void Await(Task task) => Assert.True(PlayerLoopStandIn.RunUntil(() => task.IsCompleted));
 
         private static T Loader<T>(string address, params string[] fallbacks) where T : Component
         {
@@ -66,7 +64,7 @@ namespace NorviMex.Tests
             var (loaded, failed) = Listen(loader);
 
             loader.Load(); // no group: "Room" is not in the catalog, its fallback "Hall" is
-            Assert.True(PlayerLoopStandIn.RunUntil(() => loaded.Count == 1));
+            RunUntil(() => loaded.Count == 1);
             Assert.Equal("Hall", loaded[0].name);
             Assert.NotNull(GameObject.Find("HallContent"));
 
@@ -77,7 +75,7 @@ namespace NorviMex.Tests
 
             ImmersiveAddressable.AddSwitcher("$GBN$", "_groupA", true);
             loader.Load(); // the group's version, "Room_groupA", comes first
-            Assert.True(PlayerLoopStandIn.RunUntil(() => loaded.Count == 2));
+            RunUntil(() => loaded.Count == 2);
             Assert.Equal("Room", loaded[1].name);
             Assert.NotNull(GameObject.Find("RoomContent"));
             Assert.Empty(failed);
@@ -91,7 +89,7 @@ namespace NorviMex.Tests
             var (loaded, failed) = Listen(loader);
 
             loader.Load();
-            Assert.True(PlayerLoopStandIn.RunUntil(() => failed.Count > 0));
+            RunUntil(() => failed.Count > 0);
             PlayerLoopStandIn.RunFrames(10);
             Assert.Single(failed);
             Assert.Empty(loaded);
@@ -112,7 +110,7 @@ namespace NorviMex.Tests
 
             logo.Load();
             wall.Load();
-            Assert.True(PlayerLoopStandIn.RunUntil(() => image.sprite != null && wall.materialRenderer.sharedMaterials[1].GetTexture("_BaseMap") != null));
+            RunUntil(() => image.sprite != null && wall.materialRenderer.sharedMaterials[1].GetTexture("_BaseMap") != null);
 
             Assert.Equal((4, 2), (image.sprite.texture.width, image.sprite.texture.height));
             Texture texture = wall.materialRenderer.sharedMaterials[1].GetTexture("_BaseMap");
@@ -133,14 +131,14 @@ namespace NorviMex.Tests
 
             using (var server = new FileServer(Data))
             {
-                Await(ImmersiveAddressable.LoadCatalogAsync(server.Url + "catalog.json"));
+                Run(ImmersiveAddressable.LoadCatalogAsync(server.Url + "catalog.json"));
                 var labels = new List<string> { "white_label", ImmersiveAddressable.SharedWhiteLabel, "groupA" };
                 labels = Await(ImmersiveAddressable.GetLabelsToDownloadsWithoutDuplicates(labels));
                 Assert.Equal(new[] { "white_label", "groupA" }, labels); // the shared white label only brings the logo again
                 Assert.Equal(3, Await(ImmersiveAddressable.GetNotCachedBundles(labels)).Count); // scenes need no download
 
                 var ticks = new List<DownloadStatus>();
-                Await(ImmersiveAddressable.LoadDependenciesTick("white_label", null, (status, progress) => ticks.Add(status)));
+                Run(ImmersiveAddressable.LoadDependenciesTick("white_label", null, (status, progress) => ticks.Add(status)));
                 long bytes = new FileInfo(Path.Combine(Data, "logo.png")).Length + new FileInfo(Path.Combine(Data, "wall.png")).Length;
                 Assert.Equal((bytes, bytes, true), (ticks.Last().TotalBytes, ticks.Last().DownloadedBytes, ticks.Last().IsDone));
                 Assert.False(ticks.First().IsDone);
@@ -156,10 +154,7 @@ namespace NorviMex.Tests
 
             public FileServer(string folder)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Url = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-                probe.Stop();
+                Url = "http://localhost:" + BackendServer.FreePort() + "/";
                 _listener.Prefixes.Add(Url);
                 _listener.Start();
                 Task.Run(async () =>

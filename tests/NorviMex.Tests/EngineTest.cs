@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using NorviMex.Example;
 using NorviMex.Sauron.Launcher;
 using NorviMex.Sauron.Network;
@@ -25,6 +26,12 @@ namespace NorviMex.Tests
         protected EngineTest()
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+            Relaunch();
+        }
+
+        /// <summary>What a start of the program does first: a fresh loop, fresh statics, the example's scenes.</summary>
+        protected static void Relaunch()
+        {
             PlayerLoopStandIn.Reset();
             ReloadDomain();
             Scenes.RegisterAll();
@@ -66,6 +73,21 @@ namespace NorviMex.Tests
         {
             JsonUtility.FromJsonOverwrite("{\"onAppStartCheck\":false}", Resources.Load<ErrorInstanceCheckable>("ErrorTool/ErrorsCheckable/ImmersiveBackend"));
         }
+
+        /// <summary>Runs frames until the task ends (its continuations resume inside the loop).</summary>
+        protected static void Run(Task task)
+        {
+            Assert.True(PlayerLoopStandIn.RunUntil(() => task.IsCompleted), "the task did not end");
+            task.GetAwaiter().GetResult();
+        }
+
+        protected static void RunUntil(Func<bool> condition) => Assert.True(PlayerLoopStandIn.RunUntil(condition), "timed out");
+
+        protected static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
+            => Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + ", got " + actual);
+
+        /// <summary>The vector seen from above.</summary>
+        protected static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
 
         /// <summary>Starts a scene of the example, as the program does, and runs its first frame.</summary>
         protected static void Start(string scene)

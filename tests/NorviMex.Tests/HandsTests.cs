@@ -25,8 +25,7 @@ namespace NorviMex.Tests
         {
             foreach (string command in commands)
             {
-                if (command.StartsWith("click ")) Host.Click(command.Substring(6));
-                else m_Host.Execute(command);
+                m_Host.Execute(command);
                 PlayerLoopStandIn.RunFrames(3);
             }
         }
@@ -47,7 +46,6 @@ namespace NorviMex.Tests
             return (side == "Left" ? hands.leftHand : hands.rightHand).GetComponent<Animator>();
         }
 
-        private static void AssertNear(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
 
         [Fact]
         public void TheBeaconsCommandsWaitForTheRigAndTheProxySwapsAndShowsTheHands()

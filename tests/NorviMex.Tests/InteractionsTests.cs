@@ -38,12 +38,8 @@ namespace NorviMex.Tests
 
         private void Hear(UnityEngine.Events.UnityEvent unityEvent, string name) => unityEvent.AddListener(() => m_Heard.Add(name));
 
-        private static UnityEngine.Events.UnityEvent Event(object component, string field)
-            => (UnityEngine.Events.UnityEvent)component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(component);
-
         private static T Find<T>(string name) where T : Component => Host.Find<T>(name);
 
-        private static void AssertNear(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
 
         private static float Yaw(string name) => Mathf.DeltaAngle(0f, Find<Transform>(name).eulerAngles.y);
 
@@ -247,12 +243,12 @@ namespace NorviMex.Tests
         public void LookingAtTheDoorPutsTheHandInContextAndTheKeyOpensItAfterTheCooldown()
         {
             var hand = Find<GenericContextualizedInteractor>("HandInteractor");
-            Hear(Event(hand, "OnActivated"), "hand on");
-            Hear(Event(hand, "OnDeactivated"), "hand off");
-            Hear(Event(Find<GenericNonContextualizedInteractor>("Crosshair"), "OnActivated"), "crosshair on");
-            Hear(Event(Find<GenericNonContextualizedInteractor>("Crosshair"), "OnDeactivated"), "crosshair off");
-            Hear(Event(Find<GenericContextualizedInteractable>("Door"), "OnInteraction"), "door");
-            Hear(Event(hand, "OnInteraction"), "interaction");
+            Hear(Scenes.Event(hand, "OnActivated"), "hand on");
+            Hear(Scenes.Event(hand, "OnDeactivated"), "hand off");
+            Hear(Scenes.Event(Find<GenericNonContextualizedInteractor>("Crosshair"), "OnActivated"), "crosshair on");
+            Hear(Scenes.Event(Find<GenericNonContextualizedInteractor>("Crosshair"), "OnDeactivated"), "crosshair off");
+            Hear(Scenes.Event(Find<GenericContextualizedInteractable>("Door"), "OnInteraction"), "door");
+            Hear(Scenes.Event(hand, "OnInteraction"), "interaction");
 
             Do("key Mouse1", "move head 0 1.6 0 0 180 0", "key Mouse1", "key Mouse1");
             PlayerLoopStandIn.RunFrames(100);

@@ -26,11 +26,6 @@ namespace NorviMex.Tests
 
         private static Transform Find(string path) => Host.Find<Transform>(path);
 
-        private static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
-            => Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + ", got " + actual);
-
-        private static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
-
         /// <summary>The panel's angle from where the head looks, seen from above.</summary>
         private static float AngleFromHead(Transform panel) => Vector3.SignedAngle(Flat(Head.forward), Flat(panel.position - Head.position), Vector3.up);
 

@@ -33,9 +33,7 @@ namespace NorviMex.Tests
 
         private void Restart()
         {
-            PlayerLoopStandIn.Reset();
-            ReloadDomain();
-            Scenes.RegisterAll();
+            Relaunch();
             Boot();
         }
 

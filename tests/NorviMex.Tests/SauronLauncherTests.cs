@@ -34,9 +34,7 @@ namespace NorviMex.Tests
         /// <summary>Quits and starts the program again (same database and preferences).</summary>
         private void Restart()
         {
-            PlayerLoopStandIn.Reset();
-            ReloadDomain();
-            Scenes.RegisterAll();
+            Relaunch();
             StartLauncher();
         }
 

@@ -1,12 +1,9 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Threading.Tasks;
 using NorviMex.Backend;
 using NorviMex.Sauron;
 using NorviMex.Sauron.Network;
-using UnityEngine;
-using Xunit;
 
 namespace NorviMex.Tests
 {
@@ -47,15 +44,6 @@ namespace NorviMex.Tests
             typeof(Environment).GetField("s_commandLineArgs", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, all);
             ArgumentManager.Initialise();
         }
-
-        /// <summary>Runs frames until the task ends (its continuations resume inside the loop).</summary>
-        protected static void Run(Task task)
-        {
-            Assert.True(PlayerLoopStandIn.RunUntil(() => task.IsCompleted), "the task did not end");
-            task.GetAwaiter().GetResult();
-        }
-
-        protected static void RunUntil(Func<bool> condition) => Assert.True(PlayerLoopStandIn.RunUntil(condition), "timed out");
 
         void IDisposable.Dispose()
         {

@@ -20,11 +20,9 @@ namespace NorviMex.Tests
 
         private static Transform Head => VALSARIO_SDKManager.GetLoadedSDKSetup().actualHeadset.transform;
 
-        private static void AssertNear(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
 
         private static void AssertYaw(float expected, Transform t) => Assert.True(Mathf.Abs(Mathf.DeltaAngle(expected, t.eulerAngles.y)) < 0.05f, "expected yaw " + expected + ", got " + t.eulerAngles.y);
 
-        private static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
 
         private void Run(string command)
         {
