@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -108,13 +109,17 @@ namespace NorviMex.Example
             else InputDevices.SetButton(hand == "left" ? XRNode.LeftHand : XRNode.RightHand, ((InputFeatureUsage<bool>)usage.GetValue(null)).name, pressed);
         }
 
+        // The numbers a command's words give (NaN where a word is none).
+        private static float[] Floats(IEnumerable<string> words)
+            => words.Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+
         /// <summary>
         /// Moves the player's head or a controller to a position (and rotation, in degrees) in the play area's space,
         /// as the tracking would.
         /// </summary>
         public static void Move(string[] args)
         {
-            float[] values = args.Skip(1).Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+            float[] values = Floats(args.Skip(1));
             XRNode? node = args.Length == 0 ? (XRNode?)null : args[0] == "head" ? XRNode.Head : args[0] == "left" ? XRNode.LeftHand : args[0] == "right" ? XRNode.RightHand : (XRNode?)null;
             if (node == null || (values.Length != 3 && values.Length != 6) || values.Any(float.IsNaN))
                 Console.WriteLine("usage: move <head|left|right> <x> <y> <z> [<x angle> <y angle> <z angle>]");
@@ -131,7 +136,7 @@ namespace NorviMex.Example
         /// </summary>
         public void Scroll(string name, string amount)
         {
-            float[] values = amount.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+            float[] values = Floats(amount.Split(' ', StringSplitOptions.RemoveEmptyEntries));
             var target = Find<Transform>(name)?.GetComponent<UnityEngine.EventSystems.IScrollHandler>();
             if (target == null || values.Length == 0 || values.Length > 2 || values.Any(float.IsNaN))
             {
@@ -154,7 +159,7 @@ namespace NorviMex.Example
         /// <summary>Takes the player there (x y z) with the play area's teleporter, as a teleport pointer would.</summary>
         public static void Teleport(string[] args)
         {
-            float[] values = args.Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+            float[] values = Floats(args);
             VALSARIO_BasicTeleport teleporter = VALSARIO_ObjectCache.registeredTeleporters.FirstOrDefault();
             if (teleporter == null || values.Length != 3 || values.Any(float.IsNaN)) Console.WriteLine("usage: teleport <x> <y> <z> (in a scene with a teleporter)");
             else teleporter.Teleport(new Vector3(values[0], values[1], values[2]));
@@ -177,7 +182,7 @@ namespace NorviMex.Example
         {
             int hash = name.LastIndexOf('#'), n = 1;
             if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
-            return Object.FindObjectsOfType<T>().Where(c => c.name == name || PathOf(c.transform) == name || PathOf(c.transform).EndsWith("/" + name)).Skip(n - 1).FirstOrDefault();
+            return Object.FindObjectsOfType<T>().Where(c => c.name == name || PathOf(c.transform) is string path && (path == name || path.EndsWith("/" + name))).Skip(n - 1).FirstOrDefault();
         }
 
         /// <summary>What the screen would show: each active object's path with its widget's value.</summary>
@@ -208,7 +213,8 @@ namespace NorviMex.Example
             if (animator != null && animator.lastTrigger != null) sb.Append("  trigger=").Append(animator.lastTrigger);
             BNG.HandPoser poser = t.GetComponent<BNG.HandPoser>();
             if (poser != null && poser.CurrentPose != null) sb.Append("  pose=").Append(poser.CurrentPose.name);
-            if (t.GetComponent<Renderer>() is SkinnedMeshRenderer skin)
+            Renderer renderer = t.GetComponent<Renderer>();
+            if (renderer is SkinnedMeshRenderer skin)
                 sb.Append("  material=").Append(skin.sharedMaterial?.name).Append("  mesh=").Append(skin.sharedMesh?.name);
             Canvas canvas = t.GetComponent<Canvas>();
             if (canvas != null && canvas.worldCamera != null) sb.Append("  camera=").Append(canvas.worldCamera.name);
@@ -216,7 +222,6 @@ namespace NorviMex.Example
             if (group != null) sb.Append("  alpha=").Append(group.alpha.ToString("0.##", CultureInfo.InvariantCulture));
             Image image = t.GetComponent<Image>();
             if (image != null && image.sprite != null) sb.Append("  sprite=").Append(image.sprite.name);
-            Renderer renderer = t.GetComponent<Renderer>();
             if (renderer != null && renderer.sharedMaterial?.mainTexture != null) sb.Append("  texture=").Append(renderer.sharedMaterial.mainTexture.name);
             if (renderer != null && renderer.sharedMaterial != null && renderer.sharedMaterial.shaderKeywords.Length > 0)
                 sb.Append("  keywords=").Append(string.Join(",", renderer.sharedMaterial.shaderKeywords));

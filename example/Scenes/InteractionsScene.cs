@@ -240,7 +240,7 @@ namespace NorviMex.Example
             return t;
         }
 
-        private static UnityEvent Event(object component, string field)
+        public static UnityEvent Event(object component, string field)
             => (UnityEvent)component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(component);
 
         private static void Log(UnityEvent unityEvent, string message) => unityEvent.AddListener(() => Debug.Log(message));
@@ -253,7 +253,8 @@ namespace NorviMex.Example
             string last = null;
             unityEvent.AddListener(value =>
             {
-                if (Format(value) != last) Debug.Log(message + " " + (last = Format(value)));
+                string text = Format(value);
+                if (text != last) Debug.Log(message + " " + (last = text));
             });
         }
 

@@ -38,7 +38,7 @@ namespace NorviMex.Example
         /// <summary>A prefab: an active object kept under an inactive holder, cloned with Instantiate.</summary>
         public static GameObject Prefab(string name)
         {
-            GameObject holder = GameObject.Find("[Prefabs]") ?? FindInactive("[Prefabs]");
+            GameObject holder = FindInactive("[Prefabs]");
             if (holder == null)
             {
                 holder = new GameObject("[Prefabs]");
