@@ -28,8 +28,6 @@ namespace UnityEngine.AddressableAssets
         private static readonly HttpClient s_Client = new HttpClient();
         private static readonly List<ContentCatalog> s_Catalogs = new List<ContentCatalog>();
 
-        public static IEnumerable<IResourceLocator> ResourceLocators => s_Catalogs;
-
         public static AsyncOperationHandle<IResourceLocator> LoadContentCatalogAsync(string catalogPath, bool autoReleaseHandle = true, string providerSuffix = null)
             => Start<IResourceLocator>(async op =>
             {
@@ -84,7 +82,7 @@ namespace UnityEngine.AddressableAssets
             => Start<long>(async op =>
             {
                 long size = 0;
-                foreach (ContentCatalog.Location location in Locate(key).Cast<ContentCatalog.Location>().Where(l => l.IsRemote && !File.Exists(CachePath(l))))
+                foreach (ContentCatalog.Location location in Missing(key))
                     size += await RemoteSize(location);
                 return size;
             });
@@ -93,7 +91,7 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<object> DownloadDependenciesAsync(object key, bool autoReleaseHandle = false)
             => Start<object>(async op =>
             {
-                var missing = Locate(key).Cast<ContentCatalog.Location>().Where(l => l.IsRemote && !File.Exists(CachePath(l))).Distinct().ToList();
+                var missing = Missing(key).Distinct().ToList();
                 foreach (ContentCatalog.Location location in missing) op.TotalBytes += await RemoteSize(location);
                 foreach (ContentCatalog.Location location in missing) await Download(location, op);
                 return null;
@@ -121,6 +119,10 @@ namespace UnityEngine.AddressableAssets
                 if (catalog.Locate(key, null, out IList<IResourceLocation> locations)) found.AddRange(locations);
             return found;
         }
+
+        // The key's remote files that are not in the cache yet.
+        private static IEnumerable<ContentCatalog.Location> Missing(object key)
+            => Locate(key).Cast<ContentCatalog.Location>().Where(l => l.IsRemote && !File.Exists(CachePath(l)));
 
         private static ContentCatalog.Location First(object key)
             => (ContentCatalog.Location)Locate(key).FirstOrDefault() ?? throw new InvalidOperationException("No location found for key '" + key + "'");

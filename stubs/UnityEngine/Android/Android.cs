@@ -24,9 +24,6 @@ namespace UnityEngine
         public T CallStatic<T>(string methodName, params object[] args) => throw OffDevice(methodName);
         public T Get<T>(string fieldName) => throw OffDevice(fieldName);
         public T GetStatic<T>(string fieldName) => throw OffDevice(fieldName);
-        public void Set<T>(string fieldName, T val) => throw OffDevice(fieldName);
-        public void SetStatic<T>(string fieldName, T val) => throw OffDevice(fieldName);
-        public IntPtr GetRawObject() => IntPtr.Zero;
         public void Dispose() { }
     }
 
@@ -34,27 +31,13 @@ namespace UnityEngine
     {
         public AndroidJavaClass(string className) => throw OffDevice(className);
     }
-
-    public class AndroidJavaProxy
-    {
-        public AndroidJavaProxy(string javaInterface) { }
-    }
 }
 
 namespace UnityEngine.Android
 {
     public struct Permission
     {
-        public const string Camera = "android.permission.CAMERA";
-        public const string Microphone = "android.permission.RECORD_AUDIO";
-        public const string FineLocation = "android.permission.ACCESS_FINE_LOCATION";
-        public const string CoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
-        public const string ExternalStorageRead = "android.permission.READ_EXTERNAL_STORAGE";
-        public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
-
         public static bool HasUserAuthorizedPermission(string permission) => true;
-
-        public static void RequestUserPermission(string permission) { }
 
         public static void RequestUserPermission(string permission, PermissionCallbacks callbacks) => callbacks?.Grant(permission);
     }

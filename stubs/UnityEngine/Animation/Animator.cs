@@ -1,5 +1,5 @@
-// Stand-in for Unity's Animator and AnimationCurve: the animator keeps its parameters and the triggers set
-// on it (nothing is animated); a curve evaluates its keys with Hermite interpolation, as Unity's does.
+// Stand-in for Unity's Animator and AnimationCurve: the animator keeps the trigger last set on it (nothing
+// is animated); a curve evaluates its keys with Hermite interpolation, as Unity's does.
 using System;
 using System.Collections.Generic;
 
@@ -7,36 +7,12 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        private readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
-        private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
-        private readonly HashSet<int> m_Triggers = new HashSet<int>();
-
-        public float speed { get; set; } = 1f;
-
         public static int StringToHash(string name) => name.GetHashCode();
 
         /// <summary>The trigger last set by name (the state the animator would go to next).</summary>
         public string lastTrigger { get; private set; }
 
-        public void SetTrigger(string name)
-        {
-            lastTrigger = name;
-            SetTrigger(StringToHash(name));
-        }
-        public void SetTrigger(int id) => m_Triggers.Add(id);
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => m_Triggers.Remove(id);
-
-        // As in Unity, GetBool also tells whether a trigger is set.
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => m_Triggers.Contains(id) || m_Bools.TryGetValue(id, out bool v) && v;
-        public void SetBool(string name, bool value) => m_Bools[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => m_Bools[id] = value;
-        public float GetFloat(string name) => m_Floats.TryGetValue(StringToHash(name), out float v) ? v : 0f;
-        public void SetFloat(string name, float value) => m_Floats[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => m_Floats[id] = value;
-        public int GetInteger(string name) => (int)GetFloat(name);
-        public void SetInteger(string name, int value) => SetFloat(name, value);
+        public void SetTrigger(string name) => lastTrigger = name;
     }
 
     [Serializable]
@@ -67,22 +43,8 @@ namespace UnityEngine
 
         public AnimationCurve(params Keyframe[] keys) { m_Keys.AddRange(keys); }
 
-        public Keyframe[] keys
-        {
-            get => m_Keys.ToArray();
-            set => m_Keys = new List<Keyframe>(value);
-        }
-
-        public int length => m_Keys.Count;
-
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
             => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
 
         public float Evaluate(float time)
         {

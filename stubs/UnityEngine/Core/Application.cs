@@ -46,22 +46,16 @@ namespace UnityEngine
         public static event Action quitting;
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
         public static bool isFocused => true;
-        public static bool runInBackground { get; set; } = true;
-        public static int targetFrameRate { get; set; } = -1;
 
         // The player settings of the build.
         public static string productName { get; set; } = "NorviMex";
         public static string companyName { get; set; } = "NorviMex";
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.norvimex.xyz";
-        public static string unityVersion => "2021.3.0f1";
 
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data");
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 
         public static string persistentDataPath
         {
@@ -124,8 +118,6 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
-
         // The laptop battery where the machine has one (0..1), else -1 as Unity reports on desktop.
         public static float batteryLevel
         {
@@ -153,10 +145,6 @@ namespace UnityEngine
         }
 
         public static string deviceName => Environment.MachineName;
-        public static string deviceModel => "PC";
         public static DeviceType deviceType => DeviceType.Desktop;
-        public static string operatingSystem => Environment.OSVersion.ToString();
-        public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-        public static int processorCount => Environment.ProcessorCount;
     }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
 
         /// <summary>The clip last started with PlayOneShot (what was heard last).</summary>
@@ -43,8 +42,6 @@ namespace UnityEngine
         }
 
         public void Stop() => m_Playing = false;
-
-        public void Pause() => m_Playing = false;
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 

@@ -87,8 +87,6 @@ namespace UnityEngine
         internal bool m_Started;
         internal bool m_OnEnableCalled;
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -136,12 +134,6 @@ namespace UnityEngine
                 yield return new WaitForSeconds(repeatRate);
             } while (true);
         }
-
-        public void CancelInvoke() => Coroutines.StopWhere(this, c => c.m_MethodName != null && c.m_MethodName.StartsWith("Invoke:"));
-
-        public void CancelInvoke(string methodName) => Coroutines.StopWhere(this, c => c.m_MethodName == "Invoke:" + methodName);
-
-        public bool IsInvoking(string methodName) => Coroutines.Any(this, c => c.m_MethodName == "Invoke:" + methodName);
 
         public static void print(object message) => Debug.Log(message);
     }

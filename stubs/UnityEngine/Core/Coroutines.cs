@@ -1,10 +1,9 @@
-// Stand-in for Unity's coroutines and yield instructions: null, WaitForSeconds(Realtime), WaitUntil/While,
+// Stand-in for Unity's coroutines and yield instructions: null, WaitForSeconds, WaitUntil,
 // WaitForEndOfFrame, WaitForFixedUpdate, a nested IEnumerator, a Coroutine, an AsyncOperation or a
 // CustomYieldInstruction, stepped by PlayerLoopStandIn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 
 namespace UnityEngine
@@ -48,26 +47,6 @@ namespace UnityEngine
         public override bool keepWaiting => !m_Predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-
-        public override bool keepWaiting => m_Predicate();
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly Stopwatch m_Watch = Stopwatch.StartNew();
-
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting => m_Watch.Elapsed.TotalSeconds < waitTime;
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private Action<AsyncOperation> m_Completed;
@@ -77,8 +56,6 @@ namespace UnityEngine
         public virtual float progress => isDone ? 1f : 0f;
 
         public int priority { get; set; }
-
-        public bool allowSceneActivation { get; set; } = true;
 
         public event Action<AsyncOperation> completed
         {
@@ -228,9 +205,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in s_Running.Where(c => ReferenceEquals(c.m_Owner, owner) && predicate(c)).ToArray()) Finish(c);
         }
-
-        internal static bool Any(MonoBehaviour owner, Func<Coroutine, bool> predicate)
-            => s_Running.Any(c => ReferenceEquals(c.m_Owner, owner) && predicate(c));
 
         internal static void Clear() => s_Running.Clear();
     }

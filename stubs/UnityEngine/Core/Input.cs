@@ -23,8 +23,6 @@ namespace UnityEngine
         private static readonly Dictionary<KeyCode, int> s_UpFrame = new Dictionary<KeyCode, int>();
 
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
-        public static bool anyKey => s_Held.Count > 0;
 
         /// <summary>The host's key press or release; seen by the scripts from the next frame.</summary>
         public static void SimulateKey(KeyCode key, bool down)
@@ -36,10 +34,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_DownFrame.TryGetValue(key, out int f) && f == Time.frameCount;
         public static bool GetKeyUp(KeyCode key) => s_UpFrame.TryGetValue(key, out int f) && f == Time.frameCount;
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => 0f;
 
         internal static void Reset()
         {

@@ -28,8 +28,6 @@ namespace UnityEngine
             set => m_Name = value;
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => m_InstanceID;
 
         public override int GetHashCode() => m_InstanceID;
@@ -142,19 +140,5 @@ namespace UnityEngine
                 found.AddRange(s_Live.Values.Where(o => o is ScriptableObject && type.IsInstanceOfType(o)).OrderByDescending(o => o.m_InstanceID));
             return found.ToArray();
         }
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 }

@@ -17,6 +17,7 @@ namespace UnityEngine
     public static class PlayerLoopStandIn
     {
         private static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, bool), MethodInfo> s_SentMessages = new Dictionary<(Type, string, bool), MethodInfo>();
         private static readonly List<(Object obj, float time)> s_DestroyQueue = new List<(Object, float)>();
         private static readonly Dictionary<string, Action> s_SceneBuilders = new Dictionary<string, Action>();
         private static readonly MainThreadContext s_Context = new MainThreadContext();
@@ -104,7 +105,7 @@ namespace UnityEngine
                 }
             Time.s_InFixed = true;
             foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled && mb.m_Started) Call(mb, "FixedUpdate");
-            if (Physics.autoSimulation) Physics.Simulate(Time.fixedDeltaTime);
+            Physics.Simulate(Time.fixedDeltaTime);
             Safe(() => FixedStep?.Invoke());
             Coroutines.Step(Coroutines.Phase.Fixed);
             Time.s_InFixed = false;
@@ -178,14 +179,15 @@ namespace UnityEngine
 
         // ---- scenes ----
 
-        internal static void RequestSceneLoad(string name, LoadSceneMode mode, AsyncOperation op)
+        internal static bool RequestSceneLoad(string name, LoadSceneMode mode, AsyncOperation op)
         {
             if (!s_SceneBuilders.ContainsKey(name))
             {
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
-                return;
+                return false;
             }
             s_PendingScene = (name, mode, op);
+            return true;
         }
 
         internal static bool HasScene(string name) => s_SceneBuilders.ContainsKey(name);
@@ -212,10 +214,7 @@ namespace UnityEngine
             var methods = new List<(RuntimeInitializeLoadType, MethodInfo)>();
             foreach (Assembly assembly in ScriptAssemblies())
             {
-                Type[] assemblyTypes;
-                try { assemblyTypes = assembly.GetTypes(); }
-                catch (ReflectionTypeLoadException e) { assemblyTypes = e.Types.Where(t => t != null).ToArray(); }
-                foreach (Type type in assemblyTypes)
+                foreach (Type type in TypesOf(assembly))
                     foreach (MethodInfo m in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         var attribute = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
@@ -249,6 +248,13 @@ namespace UnityEngine
                     catch (Exception) { }
                 }
             }
+        }
+
+        // An assembly's types; those that load when some of them don't.
+        internal static Type[] TypesOf(Assembly assembly)
+        {
+            try { return assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
         }
 
         private static void CallStatic(MethodInfo m)
@@ -287,12 +293,29 @@ namespace UnityEngine
         /// <summary>Calls a message that takes one argument (OnTriggerEnter, OnValidate-like hooks).</summary>
         public static void SendMessageTo(MonoBehaviour target, string methodName, object value)
         {
-            MethodInfo m = null;
-            for (Type t = target.GetType(); t != null && m == null; t = t.BaseType)
-                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == (value == null ? 0 : 1))
-                    ?? t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length <= 1);
+            var key = (target.GetType(), methodName, value == null);
+            if (!s_SentMessages.TryGetValue(key, out MethodInfo m))
+            {
+                // Per class from the target's own: the first method taking the argument (or none without one),
+                // else the first taking at most one.
+                for (Type t = target.GetType(); t != null && m == null; t = t.BaseType)
+                {
+                    MethodInfo loose = null;
+                    foreach (MethodInfo x in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (x.Name != methodName) continue;
+                        int count = x.GetParameters().Length;
+                        if (count == (value == null ? 0 : 1))
+                        {
+                            m = x;
+                            break;
+                        }
+                        if (loose == null && count <= 1) loose = x;
+                    }
+                    m = m ?? loose;
+                }
+                s_SentMessages[key] = m;
+            }
             if (m == null) return;
             try
             {

@@ -31,9 +31,9 @@ namespace UnityEngine
             }
         }
 
-        public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; Save(); }
-        public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value; Save(); }
+        public static void SetInt(string key, int value) { Store data = Data; Remove(data, key); data.ints[key] = value; Write(data); }
+        public static void SetFloat(string key, float value) { Store data = Data; Remove(data, key); data.floats[key] = value; Write(data); }
+        public static void SetString(string key, string value) { Store data = Data; Remove(data, key); data.strings[key] = value; Write(data); }
 
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Data.ints.TryGetValue(key, out int v) ? v : defaultValue;
@@ -42,19 +42,22 @@ namespace UnityEngine
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Data.strings.TryGetValue(key, out string v) ? v : defaultValue;
 
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-
-        public static void DeleteKey(string key) { Remove(key); Save(); }
-
-        public static void DeleteAll() { s_Store = new Store(); Save(); }
+        public static bool HasKey(string key)
+        {
+            Store data = Data;
+            return data.ints.ContainsKey(key) || data.floats.ContainsKey(key) || data.strings.ContainsKey(key);
+        }
 
         public static void Save() => File.WriteAllText(s_File ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Data));
 
-        private static void Remove(string key)
+        // Writes the store just taken from Data (s_File is its file).
+        private static void Write(Store data) => File.WriteAllText(s_File, JsonSerializer.Serialize(data));
+
+        private static void Remove(Store data, string key)
         {
-            Data.ints.Remove(key);
-            Data.floats.Remove(key);
-            Data.strings.Remove(key);
+            data.ints.Remove(key);
+            data.floats.Remove(key);
+            data.strings.Remove(key);
         }
     }
 }

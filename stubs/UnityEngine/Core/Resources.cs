@@ -73,18 +73,6 @@ namespace UnityEngine
             return request;
         }
 
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-            foreach (var key in s_Cache.Where(p => p.Value == assetToUnload).Select(p => p.Key).ToArray()) s_Cache.Remove(key);
-        }
-
         internal static void Reset()
         {
             s_Cache.Clear();
@@ -207,9 +195,7 @@ namespace UnityEngine
             if (s_Types.TryGetValue(name, out Type found)) return found;
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
             {
-                Type[] types;
-                try { types = assembly.GetTypes(); }
-                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                Type[] types = PlayerLoopStandIn.TypesOf(assembly);
                 found = types.FirstOrDefault(t => t.FullName == name) ?? types.FirstOrDefault(t => t.Name == name && typeof(Object).IsAssignableFrom(t));
                 if (found != null) break;
             }

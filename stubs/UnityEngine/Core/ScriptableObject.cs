@@ -15,8 +15,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public void SetDirty() { }
-
         internal void InitAsset()
         {
             PlayerLoopStandIn.Call(this, "Awake");

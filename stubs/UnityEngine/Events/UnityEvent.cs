@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEvent: runtime listeners, and persistent calls (a target and a method name, what
 // the inspector wires) that are copied with the object by Instantiate.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -24,20 +25,14 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
+        private static readonly ConcurrentDictionary<(Type, string, int, bool), MethodInfo> s_Methods = new ConcurrentDictionary<(Type, string, int, bool), MethodInfo>();
+
         [SerializeField] private List<PersistentCall> calls = new List<PersistentCall>();
         private readonly List<Delegate> m_Listeners = new List<Delegate>();
-
-        public int GetPersistentEventCount() => calls.Count;
-
-        public Object GetPersistentTarget(int index) => calls[index].target;
-
-        public string GetPersistentMethodName(int index) => calls[index].method;
 
         /// <summary>What the editor does when a call is wired in the inspector.</summary>
         public void AddPersistentCall(Object target, string method, string argument = null)
             => calls.Add(new PersistentCall { target = target, method = method, argument = argument });
-
-        public void RemoveAllListeners() => m_Listeners.Clear();
 
         protected void AddDelegate(Delegate d) => m_Listeners.Add(d);
 
@@ -63,8 +58,9 @@ namespace UnityEngine.Events
                             break;
                         }
                 if (m == null) continue;
-                object[] parameters = m.GetParameters().Length == 0 ? null
-                    : call.argument != null ? new[] { Convert(call.argument, m.GetParameters()[0].ParameterType) } : args;
+                ParameterInfo[] methodParameters = m.GetParameters();
+                object[] parameters = methodParameters.Length == 0 ? null
+                    : call.argument != null ? new[] { Convert(call.argument, methodParameters[0].ParameterType) } : args;
                 try { m.Invoke(target, parameters); }
                 catch (TargetInvocationException e) { throw e.InnerException; }
             }
@@ -73,9 +69,12 @@ namespace UnityEngine.Events
 
         private static MethodInfo FindMethod(Type type, string name, int argCount, bool hasArgument)
         {
+            var key = (type, name, argCount, hasArgument);
+            if (s_Methods.TryGetValue(key, out MethodInfo found)) return found;
             var candidates = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(x => x.Name == name).ToArray();
-            return candidates.FirstOrDefault(x => x.GetParameters().Length == (hasArgument ? 1 : argCount))
-                   ?? candidates.FirstOrDefault(x => x.GetParameters().Length == 0);
+            found = candidates.FirstOrDefault(x => x.GetParameters().Length == (hasArgument ? 1 : argCount))
+                    ?? candidates.FirstOrDefault(x => x.GetParameters().Length == 0);
+            return s_Methods[key] = found;
         }
 
         private static object Convert(string value, Type type)

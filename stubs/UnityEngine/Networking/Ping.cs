@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public Ping(string address)
         {
-            ip = address;
             if (address == "localhost" || (IPAddress.TryParse(address, out IPAddress parsed) && IPAddress.IsLoopback(parsed)))
             {
                 isDone = true;
@@ -16,7 +15,6 @@ namespace UnityEngine
             }
         }
 
-        public string ip { get; }
         public bool isDone { get; private set; }
         public int time { get; private set; } = -1;
 

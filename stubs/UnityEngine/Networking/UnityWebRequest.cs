@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -25,26 +24,21 @@ namespace UnityEngine.Networking
         }
 
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
         public const string kHttpVerbDELETE = "DELETE";
 
         private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = true }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
         private static readonly List<UnityWebRequest> s_InFlight = new List<UnityWebRequest>();
 
         private readonly Dictionary<string, string> m_RequestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        private Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
         private UnityWebRequestAsyncOperation m_Operation;
-        private Task<(long code, byte[] body, Dictionary<string, string> headers, string error, Result result)> m_Task;
+        private Task<(long code, byte[] body, string error, Result result)> m_Task;
         private CancellationTokenSource m_Cancel;
         private Result m_Result = Result.InProgress;
 
         public UnityWebRequest() { }
 
         public UnityWebRequest(string url) { this.url = url; }
-
-        public UnityWebRequest(Uri uri) : this(uri.AbsoluteUri) { }
 
         public UnityWebRequest(string url, string method) : this(url) { this.method = method; }
 
@@ -55,23 +49,14 @@ namespace UnityEngine.Networking
         }
 
         public string url { get; set; }
-        public Uri uri { get => new Uri(url); set => url = value.AbsoluteUri; }
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
         public bool useHttpContinue { get; set; } = true;
-        public bool chunkedTransfer { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public CertificateHandler certificateHandler { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool disposeCertificateHandlerOnDispose { get; set; } = true;
 
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public ulong downloadedBytes { get; private set; }
-        public ulong uploadedBytes { get; private set; }
 
         public bool isDone
         {
@@ -93,29 +78,20 @@ namespace UnityEngine.Networking
 
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
-        public float downloadProgress => isDone ? 1f : m_Task == null ? -1f : 0f;
-        public float uploadProgress => isDone ? 1f : m_Task == null ? -1f : 0f;
 
         public void SetRequestHeader(string name, string value) => m_RequestHeaders[name] = value;
-
-        public string GetRequestHeader(string name) => m_RequestHeaders.TryGetValue(name, out string v) ? v : null;
-
-        public string GetResponseHeader(string name)
-            => m_ResponseHeaders.FirstOrDefault(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
-
-        public Dictionary<string, string> GetResponseHeaders() => m_ResponseHeaders;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (m_Operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin sending the request again");
-            m_Operation = new UnityWebRequestAsyncOperation(this);
+            m_Operation = new UnityWebRequestAsyncOperation();
             m_Cancel = new CancellationTokenSource();
             if (timeout > 0) m_Cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
             HttpRequestMessage message;
             try { message = BuildMessage(); }
             catch (Exception e) when (e is UriFormatException || e is ArgumentException || e is InvalidOperationException)
             {
-                m_Task = Task.FromResult((0L, (byte[])null, new Dictionary<string, string>(), "Cannot resolve destination host", Result.ConnectionError));
+                m_Task = Task.FromResult((0L, (byte[])null, "Cannot resolve destination host", Result.ConnectionError));
                 s_InFlight.Add(this);
                 return m_Operation;
             }
@@ -143,29 +119,28 @@ namespace UnityEngine.Networking
             return message;
         }
 
-        private static async Task<(long, byte[], Dictionary<string, string>, string, Result)> Send(HttpRequestMessage message, CancellationToken token)
+        private static async Task<(long, byte[], string, Result)> Send(HttpRequestMessage message, CancellationToken token)
         {
             try
             {
                 using (HttpResponseMessage response = await s_Client.SendAsync(message, token).ConfigureAwait(false))
                 {
                     byte[] body = await response.Content.ReadAsByteArrayAsync(token).ConfigureAwait(false);
-                    var headers = response.Headers.Concat(response.Content.Headers).ToDictionary(h => h.Key, h => string.Join(", ", h.Value));
                     long code = (long)response.StatusCode;
                     if (code >= 400)
-                        return (code, body, headers, "HTTP/1.1 " + code + " " + response.ReasonPhrase, Result.ProtocolError);
-                    return (code, body, headers, null, Result.Success);
+                        return (code, body, "HTTP/1.1 " + code + " " + response.ReasonPhrase, Result.ProtocolError);
+                    return (code, body, null, Result.Success);
                 }
             }
             catch (OperationCanceledException)
             {
-                return (0L, null, new Dictionary<string, string>(), "Request timeout", Result.ConnectionError);
+                return (0L, null, "Request timeout", Result.ConnectionError);
             }
             catch (HttpRequestException e)
             {
                 string error = e.InnerException is System.Net.Sockets.SocketException socket && socket.SocketErrorCode == System.Net.Sockets.SocketError.HostNotFound
                     ? "Cannot resolve destination host" : "Cannot connect to destination host";
-                return (0L, null, new Dictionary<string, string>(), error, Result.ConnectionError);
+                return (0L, null, error, Result.ConnectionError);
             }
         }
 
@@ -176,12 +151,9 @@ namespace UnityEngine.Networking
             var answer = m_Task.Result;
             s_InFlight.Remove(this);
             responseCode = answer.code;
-            m_ResponseHeaders = answer.headers;
             error = answer.error;
-            uploadedBytes = (ulong)(uploadHandler?.data?.Length ?? 0);
             if (answer.body != null)
             {
-                downloadedBytes = (ulong)answer.body.Length;
                 if (downloadHandler != null && !downloadHandler.Receive(answer.body, answer.result == Result.Success))
                 {
                     error = downloadHandler.error;
@@ -217,21 +189,13 @@ namespace UnityEngine.Networking
 
         public void Dispose()
         {
-            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
-            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
-            if (disposeCertificateHandlerOnDispose) certificateHandler?.Dispose();
+            downloadHandler?.Dispose();
+            uploadHandler?.Dispose();
         }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 
         public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-
-        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData));
-
-        public static UnityWebRequest Put(string uri, byte[] bodyData)
-            => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
 
         // As Unity does, the string is URL-escaped and sent as a form.
         public static UnityWebRequest Post(string uri, string postData)
@@ -240,10 +204,6 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
                 new UploadHandlerRaw(data) { contentType = "application/x-www-form-urlencoded" });
         }
-
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-            => new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(formData.data) { contentType = formData.headers["Content-Type"] });
 
         public static UnityWebRequest Post(string uri, List<IMultipartFormSection> multipartFormSections)
         {
@@ -274,26 +234,11 @@ namespace UnityEngine.Networking
             Write("--" + b + "--\r\n");
             return stream.ToArray();
         }
-
-        public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
-
-        public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
-
-        public UnityWebRequest webRequest { get; }
-
-        public override float progress => webRequest.downloadProgress < 0f ? 0f : webRequest.downloadProgress;
-    }
-
-    public class CertificateHandler : IDisposable
-    {
-        protected virtual bool ValidateCertificate(byte[] certificateData) => false;
-
-        public void Dispose() { }
+        internal UnityWebRequestAsyncOperation() { }
     }
 
     public class DownloadHandler : IDisposable
@@ -329,10 +274,6 @@ namespace UnityEngine.Networking
         private readonly string m_Path;
 
         public DownloadHandlerFile(string path) { m_Path = path; }
-
-        public DownloadHandlerFile(string path, bool append) : this(path) { }
-
-        public bool removeFileOnAbort { get; set; }
 
         protected override bool Process(byte[] body, bool success)
         {
@@ -401,23 +342,6 @@ namespace UnityEngine.Networking
         string contentType { get; }
     }
 
-    public class MultipartFormDataSection : IMultipartFormSection
-    {
-        public MultipartFormDataSection(string name, string data) : this(name, Encoding.UTF8.GetBytes(data), null) { }
-
-        public MultipartFormDataSection(string name, byte[] data, string contentType)
-        {
-            sectionName = name;
-            sectionData = data;
-            this.contentType = contentType;
-        }
-
-        public string sectionName { get; }
-        public byte[] sectionData { get; }
-        public string fileName => null;
-        public string contentType { get; }
-    }
-
     public class MultipartFormFileSection : IMultipartFormSection
     {
         public MultipartFormFileSection(string name, byte[] data, string fileName, string contentType)
@@ -432,26 +356,5 @@ namespace UnityEngine.Networking
         public byte[] sectionData { get; }
         public string fileName { get; }
         public string contentType { get; }
-    }
-}
-
-namespace UnityEngine
-{
-    public class WWWForm
-    {
-        private readonly List<Networking.IMultipartFormSection> m_Sections = new List<Networking.IMultipartFormSection>();
-        private readonly byte[] m_Boundary = Networking.UnityWebRequest.GenerateBoundary();
-
-        public void AddField(string fieldName, string value) => m_Sections.Add(new Networking.MultipartFormDataSection(fieldName, value));
-
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-            => m_Sections.Add(new Networking.MultipartFormFileSection(fieldName, contents, fileName ?? fieldName + ".dat", mimeType));
-
-        public Dictionary<string, string> headers
-            => new Dictionary<string, string> { { "Content-Type", "multipart/form-data; boundary=\"" + Encoding.UTF8.GetString(m_Boundary) + "\"" } };
-
-        public byte[] data => Networking.UnityWebRequest.SerializeFormSections(m_Sections, m_Boundary);
     }
 }

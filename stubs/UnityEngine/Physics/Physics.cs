@@ -16,21 +16,12 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        private static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
         [SerializeField] private int m_Mask;
 
         public int value { get => m_Mask; set => m_Mask = value; }
 
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
-
-        public static int NameToLayer(string layerName) => Array.IndexOf(s_Names, layerName);
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Length ? s_Names[layer] : "";
-
-        public static int GetMask(params string[] layerNames)
-            => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | 1 << l);
     }
 
     public struct Bounds
@@ -43,12 +34,8 @@ namespace UnityEngine
 
         public Vector3 center { get; set; }
         public Vector3 extents { get; set; }
-        public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
-
-        public bool Contains(Vector3 point)
-            => point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y && point.z >= min.z && point.z <= max.z;
 
         public bool Intersects(Bounds other)
             => min.x <= other.max.x && max.x >= other.min.x && min.y <= other.max.y && max.y >= other.min.y && min.z <= other.max.z && max.z >= other.min.z;
@@ -71,17 +58,13 @@ namespace UnityEngine
 
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public class Collider : Component
@@ -91,7 +74,6 @@ namespace UnityEngine
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
         internal bool IsLive => m_Enabled && !m_Destroyed && gameObject.activeInHierarchy;
@@ -99,15 +81,14 @@ namespace UnityEngine
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
-            if (!IsLive || !Intersect(ray, out float distance, out Vector3 normal) || distance > maxDistance) return false;
-            hitInfo = new RaycastHit { point = ray.GetPoint(distance), normal = normal, distance = distance, collider = this };
+            if (!IsLive || !Intersect(ray, out float distance) || distance > maxDistance) return false;
+            hitInfo = new RaycastHit { distance = distance, collider = this };
             return true;
         }
 
-        internal virtual bool Intersect(Ray ray, out float distance, out Vector3 normal)
+        internal virtual bool Intersect(Ray ray, out float distance)
         {
             distance = 0f;
-            normal = Vector3.zero;
             return false;
         }
 
@@ -135,15 +116,13 @@ namespace UnityEngine
         }
 
         // Slab test in the box's own space.
-        internal override bool Intersect(Ray ray, out float distance, out Vector3 normal)
+        internal override bool Intersect(Ray ray, out float distance)
         {
             distance = 0f;
-            normal = Vector3.zero;
             Vector3 o = transform.InverseTransformPoint(ray.origin) - m_Center;
             Vector3 d = transform.InverseTransformVector(ray.direction);
             Vector3 e = m_Size * 0.5f;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
-            int axis = -1;
             for (int i = 0; i < 3; i++)
             {
                 if (Mathf.Abs(d[i]) < 1E-8f)
@@ -153,18 +132,12 @@ namespace UnityEngine
                 }
                 float t1 = (-e[i] - o[i]) / d[i], t2 = (e[i] - o[i]) / d[i];
                 if (t1 > t2) (t1, t2) = (t2, t1);
-                if (t1 > near) { near = t1; axis = i; }
+                if (t1 > near) near = t1;
                 far = Mathf.Min(far, t2);
                 if (near > far) return false;
             }
             if (far < 0f) return false;
             distance = Mathf.Max(near, 0f);
-            if (axis >= 0)
-            {
-                Vector3 local = Vector3.zero;
-                local[axis] = d[axis] > 0f ? -1f : 1f;
-                normal = transform.TransformDirection(local).normalized;
-            }
             return true;
         }
 
@@ -198,10 +171,9 @@ namespace UnityEngine
 
         public override Bounds bounds => new Bounds(WorldCenter, Vector3.one * WorldRadius * 2f);
 
-        internal override bool Intersect(Ray ray, out float distance, out Vector3 normal)
+        internal override bool Intersect(Ray ray, out float distance)
         {
             distance = 0f;
-            normal = Vector3.zero;
             Vector3 m = ray.origin - WorldCenter;
             float r = WorldRadius;
             float b = Vector3.Dot(m, ray.direction), c = m.sqrMagnitude - r * r;
@@ -209,62 +181,41 @@ namespace UnityEngine
             float disc = b * b - c;
             if (disc < 0f) return false;
             distance = Mathf.Max(-b - Mathf.Sqrt(disc), 0f);
-            normal = (ray.GetPoint(distance) - WorldCenter).normalized;
             return true;
         }
 
         public override Vector3 ClosestPoint(Vector3 position)
         {
-            Vector3 offset = position - WorldCenter;
-            return offset.magnitude <= WorldRadius ? position : WorldCenter + offset.normalized * WorldRadius;
+            Vector3 worldCenter = WorldCenter;
+            float worldRadius = WorldRadius;
+            Vector3 offset = position - worldCenter;
+            return offset.magnitude <= worldRadius ? position : worldCenter + offset.normalized * worldRadius;
         }
-    }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
     }
 
     public static class Physics
     {
         private static HashSet<(Collider, Collider)> s_Overlaps = new HashSet<(Collider, Collider)>();
 
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool autoSimulation { get; set; } = true;
         public const int DefaultRaycastLayers = -5;
 
+        /// <summary>The nearest collider the ray crosses (the first found among equally near ones).</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            RaycastHit[] hits = RaycastAll(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction);
-            hitInfo = hits.FirstOrDefault();
-            return hits.Length > 0;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-
-        /// <summary>Every collider the ray crosses, nearest first.</summary>
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            bool triggers = queryTriggerInteraction == QueryTriggerInteraction.Collide || queryTriggerInteraction == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
-            var hits = new List<RaycastHit>();
+            var ray = new Ray(origin, direction);
+            bool triggers = queryTriggerInteraction == QueryTriggerInteraction.Collide || queryTriggerInteraction == QueryTriggerInteraction.UseGlobal;
+            bool found = false;
+            hitInfo = default;
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
                 if ((layerMask & 1 << c.gameObject.layer) == 0 || c.isTrigger && !triggers) continue;
-                if (c.Raycast(ray, out RaycastHit hit, maxDistance)) hits.Add(hit);
+                if (c.Raycast(ray, out RaycastHit hit, maxDistance) && (!found || hit.distance < hitInfo.distance))
+                {
+                    hitInfo = hit;
+                    found = true;
+                }
             }
-            return hits.OrderBy(h => h.distance).ToArray();
+            return found;
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -275,9 +226,16 @@ namespace UnityEngine
         {
             if (a is SphereCollider sa && b is SphereCollider sb)
                 return (sa.WorldCenter - sb.WorldCenter).magnitude <= sa.WorldRadius + sb.WorldRadius;
-            if (a is SphereCollider s1) return (b.ClosestPoint(s1.WorldCenter) - s1.WorldCenter).magnitude <= s1.WorldRadius;
-            if (b is SphereCollider s2) return (a.ClosestPoint(s2.WorldCenter) - s2.WorldCenter).magnitude <= s2.WorldRadius;
+            if (a is SphereCollider s1) return Touches(s1, b);
+            if (b is SphereCollider s2) return Touches(s2, a);
             return a.bounds.Intersects(b.bounds);
+        }
+
+        // A sphere and another collider: the other's point closest to the sphere's centre is within its radius.
+        private static bool Touches(SphereCollider sphere, Collider other)
+        {
+            Vector3 center = sphere.WorldCenter;
+            return (other.ClosestPoint(center) - center).magnitude <= sphere.WorldRadius;
         }
 
         public static void Simulate(float step)
@@ -302,15 +260,11 @@ namespace UnityEngine
             Notify(pair.b, pair.a, message);
         }
 
-        // The message goes to the collider's object and, when it differs, to its rigidbody's object.
+        // The message goes to the collider's object.
         private static void Notify(Collider self, Collider other, string message)
         {
-            var targets = new List<GameObject> { self.gameObject };
-            Rigidbody body = self.attachedRigidbody;
-            if (body != null && body.gameObject != self.gameObject) targets.Add(body.gameObject);
-            foreach (GameObject go in targets)
-                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-                    if (mb.isActiveAndEnabled) PlayerLoopStandIn.SendMessageTo(mb, message, other);
+            foreach (MonoBehaviour mb in self.gameObject.GetComponents<MonoBehaviour>())
+                if (mb.isActiveAndEnabled) PlayerLoopStandIn.SendMessageTo(mb, message, other);
         }
 
         internal static void Reset() => s_Overlaps.Clear();

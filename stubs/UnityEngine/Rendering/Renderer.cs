@@ -53,29 +53,12 @@ namespace UnityEngine
     {
         [SerializeField] private Vector3[] m_Positions = new Vector3[0];
 
-        public bool useWorldSpace { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-
-        public int positionCount
-        {
-            get => m_Positions.Length;
-            set => System.Array.Resize(ref m_Positions, value);
-        }
-
-        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
 
         public Vector3 GetPosition(int index) => m_Positions[index];
 
         public void SetPositions(Vector3[] positions) => m_Positions = (Vector3[])positions.Clone();
-
-        public int GetPositions(Vector3[] positions)
-        {
-            System.Array.Copy(m_Positions, positions, System.Math.Min(positions.Length, m_Positions.Length));
-            return m_Positions.Length;
-        }
     }
 
     // A mesh asset: only its name matters here, nothing is drawn.

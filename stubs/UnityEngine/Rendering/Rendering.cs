@@ -13,12 +13,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        private static int s_Level;
-
-        public static string[] names => new[] { "Default" };
-        public static int GetQualityLevel() => s_Level;
-        public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_Level = index;
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 
         public static Rendering.RenderPipelineAsset renderPipeline { get; set; }
         public static int masterTextureLimit { get; set; }
@@ -58,7 +53,6 @@ namespace UnityEngine
         private static readonly Dictionary<int, float> s_GlobalFloats = new Dictionary<int, float>();
 
         public int maximumLOD { get; set; } = -1;
-        public static int globalMaximumLOD { get; set; } = int.MaxValue;
 
         // Every shader the project names exists here; each name gives one shared object.
         public static Shader Find(string name)
@@ -77,10 +71,7 @@ namespace UnityEngine
         public static void DisableKeyword(string keyword) => s_GlobalKeywords.Remove(keyword);
         public static bool IsKeywordEnabled(string keyword) => s_GlobalKeywords.Contains(keyword);
         public static void SetGlobalFloat(string name, float value) => s_GlobalFloats[PropertyToID(name)] = value;
-        public static void SetGlobalFloat(int nameID, float value) => s_GlobalFloats[nameID] = value;
         public static float GetGlobalFloat(string name) => s_GlobalFloats.TryGetValue(PropertyToID(name), out float v) ? v : 0f;
-        public static void SetGlobalInt(string name, int value) => SetGlobalFloat(name, value);
-        public static int GetGlobalInt(string name) => (int)GetGlobalFloat(name);
     }
 
     public class Material : Object
@@ -105,14 +96,10 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = 2000;
         public string[] shaderKeywords { get => new List<string>(m_Keywords).ToArray(); set { m_Keywords.Clear(); m_Keywords.UnionWith(value); } }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-
-        public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
-        public bool HasProperty(int nameID) => m_Floats.ContainsKey(nameID) || m_Colors.ContainsKey(nameID) || m_Vectors.ContainsKey(nameID) || m_Textures.ContainsKey(nameID);
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => m_Floats[nameID] = value;
@@ -120,13 +107,11 @@ namespace UnityEngine
         public float GetFloat(int nameID) => m_Floats.TryGetValue(nameID, out float v) ? v : 0f;
         public void SetInt(string name, int value) => SetFloat(name, value);
         public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-        public int GetInt(string name) => (int)GetFloat(name);
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => m_Colors[nameID] = value;
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => m_Colors.TryGetValue(nameID, out Color v) ? v : Color.white;
         public void SetVector(string name, Vector4 value) => m_Vectors[Shader.PropertyToID(name)] = value;
-        public Vector4 GetVector(string name) => m_Vectors.TryGetValue(Shader.PropertyToID(name), out Vector4 v) ? v : Vector4.zero;
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => m_Textures[nameID] = value;
         public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));

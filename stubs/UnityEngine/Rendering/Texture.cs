@@ -10,21 +10,11 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public enum TextureFormat
-    {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
-    }
-
     public class Texture2D : Texture
     {
         private byte[] m_Data = new byte[0];
 
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
         internal static Texture2D FromFile(string file)
         {
@@ -62,8 +52,6 @@ namespace UnityEngine
         public byte[] EncodeToPNG() => m_Data;
 
         public void LoadRawTextureData(byte[] data) => m_Data = data;
-
-        public void Apply() { }
     }
 
     public class Sprite : Object
@@ -74,7 +62,5 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
             => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
     }
 }

@@ -34,7 +34,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public TObject Result => m_Operation.Result;
         public AsyncOperationStatus Status => m_Operation.Status;
         public bool IsDone => m_Operation.Status != AsyncOperationStatus.None;
-        public Exception OperationException => m_Operation.Exception;
         public float PercentComplete => IsDone ? 1f : GetDownloadStatus().Percent;
 
         public bool IsValid() => m_Operation != null && !m_Operation.Released;

@@ -61,8 +61,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { currentInputModule = null; }
 
         public BaseInputModule currentInputModule { get; }
-
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
@@ -75,9 +73,6 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
         public Vector2 scrollDelta { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; } = 1;
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerEnter { get; set; }
     }
 }
 

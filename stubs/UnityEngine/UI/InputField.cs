@@ -9,7 +9,6 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
-        public enum LineType { SingleLine = 0, MultiLineSubmit = 1, MultiLineNewline = 2 }
 
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
@@ -20,9 +19,7 @@ namespace UnityEngine.UI
         [SerializeField] protected Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] private ContentType m_ContentType;
-        [SerializeField] private LineType m_LineType;
         [SerializeField] private int m_CharacterLimit;
-        [SerializeField] private bool m_ReadOnly;
         [SerializeField] protected string m_Text = "";
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
@@ -32,11 +29,9 @@ namespace UnityEngine.UI
         public Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
         public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
-        public LineType lineType { get => m_LineType; set => m_LineType = value; }
         public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
-        public bool readOnly { get => m_ReadOnly; set => m_ReadOnly = value; }
         public bool isFocused => m_Focused;
-        public bool multiLine => m_LineType != LineType.SingleLine;
+        public bool multiLine => false;
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
@@ -89,7 +84,7 @@ namespace UnityEngine.UI
 
         public void ActivateInputField()
         {
-            if (m_ReadOnly || !IsInteractable()) return;
+            if (!IsInteractable()) return;
             m_Focused = true;
             m_CaretPosition = m_Text.Length;
         }

@@ -149,16 +149,7 @@ namespace UnityEngine.UI
                 }
         }
 
-        public bool AnyTogglesOn() => m_Toggles.Any(t => t.isOn);
-
         public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t.isOn);
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            foreach (Toggle t in m_Toggles.ToArray())
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-        }
     }
 
     public class Slider : Selectable
@@ -212,11 +203,9 @@ namespace UnityEngine.UI
         [SerializeField] private float m_FillAmount = 1f;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_Sprite; set => m_Sprite = value; }
         public Type type { get => m_Type; set => m_Type = value; }
         public FillMethod fillMethod { get => m_FillMethod; set => m_FillMethod = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool preserveAspect { get; set; }
         public bool fillClockwise { get; set; } = true;
         public int fillOrigin { get; set; }
     }
@@ -241,14 +230,10 @@ namespace UnityEngine.UI
         [Serializable]
         public class DropdownEvent : UnityEvent<int> { }
 
-        [SerializeField] private Text m_CaptionText;
-        [SerializeField] private Image m_CaptionImage;
+        [SerializeField] private Text m_CaptionText = null;
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private int m_Value;
         public DropdownEvent onValueChanged = new DropdownEvent();
-
-        public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get => m_CaptionImage; set { m_CaptionImage = value; RefreshShownValue(); } }
 
         public List<OptionData> options
         {
@@ -291,7 +276,6 @@ namespace UnityEngine.UI
         {
             OptionData shown = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : new OptionData();
             if (m_CaptionText != null) m_CaptionText.text = shown.text ?? "";
-            if (m_CaptionImage != null) m_CaptionImage.sprite = shown.image;
         }
 
         // A click picks the next option here, as choosing in the opened list would.
@@ -313,6 +297,5 @@ namespace UnityEngine
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
-        public bool ignoreParentGroups { get; set; }
     }
 }

@@ -26,17 +26,10 @@ namespace UnityEngine.UI
         public virtual Material material { get; set; }
 
         public virtual Material materialForRendering => material;
-
-        public virtual void SetAllDirty() { }
-
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => m_Color.a = alpha;
-
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => m_Color = targetColor;
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Text : MaskableGraphic
@@ -64,12 +57,6 @@ namespace UnityEngine.UI
             get => m_Alignment;
             set => m_Alignment = value;
         }
-
-        public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public float preferredWidth => m_Text.Length * m_FontSize * 0.5f;
-        public float preferredHeight => m_FontSize * (1 + m_Text.Split('\n').Length - 1);
     }
 }
 
@@ -80,11 +67,6 @@ namespace UnityEngine
         UpperLeft = 0, UpperCenter = 1, UpperRight = 2,
         MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5,
         LowerLeft = 6, LowerCenter = 7, LowerRight = 8
-    }
-
-    public enum FontStyle
-    {
-        Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3
     }
 }
 

@@ -35,43 +35,43 @@ namespace UnityEngine.XR
     public struct InputDevice
     {
         private readonly XRNode m_Node;
-        private readonly bool m_Found;
 
         internal InputDevice(XRNode node)
         {
             m_Node = node;
-            m_Found = true;
         }
 
-        public bool isValid => m_Found && InputDevices.s_Devices.ContainsKey(m_Node);
+        public bool isValid => InputDevices.s_Devices.ContainsKey(m_Node);
 
         public string name => isValid ? "StandIn " + m_Node : null;
 
         public bool TryGetFeatureValue(InputFeatureUsage<bool> usage, out bool value)
         {
             value = false;
-            if (!isValid) return false;
-            InputDevices.s_Devices[m_Node].buttons.TryGetValue(usage.name, out value);
+            if (!InputDevices.s_Devices.TryGetValue(m_Node, out InputDevices.DeviceState device)) return false;
+            device.buttons.TryGetValue(usage.name, out value);
             return true;
         }
 
         /// <summary>The pose in the tracking space (the play area's own space).</summary>
         public bool TryGetFeatureValue(InputFeatureUsage<Vector3> usage, out Vector3 value)
         {
-            value = isValid ? InputDevices.s_Devices[m_Node].position : Vector3.zero;
-            return isValid;
+            bool found = InputDevices.s_Devices.TryGetValue(m_Node, out InputDevices.DeviceState device);
+            value = found ? device.position : Vector3.zero;
+            return found;
         }
 
         public bool TryGetFeatureValue(InputFeatureUsage<Quaternion> usage, out Quaternion value)
         {
-            value = isValid ? InputDevices.s_Devices[m_Node].rotation : Quaternion.identity;
-            return isValid;
+            bool found = InputDevices.s_Devices.TryGetValue(m_Node, out InputDevices.DeviceState device);
+            value = found ? device.rotation : Quaternion.identity;
+            return found;
         }
 
         public bool SendHapticImpulse(uint channel, float amplitude, float duration = 1f)
         {
-            if (!isValid) return false;
-            InputDevices.s_Devices[m_Node].haptic = (amplitude, Time.time + duration);
+            if (!InputDevices.s_Devices.TryGetValue(m_Node, out InputDevices.DeviceState device)) return false;
+            device.haptic = (amplitude, Time.time + duration);
             return true;
         }
     }
