@@ -48,7 +48,7 @@ namespace UnityEngine
             return data.ints.ContainsKey(key) || data.floats.ContainsKey(key) || data.strings.ContainsKey(key);
         }
 
-        public static void Save() => File.WriteAllText(s_File ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Data));
+        public static void Save() => Write(Data);
 
         // Writes the store just taken from Data (s_File is its file).
         private static void Write(Store data) => File.WriteAllText(s_File, JsonSerializer.Serialize(data));

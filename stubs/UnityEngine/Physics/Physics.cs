@@ -203,7 +203,7 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             var ray = new Ray(origin, direction);
-            bool triggers = queryTriggerInteraction == QueryTriggerInteraction.Collide || queryTriggerInteraction == QueryTriggerInteraction.UseGlobal;
+            bool triggers = queryTriggerInteraction != QueryTriggerInteraction.Ignore;
             bool found = false;
             hitInfo = default;
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
