@@ -1,3 +1,4 @@
+using NorviMex.Tools.Core.AddSystem;
 using NorviMex.Tools.UI;
 using UnityEngine;
 
@@ -10,7 +11,8 @@ namespace NorviMex.Example
         /// overlay and VR UI sets, each the view ImmersiveUI/UISet: loading screen and warning, header, popups, main menu
         /// with its language choice and updater, in-game menu), the scene's beacon (Launcher), the tooltip, and the
         /// scene's start event that sets the platform (Android: the VR UI). An in-game menu listener (id 1, "Back to
-        /// the start") sits on the StartPoint.
+        /// the start") sits on the StartPoint. The main menu's Start is heard by a CYDATOOnStartEvent that loads the menu's
+        /// level scenes by address (Hall, fallback Workshop).
         /// </summary>
         private static void BuildLauncherUI(GameObject startPoint)
         {
@@ -48,6 +50,10 @@ namespace NorviMex.Example
             CYDATO_InGameButtonListener backToStart = startPoint.AddComponent<CYDATO_InGameButtonListener>();
             backToStart.id = 1;
             backToStart.onTriggered.AddPersistentCall(startPoint, "Teleport");
+
+            GameObject levels = Create("LevelLoader");
+            JsonUtility.FromJsonOverwrite("{\"_addressableName\": \"Hall\", \"_fallbackAddressableNames\": [\"Workshop\"]}", levels.AddComponent<LoadSceneByAddress>());
+            levels.AddComponent<CYDATOOnStartEvent>().onStartClic.AddPersistentCall(levels, nameof(LoadSceneByAddress.Load));
         }
 
         private static Transform UISet(string name, GameObject parent)

@@ -190,14 +190,26 @@ namespace NorviMex.Tests
         }
 
         [Fact]
-        public void ErrorCheckerChecksItsErrorOnStart()
+        public void ErrorCheckerChecksItsErrorOnStartAndTheWebsiteIsTheBackEndsPing()
         {
             using (var site = new LocalServer(200))
+            using (var backend = new NorviMex.Backend.BackendServer(NorviMex.Backend.BackendServer.FreePort()))
             {
+                backend.Start();
                 Checkable<ErrorCheckImmersiveBackend>("ImmersiveBackend", "{\"WEBSITE\":\"" + site.Url + "\"}");
-                Checkable<ErrorCheckWebsite>("Website", "{\"website\":\"" + site.Url + "\"}");
+                var website = Checkable<ErrorCheckWebsite>("Website");
+                JsonUtility.FromJsonOverwrite(JsonUtility.ToJson(website).Replace(":5080/", ":" + backend.Port + "/"), website); // the asset's route on this back end
                 Start("errors");
                 Assert.Equal("ex-001", Panel("Title"));
+
+                bool? unreachable = null;
+                Host.Find<ErrorChecker>("CheckWebsite").IsErrorExisting(r => unreachable = r);
+                RunUntil(() => unreachable.HasValue);
+                Assert.False(unreachable.Value);
+                backend.Dispose();
+                Host.Find<ErrorChecker>("CheckWebsite").IsErrorExisting();
+                Host.Click("Continue");
+                RunUntil(() => Panel("Title") == "EX-001");
             }
         }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using NorviMex.Example;
 using NorviMex.Sauron.Database;
+using NorviMex.Tools.Core.AddSystem;
 using NorviMex.Tools.Localization;
 using NorviMex.Tools.UI;
 using UnityEngine;
@@ -149,6 +150,17 @@ namespace NorviMex.Tests
             Assert.True(Shown("expert"));
             Host.Type("password", "guess");
             Assert.False(Shown("expert"));
+        }
+
+        [Fact]
+        public void StartLoadsTheMenusLevelScenesWhichStayBehindTheLicenceCheck()
+        {
+            StartLauncher();
+            Beacon(BeaconType.MainMenu);
+            bool failed = false;
+            Host.Find<LoadSceneByAddress>("LevelLoader").OnFailed.AddListener(() => failed = true);
+            Host.Click("Start");
+            RunUntil(() => failed); // no catalog is loaded before the licence check passes
         }
 
         [Fact]
