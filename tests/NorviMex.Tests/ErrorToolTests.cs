@@ -202,10 +202,7 @@ namespace NorviMex.Tests
                 Start("errors");
                 Assert.Equal("ex-001", Panel("Title"));
 
-                bool? unreachable = null;
-                Host.Find<ErrorChecker>("CheckWebsite").IsErrorExisting(r => unreachable = r);
-                RunUntil(() => unreachable.HasValue);
-                Assert.False(unreachable.Value);
+                Assert.False(Check(website));
                 backend.Dispose();
                 Host.Find<ErrorChecker>("CheckWebsite").IsErrorExisting();
                 Host.Click("Continue");
