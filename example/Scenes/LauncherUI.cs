@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using NorviMex.Tools.Core.AddSystem;
 using NorviMex.Tools.UI;
 using UnityEngine;
@@ -52,7 +53,9 @@ namespace NorviMex.Example
             backToStart.onTriggered.AddPersistentCall(startPoint, "Teleport");
 
             GameObject levels = Create("LevelLoader");
-            JsonUtility.FromJsonOverwrite("{\"_addressableName\": \"Hall\", \"_fallbackAddressableNames\": [\"Workshop\"]}", levels.AddComponent<LoadSceneByAddress>());
+            LoadSceneByAddress loader = levels.AddComponent<LoadSceneByAddress>();
+            SetField(loader, "_addressableName", "Hall");
+            SetField(loader, "_fallbackAddressableNames", new List<string> { "Workshop" });
             levels.AddComponent<CYDATOOnStartEvent>().onStartClic.AddPersistentCall(levels, nameof(LoadSceneByAddress.Load));
         }
 
