@@ -101,7 +101,6 @@ public class DefaultPanel : MonoBehaviour
         if (delay > 0) { yield return new WaitForSeconds(delay); }
 
         IsVisible = visibility;
-        OnVisibilityChanged();
 
         this.group.interactable = visibility;
         this.group.blocksRaycasts = visibility;

@@ -123,7 +123,7 @@ public class DeviceInfoUI : MonoBehaviour
                 DisplayOnlineStatus(isOnline, ping);
                 SetUrgentRecheck();
             }
-            else if (immersiveCheckFailedCount == 1)
+            else if (immersiveCheckFailedCount == 2)
             {
                 SetUrgentRecheck();
             }

@@ -26,6 +26,11 @@ public class Header : MonoBehaviour
         RefreshLoca();
     }
 
+    private void OnDestroy()
+    {
+        LanguageManager.LanguageChanged -= RefreshLoca;
+    }
+
     protected void RefreshLoca()
     {
         if (_quitAppText != null)

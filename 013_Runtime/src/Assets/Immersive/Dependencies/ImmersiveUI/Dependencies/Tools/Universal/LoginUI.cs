@@ -11,6 +11,7 @@ public class LoginUI : DefaultPanel
     public const string ACCOUNT_REGISTER_URL = "https://norvimex.example/register";
     
     public Text outputMessage;
+    protected Color _outputMessageColor;
     public InputField inputMail;
     public InputField inputPassword;
     
@@ -30,6 +31,7 @@ public class LoginUI : DefaultPanel
     private void Start()
     {
         outputMessage.text = "";
+        _outputMessageColor = outputMessage.color;
         inputPassword.text = "";
 
         SetActiveWaitingScreen(true);
@@ -121,9 +123,16 @@ public class LoginUI : DefaultPanel
         }
     }
 
+    private void OnDestroy()
+    {
+        LanguageManager.LanguageChanged -= RefreshLoca;
+        AppLicense.OnDeviceIDChanged -= RefreshLoca;
+    }
+
     public void OnClickLogin()
     {
         outputMessage.text = "";
+        outputMessage.color = _outputMessageColor;
 
         string mail = inputMail.text.Trim();
         inputMail.SetTextWithoutNotify(mail);
