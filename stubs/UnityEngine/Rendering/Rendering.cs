@@ -24,6 +24,7 @@ namespace UnityEngine
         public static bool streamingMipmapsActive { get; set; }
         public static bool streamingMipmapsAddAllCameras { get; set; }
         public static float streamingMipmapsMemoryBudget { get; set; }
+        public static int streamingMipmapsRenderersPerFrame { get; set; }
         public static int streamingMipmapsMaxLevelReduction { get; set; }
         public static int streamingMipmapsMaxFileIORequests { get; set; }
         public static ShadowmaskMode shadowmaskMode { get; set; }

@@ -150,6 +150,7 @@ namespace NorviMex.Tools.DeviceSwitcher
             QualitySettings.streamingMipmapsActive = TextureStreaming;
             QualitySettings.streamingMipmapsAddAllCameras = AddAllCameras;
             QualitySettings.streamingMipmapsMemoryBudget = MemoryBudget;
+            QualitySettings.streamingMipmapsRenderersPerFrame = RenderersPerFrame;
             QualitySettings.streamingMipmapsMaxLevelReduction = MaxLevelReduction;
             QualitySettings.streamingMipmapsMaxFileIORequests = MaxIORequests;
 
