@@ -246,11 +246,14 @@ namespace NorviMex.Tests
             Assert.Equal(Path.GetDirectoryName(Application.dataPath), installed[0].installationPath);
 
             bool? update = null, uninstalled = null;
+            RequestError notInstalled = null;
             ProductLauncher.CheckSelfUpdate(u => update = u);
             ProductLauncher.UninstallProduct(51, ok => uninstalled = ok);
-            RunUntil(() => update.HasValue && uninstalled.HasValue);
+            ProductLauncher.InstallProduct(999, p => Assert.Fail("the back end has no product 999"), e => notInstalled = e);
+            RunUntil(() => update.HasValue && uninstalled.HasValue && notInstalled != null);
             Assert.True(update); // 1.0.0 here, 1.2.0.7 on the back end
             Assert.False(uninstalled);
+            Assert.Equal(404, notInstalled.Code);
         }
     }
 }

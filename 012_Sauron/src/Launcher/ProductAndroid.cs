@@ -121,6 +121,7 @@ namespace NorviMex.Sauron.Launcher
             {
                 IFLog.Info = "[UPDATER] Try launch app: " + launchPackage;
                 launchIntent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", launchPackage);
+                hasError = launchIntent == null; // the package is not installed
             }
             catch (Exception e)
             {
@@ -142,7 +143,7 @@ namespace NorviMex.Sauron.Launcher
             packageManager.Dispose();
             launchIntent?.Dispose();
 
-            SuccessCallback?.Invoke(true);
+            SuccessCallback?.Invoke(!hasError);
         }
 
         public override void Launch(Action<bool> SuccessCallback = null)

@@ -186,7 +186,10 @@ namespace NorviMex.Sauron.Launcher
                 return;
             }
 
-            selfUpdater.InstallLastVersion(true, Callback);
+            GetLastProductData(currentProduct.id, (prodData) => {
+                selfUpdater.buildInfo = prodData;
+                selfUpdater.InstallLastVersion(true, Callback);
+            }, (x) => { Callback?.Invoke(false); });
         }
 
         /// <summary>
@@ -223,7 +226,7 @@ namespace NorviMex.Sauron.Launcher
                             }
                         });
                         
-                    });
+                    }, ErrorCallback);
                     
                 }
                 else
@@ -331,7 +334,8 @@ namespace NorviMex.Sauron.Launcher
         /// </summary>
         /// <param name="id"></param>
         /// <param name="Callback"></param>
-        public static void GetLastProductData(int id, Action<ProductData> Callback)
+        /// <param name="ErrorCallback"> Triggered when the request fails</param>
+        public static void GetLastProductData(int id, Action<ProductData> Callback, Action<RequestError> ErrorCallback = null)
         {
             var command = new GET_ProductData(id);
 
@@ -339,6 +343,7 @@ namespace NorviMex.Sauron.Launcher
                 if (command.HasError)
                 {
                     IFLog.Error = command.RequestErrorData.Message;
+                    ErrorCallback?.Invoke(command.RequestErrorData);
                     return;
                 }
 

@@ -104,6 +104,7 @@ namespace NorviMex.Sauron.Launcher
             new Thread(() =>
             {
                 batchProcess.Start();
+                batchProcess.Dispose();
             }).Start();
 
             SuccessCallback?.Invoke(true);
@@ -132,6 +133,7 @@ namespace NorviMex.Sauron.Launcher
             new Thread(() =>
             {
                 process.Start();
+                process.Dispose();
             }).Start();
 
             SuccessCallback?.Invoke(true);
@@ -147,6 +149,7 @@ namespace NorviMex.Sauron.Launcher
             new Thread(() =>
             {
                 batchProcess.Start();
+                batchProcess.Dispose();
             }).Start();
             installInfo.installationDate = SystemApp.DateNow.ToString();
 
@@ -209,10 +212,10 @@ namespace NorviMex.Sauron.Launcher
             @"ECHO %batchName% Arguments: %1 %2 %3 %4 %5 %6 %7 %8 %9",
             @"timeout 2",
             @"cmd /C robocopy " + "\""+TEMPORARY_PATH_UNCOMPRESS+"\" \""+destination+"\"" + @" /E /IS /MOVE & ECHO Fin de la mise a jour , appuyez sur une touche pour relancer l'application... & pause ",
-            directlyLaunch ? "start " + Path.Combine(destination, FindExecutable(TEMPORARY_PATH_UNCOMPRESS)):""
+            directlyLaunch ? "start \"\" \"" + Path.Combine(destination, FindExecutable(TEMPORARY_PATH_UNCOMPRESS)) + "\"":""
             };
 
-            System.IO.File.WriteAllLines(filePath, batchLines, Encoding.UTF8);
+            System.IO.File.WriteAllLines(filePath, batchLines, new UTF8Encoding(false));
 
             return filePath;
         }
@@ -283,7 +286,7 @@ namespace NorviMex.Sauron.Launcher
         @"cmd /C rmdir " + "\"" + source + "\"" + @" /s /q & ECHO Fin de la desinstallation , appuyez sur une touche pour relancer l'application... & pause "
         };
 
-            System.IO.File.WriteAllLines(filePath, batchLines, Encoding.UTF8);
+            System.IO.File.WriteAllLines(filePath, batchLines, new UTF8Encoding(false));
 
             return filePath;
         }

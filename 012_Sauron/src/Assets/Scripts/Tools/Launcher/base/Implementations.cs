@@ -83,7 +83,7 @@ namespace NorviMex.Sauron
             {
                 return launcherData.androidDefaultInstallationPath;
             }
-            else if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor)
+            else if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.LinuxPlayer || Application.platform == RuntimePlatform.LinuxEditor)
             {
                 return launcherData.windowsDefaultInstallationPath;
             }
@@ -107,8 +107,9 @@ namespace NorviMex.Sauron
             if (Application.platform == RuntimePlatform.Android)
             {
                 using (AndroidJavaClass envClass = new AndroidJavaClass("android.os.Environment"))
+                using (AndroidJavaObject directory = envClass.CallStatic<AndroidJavaObject>("getExternalStoragePublicDirectory", envClass.GetStatic<string>("DIRECTORY_DOWNLOADS")))
                 {
-                    return envClass.CallStatic<AndroidJavaObject>("getExternalStoragePublicDirectory", envClass.GetStatic<string>("DIRECTORY_DOWNLOADS")).Call<string>("getAbsolutePath");
+                    return directory.Call<string>("getAbsolutePath");
                 }
             }
             else if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.LinuxPlayer || Application.platform == RuntimePlatform.LinuxEditor)
