@@ -31,6 +31,7 @@ namespace NorviMex.Sauron.Database
                 {
                     Debug.LogError(e.Message);
                 }
+                unityActivityClass.Dispose();
             }
 
         }

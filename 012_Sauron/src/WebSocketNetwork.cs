@@ -56,6 +56,13 @@ namespace NorviMex.Sauron.IFWebSocket
 
             if (webSocket != null && webSocket.State != WebSocketState.Closed)
             {
+                if (webSocket.State == WebSocketState.Connecting)
+                {
+                    // The pending connection calls these too when it ends
+                    webSocket.OnOpen += OnConnected;
+                    webSocket.OnError += OnError;
+                    return;
+                }
                 IFLog.Error = "Can't connect when already connected";
                 return;
             }
@@ -199,7 +206,7 @@ namespace NorviMex.Sauron.IFWebSocket
                         int countBefore = processCommandKV.Value.Count;
                         processCommandKV.Value[i].Invoke(json);
                         int countAfter = processCommandKV.Value.Count;
-                        if (countBefore != countAfter) i--;
+                        if (countBefore > countAfter) i--;
 
                     }
                     return;

@@ -138,7 +138,7 @@ namespace NorviMex.Tests
         [Fact]
         public void ArgumentsAreReadFromTheCommandLine()
         {
-            StartWith("--token=abc", "--backendweb=dev", "--lang=french", "--offline", "dirname=/opt/app", "--room", "--factoryreset");
+            StartWith("--token=abc", "--backendweb=dev", "--lang=french", "--offline", "dirname=/opt/app", "--room", "--factoryreset", "--space=12", "--photonappid=app1");
             Assert.True(ArgumentManager.IsArgumentPresent(ArgumentManager.ArgumentValued.TOKEN, out string token));
             Assert.True(ArgumentManager.IsArgumentPresent(ArgumentManager.ArgumentValued.BACKEND, out string backend));
             Assert.True(ArgumentManager.IsArgumentPresent(ArgumentManager.ArgumentValued.IF_LAUNCHER_DIR, out string dir));
@@ -148,6 +148,9 @@ namespace NorviMex.Tests
             Assert.True(ArgumentManager.IsArgumentPresent(ArgumentManager.Argument.RESET));
             Assert.False(ArgumentManager.IsArgumentPresent(ArgumentManager.Argument.DATABASE));
             Assert.False(ArgumentManager.IsArgumentPresent(ArgumentManager.ArgumentValued.ROOM, out _));
+            Assert.True(ArgumentManager.IsArgumentPresent(ArgumentManager.ArgumentValued.SPACE, out string space));
+            Assert.True(ArgumentManager.IsArgumentPresent(ArgumentManager.ArgumentValued.PHOTON, out string photon));
+            Assert.Equal(("12", "app1"), (space, photon));
         }
 
         [Fact]
@@ -218,10 +221,11 @@ namespace NorviMex.Tests
         {
             string reply = null, error = null;
             bool closed = false;
-            Action<string> callback = json => reply = json;
+            Action<string> callback = json => reply += json;
             WebSocketNetwork.RegisterCallback("Echo", callback);
             WebSocketNetwork.SendCommand("{\"action\":\"echo\",\"n\":1}");
-            RunUntil(() => reply != null);
+            WebSocketNetwork.SendCommand("{\"action\":\"echo\",\"n\":2}"); // while the first one connects
+            RunUntil(() => reply != null && reply.Contains("\"n\":2"));
             Assert.True(WebSocketNetwork.IsConnected);
             Assert.Contains("\"status\":\"successful\"", reply);
             Assert.Contains("\"n\":1", reply);

@@ -20,7 +20,9 @@ namespace NorviMex.Sauron.Network
 
         private static void LoadLocalData()
         {
-            _data = GameObject.Instantiate(Resources.Load<ScriptableNetworkData>("Sauron/NetworkData"));
+            ScriptableNetworkData asset = Resources.Load<ScriptableNetworkData>("Sauron/NetworkData");
+            if (asset != null)
+                _data = GameObject.Instantiate(asset);
             if(_data == null)
                 _data = ScriptableObject.CreateInstance<ScriptableNetworkData>();
         }

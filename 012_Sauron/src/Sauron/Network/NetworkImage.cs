@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using UnityEngine;
 
 using NorviMex.Sauron.Log;
@@ -9,6 +10,8 @@ namespace NorviMex.Sauron.Network
     {
         private Texture2D texture;
         private Sprite sprite;
+        // The engine destroys objects on the main thread only, never on the finalizer's
+        private readonly SynchronizationContext mainThreadContext = SynchronizationContext.Current;
 
         public string networkPath { get; private set; }
 
@@ -21,7 +24,7 @@ namespace NorviMex.Sauron.Network
 
         ~NetworkImage()
         {
-            Dispose();
+            mainThreadContext?.Post(_ => Dispose(), null);
         }
 
         public void ChangeImage(Texture2D tex)
@@ -130,7 +133,7 @@ namespace NorviMex.Sauron.Network
             if (bytes == null || bytes.Length == 0)
                 return tex;
 
-            tex.LoadRawTextureData(bytes);
+            tex.LoadImage(bytes);
             return tex;
         }
 

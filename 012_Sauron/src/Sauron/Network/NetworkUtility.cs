@@ -39,7 +39,7 @@ namespace NorviMex.Sauron.Network
             string result = "";
             if (value < radix)
             {
-                return alphabetForBase36[value].ToString();
+                return alphabetForBase36[value].ToString().ToUpper();
             }
             // While the quotient is not zero, find the remainder of the
             // quotient when divided by the radix, convert the remainder to

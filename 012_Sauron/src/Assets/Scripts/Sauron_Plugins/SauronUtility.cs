@@ -37,8 +37,10 @@ namespace NorviMex.Sauron
                 // https://github.com/Unity-Technologies/
                 // UnityCsReference/blob/0313ddad4b2026b871c8c7a19c43279b4eb367b8/
                 // Runtime/Export/RuntimeInitializeOnLoadAttribute.cs#L229
-                var version = new AndroidJavaClass("android.os.Build$VERSION");
-                SDK_CURRENT = version.GetStatic<int>("SDK_INT");
+                using (var version = new AndroidJavaClass("android.os.Build$VERSION"))
+                {
+                    SDK_CURRENT = version.GetStatic<int>("SDK_INT");
+                }
             }
             catch (AndroidJavaException e)
             {

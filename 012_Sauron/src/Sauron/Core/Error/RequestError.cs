@@ -14,7 +14,7 @@ namespace NorviMex.Sauron
         /// <summary>
         /// true if the server refuse the request and return an error
         /// </summary>
-        public bool IsServerError { get; private set; }
+        public bool IsServerError { get; protected set; }
         /// <summary>
         /// error code
         /// </summary>
@@ -57,6 +57,7 @@ namespace NorviMex.Sauron
 
         public RequestErrorLocal(int code, string message) : base(false, code, message)
         {
+            IsServerError = false;
             IFLog.Error = "[Request Local Error] " + code + " - " + message;
         }
     }

@@ -60,7 +60,7 @@ namespace NorviMex.Sauron
             string[] argsSplitted;
             for (int i = 0; i < args.Length; i++)
             {
-                argsSplitted = args[i].Split('=');
+                argsSplitted = args[i].Split(new[] { '=' }, 2);
                 if (argsSplitted.Length > 2)
                 {
                     IFLog.Warning = "[ARG] Launch argument formating incorrect:\n" + args[i];
@@ -193,6 +193,18 @@ namespace NorviMex.Sauron
             else if (arg.StartsWith(ARG_BACKEND))
             {
                 valuedArguments.Add(ArgumentValued.BACKEND, value);
+            }
+            else if (arg.StartsWith(ARG_ROOM))
+            {
+                valuedArguments.Add(ArgumentValued.ROOM, value);
+            }
+            else if (arg.StartsWith(ARG_SPACE))
+            {
+                valuedArguments.Add(ArgumentValued.SPACE, value);
+            }
+            else if (arg.StartsWith(ARG_PHOTON))
+            {
+                valuedArguments.Add(ArgumentValued.PHOTON, value);
             }
             else if (arg.StartsWith(ARG_HASH))
             {
