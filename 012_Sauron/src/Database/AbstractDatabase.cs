@@ -111,7 +111,7 @@ namespace NorviMex.Sauron.Database
             {
                 if (reader.Read())
                 {
-                    SuccessCallback?.Invoke(reader.GetString(0));
+                    SuccessCallback?.Invoke(reader.IsDBNull(0) ? "" : reader.GetString(0));
                 }
                 else
                 {
@@ -211,7 +211,7 @@ namespace NorviMex.Sauron.Database
             param.Value = url;
             cmd.Parameters.Add(param);
 
-            ExecuteNonQueryCommand(cmd, SuccessCallback);
+            ExecuteNonQueryCommand(cmd, SuccessCallback, CallbackErro);
         }
 
         public void GetProductById(int id, Action<InstalledProduct> SuccessCallback)
@@ -265,7 +265,7 @@ namespace NorviMex.Sauron.Database
             param5.Value = prd.executableName;
             cmd.Parameters.Add(param5);
 
-            ExecuteNonQueryCommand(cmd, SuccessCallback);
+            ExecuteNonQueryCommand(cmd, SuccessCallback, CallbackErro);
         }
 
         public void GetProducts(Action<InstalledProduct[]> SuccessCallback)
@@ -313,18 +313,38 @@ namespace NorviMex.Sauron.Database
         {
             IFLog.Info = "[DB] Reader:" + cmd.CommandText + LogParameters(cmd);
             OpenDB();
-            IDataReader reader = await cmd.ExecuteReaderAsync();
-            Callback?.Invoke(reader);
-            CloseDB();
+            try
+            {
+                using (IDataReader reader = await cmd.ExecuteReaderAsync())
+                {
+                    Callback?.Invoke(reader);
+                }
+            }
+            finally
+            {
+                cmd.Dispose();
+                CloseDB();
+            }
         }
 
-        private async void ExecuteNonQueryCommand(DbCommand cmd, Action Callback = null)
+        private async void ExecuteNonQueryCommand(DbCommand cmd, Action Callback = null, Action<RequestError> ErrorCallback = null)
         {
             IFLog.Info = "[DB] NQuery:" + cmd.CommandText + LogParameters(cmd);
             OpenDB();
-            await cmd.ExecuteNonQueryAsync();
-            Callback?.Invoke();
-            CloseDB();
+            try
+            {
+                await cmd.ExecuteNonQueryAsync();
+                Callback?.Invoke();
+            }
+            catch (DbException e) when (ErrorCallback != null)
+            {
+                ErrorCallback.Invoke(new RequestErrorLocal(ErrorCode.Unkown, e.Message));
+            }
+            finally
+            {
+                cmd.Dispose();
+                CloseDB();
+            }
         }
 
         private string LogParameters(DbCommand cmd)

@@ -138,13 +138,13 @@ namespace NorviMex.Sauron.Network
                     TaskCompletionSource<bool> waitResponse = new TaskCompletionSource<bool>();
                     SharedData.GetPropertyBool("isDevBackend", (isDev) =>
                     {
-                        waitResponse.SetResult(true);
-
                         if (isDev)
                         {
                             IFLog.Info = "[BACKEND] Force dev backend by content provider database";
                             NetworkData.LocalData.backend = BackendType.Dev;
                         }
+
+                        waitResponse.SetResult(true);
                     });
 
                     await waitResponse.Task;
@@ -245,7 +245,8 @@ namespace NorviMex.Sauron.Network
 
                 if (forceStopRequests)
                 {
-                    return;
+                    unityWebRequest.Abort();
+                    break;
                 }
             }
             while (!operation.isDone);
@@ -299,7 +300,8 @@ namespace NorviMex.Sauron.Network
 
                 if (forceStopRequests)
                 {
-                    return;
+                    unityWebRequest.Abort();
+                    break;
                 }
             }
             while (!operation.isDone);
@@ -419,7 +421,8 @@ namespace NorviMex.Sauron.Network
 
                 if (forceStopRequests)
                 {
-                    return;
+                    request.Abort();
+                    break;
                 }
             }
             while (!operation.isDone);
@@ -479,7 +482,8 @@ namespace NorviMex.Sauron.Network
 
                 if (forceStopRequests)
                 {
-                    return;
+                    request.Abort();
+                    break;
                 }
             }
             while (!operation.isDone);
@@ -553,7 +557,8 @@ namespace NorviMex.Sauron.Network
 
                 if (forceStopRequests)
                 {
-                    return;
+                    request.Abort();
+                    break;
                 }
             }
             while (!operation.isDone);
