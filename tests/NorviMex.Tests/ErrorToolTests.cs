@@ -92,7 +92,17 @@ namespace NorviMex.Tests
             Assert.Null(Panel("Title"));
             Assert.False(ErrorTool.IsErrorDisplayed);
 
+            ErrorTool.Settings.InterfaceMode = ErrorTool.UIMode.None; // no panel: each error is logged at once
+            ErrorTool.Log(new ErrorData { code = "T-4", message = "First" });
+            ErrorTool.Log(new ErrorData { code = "T-5", message = "Next" });
+            Assert.Contains(m_Logs, l => l.StartsWith("T-5 - Next"));
+            Assert.False(ErrorTool.IsErrorDisplayed);
+            ErrorTool.Settings.InterfaceMode = ErrorTool.UIMode.Everything;
+
+            var prefab = Resources.Load<ErrorInterface>("PB_DISPLAY_UI"); // a panel whose root child is what shows
+            typeof(ErrorInterface).GetField("root", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(prefab, prefab.transform.Find("Panel").gameObject);
             ErrorTool.Log(new ErrorData { code = "T-3", message = "Fatal", forceExit = true });
+            Assert.Equal("T-3", Panel("Title"));
             Assert.Null(Host.Find<Button>("PB_DISPLAY_UI(Clone)/Panel/Continue"));
             Host.Click("PB_DISPLAY_UI(Clone)/Panel/Quit");
             Assert.True(PlayerLoopStandIn.QuitRequested);
@@ -270,7 +280,7 @@ namespace NorviMex.Tests
                     Assert.True(PlayerLoopStandIn.RunUntil(() => sent.Count == 2));
                     Assert.Contains(true, sent);
                     Assert.Contains(false, sent);
-                    Assert.Contains("H-1", WebUtility.UrlDecode(backend.LastBody));
+                    Assert.Equal(history.GetJSon(false), backend.LastBody);
                 }
             }
             finally { Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", null); }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -85,7 +86,9 @@ namespace NorviMex.Tools.Errors
 
         public async void SendToBackend(string url, Action<bool> Callback)
         {
-            var request = UnityWebRequest.Post(url, GetJSon(false));
+            // the JSON as it is, not URL-encoded as a form
+            var request = new UnityWebRequest(url, UnityWebRequest.kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(GetJSon(false))));
+            request.SetRequestHeader("content-type", "application/json");
             var _operation = request.SendWebRequest();
 
             do
@@ -100,6 +103,7 @@ namespace NorviMex.Tools.Errors
             {
                 Callback?.Invoke(true);
             }
+            request.Dispose();
         }
 
         public string GetJSon(bool beautiful)

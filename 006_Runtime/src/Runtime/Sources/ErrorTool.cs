@@ -96,14 +96,23 @@ namespace NorviMex.Tools.Errors
                 TryCreateEventSystem();
             }
 
+            bool shown = false;
             if ((Settings.InterfaceMode & UIMode.UI) == UIMode.UI && TryCreateUI())
             {
                 uiInterface.Show(error);
+                shown = true;
             }
 
             if((Settings.InterfaceMode & UIMode.Scene) == UIMode.Scene && TryCreateScene())
             {
                 sceneInterface.Show(error);
+                shown = true;
+            }
+
+            // no panel to continue from: the next error is logged at once
+            if (!shown)
+            {
+                IsErrorDisplayed = false;
             }
         }
 
@@ -387,6 +396,10 @@ namespace NorviMex.Tools.Errors
         {
             if (root != null)
             {
+                if (value)
+                {
+                    this.gameObject.SetActive(true);
+                }
                 root.SetActive(value);
             }
             else

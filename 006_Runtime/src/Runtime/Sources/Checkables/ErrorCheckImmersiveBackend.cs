@@ -51,6 +51,7 @@ namespace NorviMex.Tools.Errors
             {
                 Callback?.Invoke(false);
             }
+            request.Dispose();
         }
 
         public override DynamicValue GetDynamicValue()

@@ -56,6 +56,7 @@ namespace NorviMex.Tools.Errors
             {
                 Callback?.Invoke(false);
             }
+            request.Dispose();
         }
 
         public override DynamicValue GetDynamicValue()
