@@ -1,6 +1,8 @@
 using NorviMex.Example;
 using NorviMex.Tools.BasicInteractions;
+using BNG;
 using NorviMex.Tools.Hands;
+using NorviMex.Tools.Hands.Usage;
 using NorviMex.Tools.VALSARIO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -113,6 +115,19 @@ namespace NorviMex.Tests
             Assert.Equal("Aim", Pose(Right));
             Do("release right primary2DAxisClick");
             Assert.Equal("Open", Pose(Right));
+
+            // A pointer modifier added while the game runs woke before it was given its pointer: enabled, it still sets the hand.
+            GameObject left = VALSARIO_SDKManager.GetLoadedSDKSetup().actualLeftController;
+            ModifyHandOnPointer added = left.AddComponent<ModifyHandOnPointer>();
+            HandDataSO relaxed = ScriptableObject.CreateInstance<HandDataSO>();
+            relaxed.data = new HandData { handPose = ScriptableObject.CreateInstance<HandPose>() };
+            relaxed.data.handPose.name = "Relaxed";
+            Scenes.SetField(added, "_pointer", left.GetComponent<VALSARIO_Pointer>());
+            Scenes.SetField(added, "_deactivatedPointerHandData", relaxed);
+            added.enabled = false;
+            added.enabled = true;
+            PlayerLoopStandIn.RunFrames(3);
+            Assert.Equal("Relaxed", Pose(Left));
         }
 
         [Fact]

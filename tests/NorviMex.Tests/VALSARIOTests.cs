@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using NorviMex.Example;
 using NorviMex.Tools.BasicInteractions;
 using NorviMex.Tools.VALSARIO;
+using NorviMex.Tools.VALSARIO.Highlighters;
 using UnityEngine;
 using Xunit;
 using Hand = NorviMex.Tools.VALSARIO.SDK_BaseController.ControllerHand;
@@ -164,6 +165,22 @@ namespace NorviMex.Tests
             Assert.InRange(Mathf.DeltaAngle(90f, cursor.eulerAngles.y), -25f, -15f);
             PlayerLoopStandIn.RunFrames(100);
             AssertYaw(350f, cursor);
+        }
+
+        [Fact]
+        public void TheOutlineCopyCarriesTheObjectsMeshInTheOutlineMaterialAndStartsHidden()
+        {
+            Start("launcher");
+            var box = new GameObject("Box");
+            var mesh = new Mesh { name = "BoxMesh" };
+            box.AddComponent<MeshFilter>().sharedMesh = mesh;
+            box.AddComponent<MeshRenderer>();
+            box.AddComponent<VALSARIO_OutlineObjectCopyHighlighter>().Initialise();
+
+            Transform outline = box.transform.Find("[Outline]Box");
+            Assert.False(outline.gameObject.activeSelf);
+            Assert.Same(mesh, outline.GetComponent<MeshFilter>().sharedMesh);
+            Assert.Equal("VALSARIO/OutlineBasic", outline.GetComponent<MeshRenderer>().sharedMaterial.shader.name);
         }
     }
 }

@@ -49,6 +49,14 @@ namespace UnityEngine
         public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
     }
 
+    // The mesh a MeshRenderer beside it draws.
+    public class MeshFilter : Component
+    {
+        [SerializeField] private Mesh m_Mesh;
+
+        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
+    }
+
     public class LineRenderer : Renderer
     {
         [SerializeField] private Vector3[] m_Positions = new Vector3[0];

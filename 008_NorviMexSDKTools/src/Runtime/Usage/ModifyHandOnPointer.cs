@@ -58,7 +58,7 @@ namespace NorviMex.Tools.Hands.Usage
         #region Methods.
         protected void ModifyHand(HandDataSO handData)
         {
-            if (_controllerReference.hand == VALSARIO.SDK_BaseController.ControllerHand.None)
+            if (_controllerReference == null || _controllerReference.hand == VALSARIO.SDK_BaseController.ControllerHand.None)
             {
                 _controllerReference = VALSARIO.VALSARIO_ControllerReference.GetControllerReference(_pointer.gameObject);
             }

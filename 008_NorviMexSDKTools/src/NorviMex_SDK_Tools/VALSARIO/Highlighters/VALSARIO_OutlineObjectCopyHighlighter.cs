@@ -50,6 +50,10 @@ namespace NorviMex.Tools.VALSARIO.Highlighters
             highlightModel = new GameObject("[Outline]" + affected.name);
             highlightModel.transform.SetParent(affected.transform, false);
             stencilOutline.SetFloat(ThicknessProperty, thickness);
+            // The copy draws the object's mesh: its mesh filter's, else its skinned mesh's.
+            MeshFilter affectedFilter = affected.GetComponent<MeshFilter>();
+            SkinnedMeshRenderer affectedSkin = affected.GetComponent<SkinnedMeshRenderer>();
+            highlightModel.AddComponent<MeshFilter>().sharedMesh = affectedFilter != null ? affectedFilter.sharedMesh : (affectedSkin != null ? affectedSkin.sharedMesh : null);
             highlightModel.AddComponent<MeshRenderer>().sharedMaterial = stencilOutline;
             highlightModel.SetActive(false);
         }

@@ -56,7 +56,7 @@ namespace NorviMex.Tools.BasicInteractions
                 {
                     grabbingHand = controllerHandManager.rightHand.transform;
                 }
-                else
+                else if (grabbingHand != null)
                 {
                     grabbingHand.localPosition = Vector3.zero;
                     grabbingHand = null;
@@ -71,7 +71,7 @@ namespace NorviMex.Tools.BasicInteractions
                 {
                     grabbingHand = controllerHandManager.leftHand.transform;
                 }
-                else
+                else if (grabbingHand != null)
                 {
                     grabbingHand.localPosition = Vector3.zero;
                     grabbingHand = null;

@@ -36,6 +36,12 @@ namespace NorviMex.Tools.Hands.Usage
 				_interactableObject.InteractableObjectGrabbed -= OnGrabbedObject;
 				_interactableObject.InteractableObjectUngrabbed -= OnUngrabbedObject;
 			}
+			// The hand is put back where it was; LateUpdate holds it again if re-enabled while grabbed.
+			if (_grabbingHand != null)
+			{
+				_grabbingHand.localPosition = _originalHandLocalPosition;
+				_grabbingHand.localRotation = _originalHandLocalRotation;
+			}
 		}
 
 		private void LateUpdate()
@@ -69,7 +75,7 @@ namespace NorviMex.Tools.Hands.Usage
 						_originalHandLocalPosition = _grabbingHand.localPosition;
 						_originalHandLocalRotation = _grabbingHand.localRotation;
                     }
-					else
+					else if (_grabbingHand != null)
 					{
                         _grabbingHand.localPosition = _originalHandLocalPosition;
                         _grabbingHand.localRotation = _originalHandLocalRotation;
@@ -85,7 +91,7 @@ namespace NorviMex.Tools.Hands.Usage
 						_originalHandLocalPosition = _grabbingHand.localPosition;
 						_originalHandLocalRotation = _grabbingHand.localRotation;
 					}
-					else
+					else if (_grabbingHand != null)
 					{
 						_grabbingHand.localPosition = _originalHandLocalPosition;
 						_grabbingHand.localRotation = _originalHandLocalRotation;
