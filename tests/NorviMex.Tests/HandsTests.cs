@@ -190,6 +190,12 @@ namespace NorviMex.Tests
             Assert.Equal("Idle", Animated("Right").lastTrigger);
             Assert.Null(Animated("Left").lastTrigger);
 
+            // With no sound to play, a grab still animates the hand.
+            Scenes.SetField(cup, "_soundGrab", null);
+            Do("press right grip");
+            Assert.Equal("Grab", Animated("Right").lastTrigger);
+            Do("release right grip");
+
             cup.Sleeping = true;
             Assert.Null(Host.Find<Transform>("Cup/Awake"));
             Assert.NotNull(Host.Find<Transform>("Cup/Asleep"));

@@ -179,6 +179,9 @@ namespace NorviMex.Tests
             IF_Interactable_Valve valve = Find<IF_Interactable_Valve>("Valve");
             Hear(valve.OnBlockedLeft, "blocked left");
             Hear(valve.OnUnblockedAny, "unblocked");
+            // Turned off and on again, it still hears the hands let go.
+            valve.gameObject.SetActive(false);
+            valve.gameObject.SetActive(true);
 
             // Both hands turn the wheel by 30 degrees together, then the right one alone past the quarter turn.
             Do("move left -0.25 1 1.5", "move right 0.25 1 1.5", "press left trigger", "press right trigger",
@@ -199,6 +202,37 @@ namespace NorviMex.Tests
                 Do(FormattableString.Invariant($"move right {1f + 0.2f * Mathf.Cos(angle * Mathf.Deg2Rad)} 1 {1.5f - 0.2f * Mathf.Sin(angle * Mathf.Deg2Rad)}"));
             Assert.Equal(90f, simple.rotation, 1);
             Assert.Equal(90f, Yaw("SimpleValve/Handle"), 1);
+        }
+
+        [Fact]
+        public void WhenTheValvesSecondHandLetsGoTheFirstKeepsTurningIt()
+        {
+            IF_Interactable_Valve valve = Find<IF_Interactable_Valve>("Valve");
+
+            Do("move left -0.25 1 1.5", "move right 0.25 1 1.5", "press right trigger", "press left trigger", "release left trigger",
+                "move right 0.2165 1 1.625");
+            Assert.Equal(-30f, valve.currentAngleWheel, 1);
+            Do("release right trigger");
+            PlayerLoopStandIn.RunFrames(100);
+            Do("press left trigger", "move right 0.25 1 1.5", "press right trigger", "release right trigger", "move left -0.2165 1 1.375");
+            Assert.Equal(-30f, valve.currentAngleWheel, 1);
+        }
+
+        [Fact]
+        public void AStepLeverWaitingForTheReleaseLocksWhenLetGoAndOnTheStepItReturnsTo()
+        {
+            LAS_LeverStep stepLever = Find<LAS_LeverStep>("StepLever");
+            Scenes.SetField(stepLever, "waitForRelease", true);
+            stepLever.returnToStart = true;
+            Hear(stepLever.OnStepLocked, "step");
+
+            Do("move right 1 1.3 0.6", "press right grip", "move right 1.15 1.27 0.6", "move right 1.25 1.18 0.6");
+            Assert.Empty(m_Heard);
+            Do("release right grip");
+            Assert.Equal(new[] { "step 0" }, m_Heard);
+            PlayerLoopStandIn.RunFrames(300);
+            Assert.Equal(new[] { "step 0", "step 1" }, m_Heard);
+            Assert.True(stepLever.IsAtStartPos());
         }
 
         [Fact]
@@ -270,6 +304,12 @@ namespace NorviMex.Tests
             Do("move right 1.5 1 2.5", "press right grip", "move right 1.3 1 2.5", "release right grip");
             AssertNear(new Vector3(1.5f, 1f, 2.5f), cartridge.transform.position);
             Assert.Equal(new[] { "entered SlotA", "entered SlotB", "left SlotA", "left SlotB", "entered SlotB", "left SlotB" }, m_Heard);
+
+            // Turned off and on again, it still snaps back.
+            cartridge.gameObject.SetActive(false);
+            cartridge.gameObject.SetActive(true);
+            Do("move right 1.5 1 2.5", "press right grip", "move right 1.3 1.2 2.5", "release right grip");
+            AssertNear(new Vector3(1.5f, 1f, 2.5f), cartridge.transform.position);
         }
 
         [Fact]

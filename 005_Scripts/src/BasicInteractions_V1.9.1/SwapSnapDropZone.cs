@@ -29,6 +29,15 @@ namespace NorviMex.Tools.BasicInteractions
             }
         }
 
+        protected void OnEnable()
+        {
+            if (startingSnapDropZone != null && _interactableObject != null)
+            {
+                _interactableObject.InteractableObjectEnteredSnapDropZone += SetDropZone;
+                _interactableObject.InteractableObjectUngrabbed += SnapToDefaultZone;
+            }
+        }
+
         protected void OnDisable()
         {
             if (startingSnapDropZone != null && _interactableObject != null)

@@ -22,6 +22,12 @@ namespace NorviMex.Tools.BasicInteractions
             }
         }
 
+        private void OnDestroy()
+        {
+            if (VALSARIO_SDKManager.ValidInstance())
+                VALSARIO_SDKManager.instance.LoadedSetupChanged -= OnLoadedSetupChanged;
+        }
+
         protected void OnLoadedSetupChanged(VALSARIO_SDKManager sender, VALSARIO_SDKManager.LoadedSetupChangeEventArgs e)
         {
             if (e.currentSetup != null)

@@ -97,7 +97,8 @@ namespace NorviMex.Tools.BasicInteractions
 
         private void GrabbedObject(object sender, VALSARIO.InteractableObjectEventArgs e)
         {
-            AudioSource.PlayClipAtPoint(_soundGrab, transform.position);
+            if (_soundGrab != null)
+                AudioSource.PlayClipAtPoint(_soundGrab, transform.position);
             ShowTooltip(false);
             CheckHand(e.interactingObject, Type_Interact.GRAB);
         }

@@ -92,7 +92,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
         {
             if (state == State.SwitchOnUsed && autoUpOnRelease)
             {
-                SetButtonDown(!down);
+                SetButtonDown(false);
             }
         }
 
@@ -108,7 +108,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
         {
             if (state == State.SwitchOnTouched && autoUpOnRelease)
             {
-                SetButtonDown(!down);
+                SetButtonDown(false);
             }
         }
     }

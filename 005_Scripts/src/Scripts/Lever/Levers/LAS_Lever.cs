@@ -131,7 +131,8 @@ namespace NorviMex.Tools.BasicInteractions.Lever
 
             float dif = newValue - value;
             float angle = (max - min) * dif;
-            MoveLever(angle);
+            if (angle != 0)
+                MoveLever(angle);
 
             ResetGrabPoint();
 

@@ -103,10 +103,12 @@ namespace NorviMex.Tools.BasicInteractions.Lever
 
         protected override void ReturnToStartMove()
         {
+            int lastIndex = currentIndex;
             base.ReturnToStartMove();
 
+            // MoveLever already raised the new step unless it waits for the release.
             int newIndex = GetClosestfloatIndex(currentAngle);
-            if (currentIndex != newIndex)
+            if (waitForRelease && lastIndex != newIndex)
             {
                 OnStepLocked?.Invoke(newIndex);
                 currentIndex = newIndex;

@@ -42,7 +42,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
                         knob.transform.localPosition = bottomStop.localPosition;
                     }
 
-                    value = (knob.transform.localPosition.z) / (topStop.localPosition.z - bottomStop.localPosition.z);
+                    value = (knob.transform.localPosition.z - bottomStop.localPosition.z) / (topStop.localPosition.z - bottomStop.localPosition.z) - 0.5f;
                 }
             }
             else

@@ -52,6 +52,10 @@ namespace NorviMex.Tools.BasicInteractions
                         ApplyRotation(Mathf.Max(deltaAnglePrimary, minLimit - rotation));
                 }           
             }
+            else
+            {
+                lastposFirst = Vector3.zero;
+            }
         }
 
         private void ApplyRotation(float dt)

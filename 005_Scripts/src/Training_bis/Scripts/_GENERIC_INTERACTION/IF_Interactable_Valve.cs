@@ -83,7 +83,8 @@ namespace NorviMex.Tools.BasicInteractions
 
         private IEnumerator Start()
         {
-            while (VALSARIO_SDK_Bridge.GetControllerByHand(SDK_BaseController.ControllerHand.Left) == null)
+            while (VALSARIO_SDK_Bridge.GetControllerByHand(SDK_BaseController.ControllerHand.Left) == null
+                || VALSARIO_SDK_Bridge.GetControllerByHand(SDK_BaseController.ControllerHand.Right) == null)
             {
                 yield return new WaitForEndOfFrame();
             }
@@ -96,6 +97,19 @@ namespace NorviMex.Tools.BasicInteractions
 
             rightUse.ControllerStartUnuseInteractableObject += RightPrimary;
             rightUse.UseButtonReleased += StopUsingRight;
+        }
+
+        private void OnEnable()
+        {
+            if (leftUse) {
+                leftUse.ControllerStartUnuseInteractableObject += LeftPrimary;
+                leftUse.UseButtonReleased += StopUsingLeft;
+            }
+
+            if (rightUse) {
+                rightUse.ControllerStartUnuseInteractableObject += RightPrimary;
+                rightUse.UseButtonReleased += StopUsingRight;
+            }
         }
 
         private void OnDisable()
@@ -224,7 +238,7 @@ namespace NorviMex.Tools.BasicInteractions
             {
                 firstGrab = null;
             }
-            if (secondGrab != null)
+            if (secondGrab != null && firstGrab == null)
             {
                 firstGrab = secondGrab;
                 ResetFirstHand();
@@ -238,12 +252,12 @@ namespace NorviMex.Tools.BasicInteractions
 
         public void LeftPrimary(System.Object o, ObjectInteractEventArgs e)
         {
-            controllerReferencePrimary = null;
             if (firstGrab == wheelLeft)
             {
+                controllerReferencePrimary = null;
                 firstGrab = null;
             }
-            if (secondGrab != null)
+            if (secondGrab != null && firstGrab == null)
             {
                 firstGrab = secondGrab;
                 ResetFirstHand();
