@@ -72,10 +72,13 @@ namespace UnityEngine.UI
 
         protected virtual void Start() => UpdateLabel();
 
-        public virtual void ForceLabelUpdate() => UpdateLabel();
+        public void ForceLabelUpdate() => UpdateLabel();
+
+        // Each frame, after the updates.
+        protected virtual void LateUpdate() { }
 
         // What the label shows: the text (masked for passwords), or the placeholder when empty.
-        protected virtual void UpdateLabel()
+        protected void UpdateLabel()
         {
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
             if (m_TextComponent != null)

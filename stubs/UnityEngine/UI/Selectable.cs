@@ -45,6 +45,11 @@ namespace UnityEngine.UI
 
         /// <summary>What a pointer click on the widget does.</summary>
         public virtual void OnPointerClick(PointerEventData eventData) { }
+
+        /// <summary>What the event system's selection and deselection of the widget do.</summary>
+        public virtual void OnSelect(BaseEventData eventData) { }
+
+        public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
     public class Button : Selectable

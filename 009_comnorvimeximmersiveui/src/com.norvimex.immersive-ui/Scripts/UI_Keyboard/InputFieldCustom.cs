@@ -22,12 +22,12 @@ namespace NorviMex.Tools.UI
 
         protected abstract void OnDisable();
 
-        public virtual void OnSelect(BaseEventData eventData)
+        public override void OnSelect(BaseEventData eventData)
         {
             ActivateInputFieldInternal();
         }
 
-        public virtual void OnDeselect(BaseEventData eventData)
+        public override void OnDeselect(BaseEventData eventData)
         {
             m_AllowInput = false;
             m_CaretVisible = false;
@@ -64,12 +64,15 @@ namespace NorviMex.Tools.UI
             caretPosition = caretPosition + 1;
         }
 
-        protected override void UpdateLabel()
+        // The input field's UpdateLabel is not virtual: the caret goes into the label each frame, after its own update,
+        // within what the label shows (a scrolled part of a long text may be shorter than the caret's index).
+        protected override void LateUpdate()
         {
-            base.UpdateLabel();
+            base.LateUpdate();
             if (m_CaretVisible && m_TextComponent != null)
             {
-                m_TextComponent.text = m_TextComponent.text.Insert(caretPosition, "|");
+                UpdateLabel();
+                m_TextComponent.text = m_TextComponent.text.Insert(Mathf.Min(caretPosition, m_TextComponent.text.Length), "|");
             }
         }
     }
