@@ -76,6 +76,11 @@ namespace NorviMex.Tools.UI
             {
                 _instance = null;
             }
+
+            if (_listeningToLanguageChange)
+            {
+                RemoveLanguageChangeListener();
+            }
         }
         #endregion
 

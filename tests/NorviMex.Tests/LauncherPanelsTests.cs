@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using NorviMex.Example;
 using NorviMex.Tools.UI;
@@ -62,6 +63,11 @@ namespace NorviMex.Tests
             AssertNear(new Vector3(-3f, 1.6f, -6f), Head.position);
             Assert.Equal(angle, AngleFromHead(keyboard), 1);
             Assert.Equal(1.5f, Vector3.Distance(Flat(keyboard.position), Flat(Head.position)), 3);
+
+            Run("move head 0 1.6 0 -30 90 0", 5); // looking up as the player teleports
+            angle = AngleFromHead(keyboard);
+            Run("teleport 0 0 0");
+            Assert.Equal(angle, AngleFromHead(keyboard), 1);
         }
 
         [Fact]
@@ -87,6 +93,20 @@ namespace NorviMex.Tests
             Run("press right menu", 2);
             Run("release right menu", 60);
             AssertNear(hand.position + hand.forward, menu.position);
+
+            // One on a stick from its set transform, first enabled before its Start.
+            var errors = new List<string>();
+            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+            GameObject attached = Scenes.Create("Attached");
+            attached.SetActive(false);
+            BezierStickAttach attach = attached.AddComponent<BezierStickAttach>();
+            Scenes.SetField(attach, "_settedTransform", hand);
+            Scenes.SetField(attach, "_stickRenderer", Scenes.Create("Stick", attached.transform).AddComponent<LineRenderer>());
+            Scenes.SetField(attach, "_lerpSpeed", 0.2f);
+            attached.SetActive(true);
+            PlayerLoopStandIn.RunFrames(60);
+            Assert.Empty(errors);
+            AssertNear(hand.position + hand.forward, attached.transform.position);
         }
 
         [Fact]

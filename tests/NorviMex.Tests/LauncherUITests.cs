@@ -166,7 +166,9 @@ namespace NorviMex.Tests
         [Fact]
         public void AnInGameEntryShowsWhileItsListenerIsEnabledAndItsClickFiresIt()
         {
-            StartLauncher();
+            PlayerLoopStandIn.Boot("launcher");
+            CYDATOBeacon.ChangeBeaconType(BeaconType.InGameMenu); // as a game scene's beacon: the menu is built shown
+            RunUntil(() => Host.Find<InputField>("Mail") != null);
             Beacon(BeaconType.InGameMenu);
             Run("press left menu");
             Run("release left menu");
@@ -215,6 +217,10 @@ namespace NorviMex.Tests
 
             PlayerLoopStandIn.RunFrames((int)(3f / Time.deltaTime) + 2);
             Assert.Equal(0, quickLook.childCount);
+
+            Get.Event.Trigger(new OnNewPopup(LanguageManager.GetCode("ui_menu_update_rdy"), PopupType.Info)); // a sentence's code, no message
+            PlayerLoopStandIn.Frame();
+            Assert.Equal("An update is ready", quickLook.GetComponentInChildren<PopUpReferences>().text.text);
         }
 
         [Fact]
@@ -265,9 +271,12 @@ namespace NorviMex.Tests
             StartLauncher();
             Assert.True(NorviMex.Sauron.Sauron.EnableLocalUpdate);
             Beacon(BeaconType.MainMenu);
+            Beacon(BeaconType.InGameMenu); // while the updater waits: it waits again once shown
+            Beacon(BeaconType.MainMenu);
             RunUntil(() => Shown("Updater/Panel/Text"));
             Assert.Equal("An update is ready", TextOf("Updater/Panel/Text"));
             Assert.True(Shown("Updater/Platform"));
+            Assert.True(Shown("Updater/SelfUpdate"));
 
             CYDATOBeacon.ChangeBeaconType(BeaconType.InGameMenu);
             Assert.False(Refs.menuVR.transform.Find("Top/Updater").gameObject.activeSelf);

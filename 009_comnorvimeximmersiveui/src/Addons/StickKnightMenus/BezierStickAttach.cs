@@ -69,6 +69,14 @@ namespace NorviMex.Tools.UI
             }
         }
 
+        private void OnDestroy()
+        {
+            if (VALSARIO_SDKManager.ValidInstance())
+            {
+                VALSARIO_SDKManager.instance.LoadedSetupChanged -= OnLoadedSetupChanged;
+            }
+        }
+
         private void OnEnable()
         {
             SuscribeToggle();
@@ -78,7 +86,7 @@ namespace NorviMex.Tools.UI
             {
                 RefreshTransformToAttachTo();
             }
-            if (_transformToAttachTo != null)
+            if (_transformToAttachTo != null && _head != null)
             {
                 GoToEndOfStickInstantaneous();
             }

@@ -23,9 +23,11 @@ namespace NorviMex.Tools.UI
         private Text txtUpdateReady;
 
         private int _updateTextCode = -1;
+        private bool _waitingForSauron;
 
         private IEnumerator Start()
         {
+            _waitingForSauron = true;
             btnPlatform.gameObject.SetActive(false);
             txtPanel.SetActive(false);
             btnSelfUpdate.gameObject.SetActive(false);
@@ -43,6 +45,7 @@ namespace NorviMex.Tools.UI
 
             // Wait for component part to register in settings.
             yield return 0;
+            _waitingForSauron = false;
 
             if (Sauron.Sauron.UsingImmersiveDRM && Sauron.Sauron.EnableLocalUpdate)
             {
@@ -50,6 +53,15 @@ namespace NorviMex.Tools.UI
                 LanguageManager.LanguageChanged += RefreshText;
                 btnPlatform.gameObject.SetActive(true);
                 ProductLauncher.CheckSelfUpdate(OnUpdateResponse);
+            }
+        }
+
+        // Hiding this object (as the beacon type asks) stops Start's wait: wait again once shown.
+        private void OnEnable()
+        {
+            if (_waitingForSauron)
+            {
+                StartCoroutine(Start());
             }
         }
 
@@ -80,6 +92,7 @@ namespace NorviMex.Tools.UI
             {
             txtPanel.SetActive(available);
             txtUpdateReady.gameObject.SetActive(available);
+            btnSelfUpdate.gameObject.SetActive(available);
         }
 
         public void ClickSelfUpdate()

@@ -28,6 +28,7 @@ public class KeepProportions : MonoBehaviour
 	
 	protected Vector3 _originalScale;
 	protected Vector3 _originalPosition;
+	protected Vector3 _originalLossyScale;
 	protected bool _init = false;
 	
 	/// <summary>
@@ -37,6 +38,7 @@ public class KeepProportions : MonoBehaviour
 	{
 		_originalScale = transform.localScale;
 		_originalPosition = transform.localPosition;
+		_originalLossyScale = transform.lossyScale;
 		
 		_init = true;
 	}
@@ -59,8 +61,8 @@ public class KeepProportions : MonoBehaviour
 		float meshHeight = (_yIsHeight?_originalScale.y:_originalScale.z);
 		
 		//Local Parent info
-		float localParentWidth = transform.lossyScale.x;
-		float localParentHeight = (_yIsHeight?transform.lossyScale.y:transform.lossyScale.z);
+		float localParentWidth = _originalLossyScale.x;
+		float localParentHeight = (_yIsHeight?_originalLossyScale.y:_originalLossyScale.z);
 		bool parentHasBeenRescaled = transform.localScale != transform.lossyScale;
 
 		//Computation

@@ -18,6 +18,14 @@ public class UI_CanvasCameraSetter : MonoBehaviour
 		}
 	}
 
+	protected void OnDestroy()
+	{
+		if(VALSARIO_SDKManager.ValidInstance())
+		{
+			VALSARIO_SDKManager.instance.LoadedSetupChanged -= CheckSDKSetup;
+		}
+	}
+
 	protected void CheckSDKSetup(VALSARIO_SDKManager sender, VALSARIO_SDKManager.LoadedSetupChangeEventArgs e)
 	{
 		if(e.currentSetup == null) //If the incoming setup is null, we keep to wait for a new setup

@@ -42,6 +42,7 @@ namespace NorviMex.Tools.UI
                 if (rawLangName.Length < 3)
                 {
                     Debug.LogError("A language has been ignored, name length too short");
+                    Destroy(language);
                     continue;
                 }
 

@@ -243,10 +243,13 @@ namespace NorviMex.Tools.UI
 
             Vector3 objPos = transform.position;
             Vector3 refPos = _head.position;
+            refPos.y = objPos.y;
 
             Vector3 directionNorm = Vector3.Normalize(objPos - refPos);
 
             Vector3 headForward = _head.forward;
+            headForward.y = 0;
+            headForward.Normalize();
 
             _cachedAngleForTeleportation = Vector3.SignedAngle(headForward, directionNorm, Vector3.up);
         }

@@ -33,7 +33,7 @@ namespace NorviMex.Tools.UI
 
         public override void UpdateValue()
         {
-            if (UIPlayerPrefs.GetInt(parametter.parametterID) != dropdown.value)
+            if (UIPlayerPrefs.GetInt(parametter.parametterID, parametter.dropdownValue) != dropdown.value)
             {
                 UIMainMenuManager.changed = true;
             }

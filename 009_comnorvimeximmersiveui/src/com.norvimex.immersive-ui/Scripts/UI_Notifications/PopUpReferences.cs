@@ -22,7 +22,7 @@ namespace NorviMex.Tools.UI
         {
             text.text = Localization.LanguageManager.GetSentence(info.code);
 
-            if (info.message != "")
+            if (!string.IsNullOrEmpty(info.message))
                 text.text = info.message;
 
             switch (info.type)

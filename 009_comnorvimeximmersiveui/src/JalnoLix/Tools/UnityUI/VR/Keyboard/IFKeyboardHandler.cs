@@ -67,9 +67,10 @@ namespace NorviMex.Tools.UI.Keyboard
 
         IEnumerator WaitToReopenKeyboard()
         {
+            InputField hiddenInputField = selectedInputField;
             yield return new WaitForSeconds(0.1f);
 
-            if (selectedInputField != null)
+            if (selectedInputField != null && selectedInputField == hiddenInputField)
             {
                 selectedInputField.interactable = true;
                 selectedInputField = null;

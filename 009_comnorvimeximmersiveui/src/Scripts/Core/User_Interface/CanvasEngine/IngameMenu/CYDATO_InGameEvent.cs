@@ -34,6 +34,10 @@ namespace NorviMex.Tools.UI
         public static void RemoveActiveID(int id)
         {
             ActiveEvents.Remove(id);
+            if (ActiveEvents.Contains(id))
+            {
+                return; // another listener of this id is still enabled
+            }
 
             foreach (var evt in InGameEvents)
             {
@@ -67,6 +71,15 @@ namespace NorviMex.Tools.UI
         public void Initialize(IngameEventData data, UIIngameManager manager)
         {
             id = data.eventID;
+            // OnEnable may have run, while instantiated, with the prefab's id: check again with this one.
+            if (ActiveEvents.Contains(id))
+            {
+                gameObject.SetActive(true);
+            }
+            else if (isActiveAndEnabled)
+            {
+                gameObject.SetActive(false);
+            }
             _manager = manager;
             _closeIngameMenuOnClick = data.closeIngameMenuOnClick;
 

@@ -113,9 +113,9 @@ namespace NorviMex.Tools.UI
 
 
             reference.barU.localScale = new Vector3(reference.barU.localScale.x, reference.barU.localScale.y, 0);
-            reference.barD.localScale = new Vector3(reference.barU.localScale.x, reference.barU.localScale.y, 0);
-            reference.barL.localScale = new Vector3(reference.barU.localScale.x, reference.barU.localScale.y, 0);
-            reference.barR.localScale = new Vector3(reference.barU.localScale.x, reference.barU.localScale.y, 0);
+            reference.barD.localScale = new Vector3(reference.barD.localScale.x, reference.barD.localScale.y, 0);
+            reference.barL.localScale = new Vector3(reference.barL.localScale.x, reference.barL.localScale.y, 0);
+            reference.barR.localScale = new Vector3(reference.barR.localScale.x, reference.barR.localScale.y, 0);
 
             reference.cornerLU.localScale = Vector3.zero;
             reference.cornerLD.localScale = Vector3.zero;
