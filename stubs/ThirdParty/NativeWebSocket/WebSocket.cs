@@ -44,28 +44,19 @@ namespace NativeWebSocket
             uri = new Uri(url);
         }
 
-        public WebSocketState State
-        {
-            get
-            {
-                switch (socket?.State)
-                {
-                    case System.Net.WebSockets.WebSocketState.Connecting: return WebSocketState.Connecting;
-                    case System.Net.WebSockets.WebSocketState.Open: return WebSocketState.Open;
-                    case System.Net.WebSockets.WebSocketState.CloseSent:
-                    case System.Net.WebSockets.WebSocketState.CloseReceived: return WebSocketState.Closing;
-                    default: return WebSocketState.Closed;
-                }
-            }
-        }
+        // What the socket has raised so far: Open from OnOpen on, not from when the socket's own state turns
+        // open on a thread-pool thread, so the state changes only inside the player loop.
+        public WebSocketState State { get; private set; } = WebSocketState.Closed;
 
         public async Task Connect()
         {
             WebSocketCloseCode closeCode = WebSocketCloseCode.Abnormal;
             try
             {
+                State = WebSocketState.Connecting;
                 socket = new ClientWebSocket();
                 await socket.ConnectAsync(uri, CancellationToken.None);
+                State = WebSocketState.Open;
                 OnOpen?.Invoke();
                 closeCode = await Receive();
             }
@@ -73,6 +64,7 @@ namespace NativeWebSocket
             {
                 OnError?.Invoke(e.Message);
             }
+            State = WebSocketState.Closed;
             OnClose?.Invoke(closeCode);
         }
 
@@ -93,6 +85,7 @@ namespace NativeWebSocket
 
                     if (result.MessageType == WebSocketMessageType.Close)
                     {
+                        State = WebSocketState.Closing;
                         if (socket.State == System.Net.WebSockets.WebSocketState.CloseReceived)
                             await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
                         return (WebSocketCloseCode)(int)(result.CloseStatus ?? WebSocketCloseStatus.NormalClosure);
@@ -111,7 +104,10 @@ namespace NativeWebSocket
         public async Task Close()
         {
             if (State == WebSocketState.Open)
+            {
+                State = WebSocketState.Closing;
                 await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+            }
         }
     }
 }
