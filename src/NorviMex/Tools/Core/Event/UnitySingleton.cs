@@ -20,11 +20,11 @@ namespace NorviMex.Tools.Core.Event
                 if (s_instance == null)
                 {
                     var allInstances = FindObjectsOfType<T>();
-                    for(int ncha = 0; ncha < allInstances.Length; ncha += 1)
+                    for(int i = 0; i < allInstances.Length; i += 1)
                     {
-                        if (allInstances[ncha].gameObject.activeInHierarchy)
+                        if (allInstances[i].gameObject.activeInHierarchy)
                         {
-                            s_instance = allInstances[ncha];
+                            s_instance = allInstances[i];
                         }
                         else
                         {
