@@ -19,8 +19,7 @@ namespace NorviMex.Tools.Core.Event
 
         public void Invoke(IEvent _event)
         {
-            var gen = (Delegate)delegateMethod;
-            gen.DynamicInvoke(_event);
+            ((Delegate)delegateMethod).DynamicInvoke(_event);
         }
 
         #region probablyUseful
