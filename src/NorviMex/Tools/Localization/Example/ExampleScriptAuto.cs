@@ -17,9 +17,9 @@ namespace NorviMex.Tools.Localization.Example
         
         void RefreshLocalization()
         {
-            textWelcome = (LanguageCode)sentenceHello;
+            textWelcome = sentenceHello;
             Debug.Log(textWelcome);
-            audioSource.clip = (LanguageCode)sentenceHello;
+            audioSource.clip = sentenceHello;
             audioSource.Play();
         }
     }
