@@ -26,17 +26,4 @@ namespace NorviMex.Tools.Hands
             };
         }
     }
-
-    [CreateAssetMenu(menuName = "Tools/Hands/HandData", fileName = "HandData")]
-    public class HandDataSO : ScriptableObject
-    {
-        public HandData data;
-    }
-
-    [CreateAssetMenu(menuName = "Tools/Hands/HandPairData", fileName = "HandPairData")]
-    public class HandPairData : ScriptableObject
-    {
-        public HandDataSO leftData;
-        public HandDataSO rightData;
-    }
 }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace NorviMex.Tools.Hands.Usage
+{
+    public class OverrideGrabModifyHandOnInteraction : BaseOverrideModifyHandOnInteraction
+    {
+    }
+}

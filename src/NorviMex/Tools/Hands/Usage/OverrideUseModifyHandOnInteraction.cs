@@ -1,0 +1,6 @@
+namespace NorviMex.Tools.Hands.Usage
+{
+    public class OverrideUseModifyHandOnInteraction : BaseOverrideModifyHandOnInteraction
+    {
+    }
+}
