@@ -1,8 +1,8 @@
 namespace NorviMex.Tools.VALSARIO
 {
     /// <summary>
-    /// The toolkit's data (controllers, control schemes, intentions) as a whole. Nothing reads it yet:
-    /// 005's InteractableConfigData names it in an alias.
+    /// The toolkit's data (controllers, control schemes, intentions) as a whole. Nothing reads it:
+    /// InteractableConfigData names it in an alias.
     /// </summary>
     public static class VALSARIO_DataTransfer
     {

@@ -172,9 +172,8 @@ namespace NorviMex.Tools.Hands.Usage
             {
                 return;
             }
-            HandSide hs = handSide.Value;
 
-            HandsManager.ModifyLocalPlayerHand(GetNeededHandData(), hs);
+            HandsManager.ModifyLocalPlayerHand(GetNeededHandData(), handSide.Value);
         }
 
         protected HandDataSO GetNeededHandData()

@@ -59,9 +59,9 @@ namespace NorviMex.Tools.Hands.Usage
 
             if (_interactingHandData != null || _otherHandData != null)
             {
-                VALSARIO.VALSARIO_ControllerReference cr = VALSARIO.VALSARIO_ControllerReference.GetControllerReference(e.interactingObject);
+                VALSARIO.VALSARIO_ControllerReference controllerReference = VALSARIO.VALSARIO_ControllerReference.GetControllerReference(e.interactingObject);
 
-                HandSide? handSide = HandsManager.GetHandSideFromControllerReference(cr, this);
+                HandSide? handSide = HandsManager.GetHandSideFromControllerReference(controllerReference, this);
                 if (handSide.HasValue)
                 {
                     if (_interactingHandData != null)
