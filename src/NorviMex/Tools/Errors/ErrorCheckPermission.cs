@@ -27,18 +27,18 @@ namespace NorviMex.Tools.Errors
         {
             if (permissions != null && permissions.Length > 0)
             {
-                bool allGranted = false;
+                bool anyMissing = false;
                 missingList = new List<string>();
                 foreach (var permission in permissions)
                 {
                     if (!Permission.HasUserAuthorizedPermission(permission))
                     {
-                        allGranted = true;
+                        anyMissing = true;
                         missingList.Add(permission);
                     }
                 }
 
-                if (allGranted)
+                if (anyMissing)
                 {
                     Callback?.Invoke(true);
                     return;

@@ -98,8 +98,7 @@ namespace NorviMex.Tools.Errors
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaClass jc = new AndroidJavaClass("android.os.Environment");
-                string Path = jc.CallStatic<AndroidJavaObject>("getExternalStoragePublicDirectory", jc.GetStatic<string>("DIRECTORY_DOWNLOADS")).Call<string>("getAbsolutePath");
-                return Path;
+                return jc.CallStatic<AndroidJavaObject>("getExternalStoragePublicDirectory", jc.GetStatic<string>("DIRECTORY_DOWNLOADS")).Call<string>("getAbsolutePath");
             }
 
             else if (Application.platform == RuntimePlatform.WindowsPlayer ||
