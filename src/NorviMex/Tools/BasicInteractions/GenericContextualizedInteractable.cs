@@ -3,34 +3,6 @@ using UnityEngine.Events;
 
 namespace NorviMex.Tools.BasicInteractions
 {
-    public class ComponentEnabledCondition : MonoBehaviour, ICondition
-    {
-        [SerializeField]
-        protected MonoBehaviour _componentToCheck;
-
-        public bool CheckCondition()
-        {
-            return _componentToCheck.enabled;
-        }
-    }
-
-    public class VALSARIO_InteractableObjectCondition : MonoBehaviour, ICondition
-    {
-        [SerializeField]
-        protected VALSARIO.VALSARIO_InteractableObject _interactableObject;
-
-        [SerializeField]
-        protected bool _mustBeGrabbable;
-        [SerializeField]
-        protected bool _mustBeUsable;
-
-        public bool CheckCondition()
-        {
-            return (!_mustBeGrabbable || _interactableObject.isGrabbable) 
-                && (!_mustBeUsable || _interactableObject.isUsable);
-        }
-    }
-
     public class GenericContextualizedInteractable : MonoBehaviour
     {
         [SerializeField]
