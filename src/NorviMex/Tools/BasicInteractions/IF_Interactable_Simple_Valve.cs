@@ -58,10 +58,10 @@ namespace NorviMex.Tools.BasicInteractions
             }
         }
 
-        private void ApplyRotation(float dt)
+        private void ApplyRotation(float deltaAngle)
         {
-            interactableObject.transform.Rotate(0f, dt, 0f);
-            rotation += dt;
+            interactableObject.transform.Rotate(0f, deltaAngle, 0f);
+            rotation += deltaAngle;
             OnRotationChanged?.Invoke(rotation);
         }
     }

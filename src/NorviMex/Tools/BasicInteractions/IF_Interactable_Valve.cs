@@ -161,7 +161,7 @@ namespace NorviMex.Tools.BasicInteractions
             {
                 displayed = this;
             }
-            if ((bool) displayed && displayDeltaGUI)
+            if (displayed && displayDeltaGUI)
             {
                 GUILayout.BeginArea(new Rect(Screen.width / 3, Screen.height / 5, 300, 600));
                 displayed.DisplayGUI();

@@ -81,7 +81,7 @@ namespace NorviMex.Tools.BasicInteractions
             _interactableConfigRefs.VALSARIOInteractable.InteractableObjectUntouched += UnTouchObject;
             _interactableConfigRefs.VALSARIOInteractable.InteractableObjectGrabbed += GrabbedObject;
             _interactableConfigRefs.VALSARIOInteractable.InteractableObjectUngrabbed += UnGrabbedObject;
-            _interactableConfigRefs.ContentText.text = (string)_tooltipCode;
+            _interactableConfigRefs.ContentText.text = _tooltipCode;
             _interactableConfigRefs.TooltipContainer.SetActive(false);
         }
 

@@ -189,9 +189,9 @@ namespace NorviMex.Tools.BasicInteractions.Lever
             if (currentAngle < startAngle - angle|| currentAngle > startAngle + angle)
             {
                 isMovingToStart = true;
-                int entier = currentAngle > startAngle ? 1 : -1;
+                int sign = currentAngle > startAngle ? 1 : -1;
 
-                MoveLever(-(angle * entier));
+                MoveLever(-(angle * sign));
                 ResetGrabPoint();
             }
             else

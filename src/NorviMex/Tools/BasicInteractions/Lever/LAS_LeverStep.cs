@@ -44,8 +44,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
 
             index = Mathf.Clamp(index, 0, stepCount - 1);
 
-            float dif = stepAngles[index] - currentAngle;
-            fakeDifference = dif;
+            fakeDifference = stepAngles[index] - currentAngle;
             fakeLeverBase.Rotate(new Vector3(0, 0, fakeDifference));
             currentIndex = index;
 
@@ -73,7 +72,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
             base.InitialiseStartPos();
 
             currentAngle = startAngle;
-            currentIndex = GetClosestfloatIndex(currentAngle);
+            currentIndex = GetClosestStepIndex(currentAngle);
 
             fakeLeverBase.rotation = leverBase.rotation;
             fakeLeverBase.Rotate(new Vector3(0, 0, stepAngles[currentIndex] - currentAngle));
@@ -87,7 +86,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
         {
             base.MoveLever(angle);
 
-            int newIndex = GetClosestfloatIndex(currentAngle);
+            int newIndex = GetClosestStepIndex(currentAngle);
             if (!waitForRelease && currentIndex != newIndex)
             {
                 OnStepLocked?.Invoke(newIndex);
@@ -96,8 +95,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
             currentIndex = newIndex;
 
             fakeLeverBase.rotation = leverBase.rotation;
-            float dif = stepAngles[newIndex] - currentAngle;
-            fakeDifference = dif;
+            fakeDifference = stepAngles[newIndex] - currentAngle;
             fakeLeverBase.Rotate(new Vector3(0, 0, fakeDifference));
         }
 
@@ -107,7 +105,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
             base.ReturnToStartMove();
 
             // MoveLever already raised the new step unless it waits for the release.
-            int newIndex = GetClosestfloatIndex(currentAngle);
+            int newIndex = GetClosestStepIndex(currentAngle);
             if (waitForRelease && lastIndex != newIndex)
             {
                 OnStepLocked?.Invoke(newIndex);
@@ -143,7 +141,7 @@ namespace NorviMex.Tools.BasicInteractions.Lever
         /// <summary>
         /// Return the index of the step closest to the angle of the lever
         /// </summary>
-        private int GetClosestfloatIndex(float value)
+        private int GetClosestStepIndex(float value)
         {
             float lastDif = 9999;
             int lastIndex = 0;
