@@ -84,7 +84,7 @@ namespace NorviMex.Tools.UI
             yield return new WaitForEndOfFrame();
 
             yield return new WaitUntil(() => _currentPlatform != ImmersiveUI_PlatformType.None);
-            var currentLanguage = LanguageManager.CurrentLanguage;
+            _ = LanguageManager.CurrentLanguage;
             SetupUI(_currentPlatform);
             Get.Event.Trigger(new OnLoading(new LanguageCode(LanguageManager.GetCode("ui_initialisation"))));
 
@@ -474,10 +474,10 @@ namespace NorviMex.Tools.UI
         protected async void LoadAddressablesIfChangedContext()
         {
             GetInfoFromSauron(out string productID, out string groupBundleName);
-            bool valueChanged = ImmersiveAddressable.AddSwitcher("$PID$", string.IsNullOrWhiteSpace(productID) ? "" : ("_" + productID), true);
-            bool valueChanged2 = ImmersiveAddressable.AddSwitcher("$GBN$", string.IsNullOrWhiteSpace(groupBundleName) ? "" : ("_" + groupBundleName), true);
+            bool productIDChanged = ImmersiveAddressable.AddSwitcher("$PID$", string.IsNullOrWhiteSpace(productID) ? "" : ("_" + productID), true);
+            bool groupBundleChanged = ImmersiveAddressable.AddSwitcher("$GBN$", string.IsNullOrWhiteSpace(groupBundleName) ? "" : ("_" + groupBundleName), true);
 
-            if (valueChanged || valueChanged2)
+            if (productIDChanged || groupBundleChanged)
             {
                 LauncherUI();
                 // We have a new context !

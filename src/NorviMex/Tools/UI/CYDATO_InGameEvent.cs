@@ -65,7 +65,7 @@ namespace NorviMex.Tools.UI
         void OnDestroy()
         {
             InGameEvents.Remove(this);
-            LanguageManager.LanguageChanged -= (LanguageManager.OnLanguageChanged)OnLanguageChanged;
+            LanguageManager.LanguageChanged -= OnLanguageChanged;
         }
 
         public void Initialize(IngameEventData data, UIIngameManager manager)
@@ -87,17 +87,17 @@ namespace NorviMex.Tools.UI
 
             if (text != null)
             {
-                text.text = (string)_textCode;
+                text.text = _textCode;
             }
 
-            LanguageManager.LanguageChanged += (LanguageManager.OnLanguageChanged)OnLanguageChanged;
+            LanguageManager.LanguageChanged += OnLanguageChanged;
         }
 
         protected void OnLanguageChanged()
         {
             if (text != null)
             {
-                text.text = (string)_textCode;
+                text.text = _textCode;
             }
         }
     }

@@ -157,7 +157,7 @@ namespace NorviMex.Tools.UI
         public void SetLocalizedText(LanguageCode localizedText)
         {
             _localizedText = localizedText;
-            _text.text = (object)localizedText == null ? "" : (string)localizedText;
+            _text.text = localizedText == null ? "" : localizedText;
             WrapLines();
 
             if (!_listeningToLanguageChange)
@@ -209,7 +209,6 @@ namespace NorviMex.Tools.UI
                 else
                 {
                     string[] words = line.Split(' ');
-                    int wordLength = words.Length;
                     int charCount = 0;
                     for (int word = 0; word < words.Length; word++)
                     {
@@ -222,7 +221,7 @@ namespace NorviMex.Tools.UI
                             charCount = wordCharLength;
                         }
                         stringBuilder.Append(wordLine);
-                        if (word < wordLength - 1)
+                        if (word < words.Length - 1)
                         {
                             stringBuilder.Append(" ");
                         }

@@ -25,7 +25,7 @@ namespace NorviMex.Tools.UI
         {
             for (int i = 0; i < parametter.dropdownOptions.Count; i++)
             {
-                dropdown.options[i].text = (string)parametter.dropdownOptions[i];
+                dropdown.options[i].text = parametter.dropdownOptions[i];
             }
             dropdown.RefreshShownValue();
             dropdown.Hide();

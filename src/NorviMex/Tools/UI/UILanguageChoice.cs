@@ -32,11 +32,10 @@ namespace NorviMex.Tools.UI
             System.Array.Sort(languagesNames);
             for(int i = 0; i < languagesNames.Length; i++) {
                 GameObject language = Instantiate(itemPrefab, container);
-                RectTransform texts = language.GetComponent<RectTransform>();
-                UILanguageToggle rectLanguageToggle = language.GetComponent<UILanguageToggle>();
-                rectLanguageToggle.group = container.GetComponent<ToggleGroup>();
-                rectLanguageToggle.manager = this;
-                rectLanguageToggle.languageID = i;
+                UILanguageToggle languageToggle = language.GetComponent<UILanguageToggle>();
+                languageToggle.group = container.GetComponent<ToggleGroup>();
+                languageToggle.manager = this;
+                languageToggle.languageID = i;
                 Sprite flag = null;
                 string rawLangName = languagesNames[i];
                 if (rawLangName.Length < 3)
@@ -50,7 +49,7 @@ namespace NorviMex.Tools.UI
                 language.GetComponentInChildren<Text>().text = rawLangName[0].ToString().ToUpper()+rawLangName.Substring(1);
 
                 // Turn on the toggle if CurrentLanguage is this one
-                rectLanguageToggle.isOn = languagesNames[i] == LanguageManager.CurrentLanguage.ToString();
+                languageToggle.isOn = languagesNames[i] == LanguageManager.CurrentLanguage.ToString();
 
                 flag = LanguageManager.GetFlag(languagesNames[i]);
 
@@ -64,7 +63,7 @@ namespace NorviMex.Tools.UI
                         }
                     }
                     // Make the flag appear on the button when it's the currently selected language
-                    if (toggleFlagImage != null && rectLanguageToggle.isOn)
+                    if (toggleFlagImage != null && languageToggle.isOn)
                         toggleFlagImage.sprite = flag;
                 }
             }

@@ -60,7 +60,7 @@ namespace NorviMex.Tools.UI
 
         protected void Warning(OnWarning e)
         {
-            warningText.text = e.message ?? (string)e.code;
+            warningText.text = e.message ?? e.code;
             _warningCallback = e.callback;
             warning.SetActive(true);
         }
