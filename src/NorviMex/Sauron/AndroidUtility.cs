@@ -57,15 +57,15 @@ namespace NorviMex.Sauron
                 Callback?.Invoke();
                 return;
             }
-            string arg = permissionsToRequest[0];
+            string permission = permissionsToRequest[0];
             permissionsToRequest.RemoveAt(0);
-            if (!UnityEngine.Android.Permission.HasUserAuthorizedPermission(arg))
+            if (!UnityEngine.Android.Permission.HasUserAuthorizedPermission(permission))
             {
                 PermissionCallbacks permissionCallbacks = new PermissionCallbacks();
                 permissionCallbacks.PermissionDenied += (r) => { RequestUserPermissionRecursive(permissionsToRequest, Callback); };
                 permissionCallbacks.PermissionDeniedAndDontAskAgain += (r) => { RequestUserPermissionRecursive(permissionsToRequest, Callback); };
                 permissionCallbacks.PermissionGranted += (r) => { RequestUserPermissionRecursive(permissionsToRequest, Callback); };
-                UnityEngine.Android.Permission.RequestUserPermission(arg, permissionCallbacks);
+                UnityEngine.Android.Permission.RequestUserPermission(permission, permissionCallbacks);
             }
             else
             {

@@ -209,7 +209,7 @@ namespace NorviMex.Sauron
             catch (Exception e)
             {
                 Debug.LogError("(Unknown Error intercepted) " + e);
-                Get.Event.Trigger(new OnSauronInitialisationFailed(0));
+                Get.Event.Trigger(new OnSauronInitialisationFailed(ErrorCode.Unkown));
                 return;
             }
             IsInitialised = true;
@@ -231,7 +231,7 @@ namespace NorviMex.Sauron
         const string key = "OnSauronInitialisationFailed";
         public int errorCode;
         public OnSauronInitialisationFailed() { errorCode = 0; }
-        public OnSauronInitialisationFailed(int errorMessage) { errorCode = errorMessage; }
+        public OnSauronInitialisationFailed(int code) { errorCode = code; }
         public override string GetKey()
         {
             return key;

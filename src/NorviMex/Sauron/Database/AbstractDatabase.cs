@@ -200,7 +200,7 @@ namespace NorviMex.Sauron.Database
             ExecuteNonQueryCommand(cmd, SuccessCallback);
         }
 
-        public void RemoveCacheData(string url, Action SuccessCallback, Action<RequestError> CallbackErro)
+        public void RemoveCacheData(string url, Action SuccessCallback, Action<RequestError> CallbackError)
         {
             url = NetworkUtility.CleanupURL(url);
             DbCommand cmd = dbConn.CreateCommand();
@@ -211,7 +211,7 @@ namespace NorviMex.Sauron.Database
             param.Value = url;
             cmd.Parameters.Add(param);
 
-            ExecuteNonQueryCommand(cmd, SuccessCallback, CallbackErro);
+            ExecuteNonQueryCommand(cmd, SuccessCallback, CallbackError);
         }
 
         public void GetProductById(int id, Action<InstalledProduct> SuccessCallback)
@@ -240,7 +240,7 @@ namespace NorviMex.Sauron.Database
             });
         }
 
-        public void InsertProduct(InstalledProduct prd, Action SuccessCallback, Action<RequestError> CallbackErro)
+        public void InsertProduct(InstalledProduct prd, Action SuccessCallback, Action<RequestError> CallbackError)
         {
             DbCommand cmd = dbConn.CreateCommand();
             cmd.CommandText = "replace into products (id,last_installation_date,installation_path,executable) values (@id,@last_installation_date,@installation_path,@executable)";
@@ -265,7 +265,7 @@ namespace NorviMex.Sauron.Database
             param5.Value = prd.executableName;
             cmd.Parameters.Add(param5);
 
-            ExecuteNonQueryCommand(cmd, SuccessCallback, CallbackErro);
+            ExecuteNonQueryCommand(cmd, SuccessCallback, CallbackError);
         }
 
         public void GetProducts(Action<InstalledProduct[]> SuccessCallback)

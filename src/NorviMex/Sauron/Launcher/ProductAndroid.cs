@@ -68,9 +68,9 @@ namespace NorviMex.Sauron.Launcher
             try
             {
                 IFLog.Info = "[LAUNCHER] try install ! ";
-                AndroidJavaClass AndroidInstallerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                AndroidJavaClass UnityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 
-                AndroidJavaObject currentActivity = AndroidInstallerClass.GetStatic<AndroidJavaObject>("currentActivity");
+                AndroidJavaObject currentActivity = UnityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
                 AndroidJavaObject AppContext = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
                 
                 string packageName = AppContext.Call<string>("getPackageName");

@@ -72,11 +72,11 @@ namespace NorviMex.Sauron.RightsManagement
             message = "";
         }
 
-        public OnDRMMessageToDisplay(RequestError message)
+        public OnDRMMessageToDisplay(RequestError error)
         {
             gravity = MessageGravity.Error;
-            code = message.Code;
-            this.message = message.Message;
+            code = error.Code;
+            this.message = error.Message;
         }
 
         public OnDRMMessageToDisplay(MessageGravity gravity, int code, string message)

@@ -391,18 +391,18 @@ namespace NorviMex.Sauron.RightsManagement
 
         public void SendMonitoring(MonitoringType monitoringType, string message = null, Action Callback = null, Action<RequestError> ErrorCallback = null)
         {
-            MonitoringData outputData = default(MonitoringData);
+            MonitoringData input = default(MonitoringData);
 
             {
-                outputData.deviceId = SystemApp.GetDeviceIDForBackend();
-                outputData.productId = ProductLauncher.CurrentProductID;
-                outputData.licenceId = validLicense.GetValueOrDefault().id.GetValueOrDefault();
-                outputData.licenceType = validLicense.GetValueOrDefault().licenceType;
-                outputData.monitoringType = monitoringType.ToString();
-                outputData.buildMessage = message;
+                input.deviceId = SystemApp.GetDeviceIDForBackend();
+                input.productId = ProductLauncher.CurrentProductID;
+                input.licenceId = validLicense.GetValueOrDefault().id.GetValueOrDefault();
+                input.licenceType = validLicense.GetValueOrDefault().licenceType;
+                input.monitoringType = monitoringType.ToString();
+                input.buildMessage = message;
             }
 
-            POST_Monitoring cmd = new POST_Monitoring(outputData);
+            POST_Monitoring cmd = new POST_Monitoring(input);
             cmd.Send(() =>
             {
                 if (cmd.HasError)
