@@ -1,6 +1,6 @@
 namespace NorviMex.Sauron.Devices
 {
-    // The namespace is imported by the licence manager's LicenseManagerUI (013); none of its types is used.
+    // The namespace is imported by the licence manager's LicenseManagerUI; none of its types is used.
     internal static class DevicesNamespace
     {
     }

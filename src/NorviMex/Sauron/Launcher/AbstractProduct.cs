@@ -29,8 +29,7 @@ namespace NorviMex.Sauron.Launcher
                     return;
                 }
 
-                string version = cmd.outputData.lastVersion;
-                SuccessCallback?.Invoke(version);
+                SuccessCallback?.Invoke(cmd.outputData.lastVersion);
             });
         }
 

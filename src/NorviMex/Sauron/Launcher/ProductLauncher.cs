@@ -155,8 +155,7 @@ namespace NorviMex.Sauron.Launcher
         {
             Version version1 = new Version(v1);
             Version version2 = new Version(v2);
-            int result = version1.CompareTo(version2);
-            return result;
+            return version1.CompareTo(version2);
         }
 
         /// <summary>
@@ -222,7 +221,7 @@ namespace NorviMex.Sauron.Launcher
                             }
                             else
                             {
-                                ErrorCallback?.Invoke(new RequestErrorLocal(0, "Unknown error"));
+                                ErrorCallback?.Invoke(new RequestErrorLocal(ErrorCode.Unkown, "Unknown error"));
                             }
                         });
                         

@@ -23,9 +23,9 @@ namespace NorviMex.Sauron.Log
             loggedHistory = "";
         }
 
-        public static bool IsError => ((int)currentLogLevel <= (int)FilterLevel.Error);
-        public static bool IsWarn => ((int)currentLogLevel <= (int)FilterLevel.Warning);
-        public static bool IsInfo => ((int)currentLogLevel <= (int)FilterLevel.Info);
+        public static bool IsError => (currentLogLevel <= FilterLevel.Error);
+        public static bool IsWarn => (currentLogLevel <= FilterLevel.Warning);
+        public static bool IsInfo => (currentLogLevel <= FilterLevel.Info);
 
         public static string Info
         {

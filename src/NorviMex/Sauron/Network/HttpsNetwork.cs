@@ -314,7 +314,7 @@ namespace NorviMex.Sauron.Network
             }
             else
             {
-                callback?.Invoke(((DownloadHandlerFile)unityWebRequest.downloadHandler).isDone);
+                callback?.Invoke(unityWebRequest.downloadHandler.isDone);
             }
 
             unityWebRequest.Dispose();
@@ -357,9 +357,7 @@ namespace NorviMex.Sauron.Network
 
             IFLog.Info = "[HN] Send GET [" + cmd.RequestURL + "]" + "\n" + cmd.GetCompleteURL();
 
-            UnityWebRequestAsyncOperation operation = request.SendWebRequest();
-
-            operation.completed += (ao) =>
+            request.SendWebRequest().completed += (ao) =>
             {
                 ProcessResponse(request, cmd);
 

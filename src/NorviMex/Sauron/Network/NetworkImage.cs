@@ -139,8 +139,7 @@ namespace NorviMex.Sauron.Network
 
         public static Texture2D Base64ToTexture(int width, int height, string base64)
         {
-            byte[] bytes = Convert.FromBase64String(base64);
-            return BytesToTexture(width, height, bytes);
+            return BytesToTexture(width, height, Convert.FromBase64String(base64));
         }
     }
 }
