@@ -248,11 +248,11 @@ public class DeviceInfoUI : MonoBehaviour
             return false;
         }
         immersiveCheckRunning = true;
-        float requestDurationImmersive = Time.time;
+        float requestStartTime = Time.time;
 
         ErrorProvider.CheckErrorByCodeSilent("NET-001", (bool hasError) => {
             immersiveCheckRunning = false;
-            long pingDurationImmersive = (long)((Time.time - requestDurationImmersive) * 1000);
+            long pingDurationImmersive = (long)((Time.time - requestStartTime) * 1000);
             IFLog.Info = "[BACKEND_PING] norvimex.com/backend >  " + pingDurationImmersive + " > " + !hasError;
             Callback?.Invoke(!hasError, pingDurationImmersive);
         });

@@ -567,9 +567,9 @@ public class LicenseManagerUI : DefaultPanel
 		{
 			if (license.data.authorizedProducts.Length > 1)
 			{
-				foreach (var keyValuePair in selectedLicensesUI)
+				foreach (var selectedLicense in selectedLicensesUI)
 				{
-					authorizedProducts.AddRange(keyValuePair.data.authorizedProducts);
+					authorizedProducts.AddRange(selectedLicense.data.authorizedProducts);
 				}
 
 				authorizedProducts = authorizedProducts.Distinct().ToList();
@@ -581,11 +581,11 @@ public class LicenseManagerUI : DefaultPanel
 					alreadyLinkedProducts.AddRange(linkedLicense.authorizedProducts);
 				}
 
-				var sameProductLinked =
+				var sameProductSelected =
 					license.data.authorizedProducts.Intersect(authorizedProducts).ToList();
 				var alreadyLinked = license.data.authorizedProducts.Intersect(alreadyLinkedProducts).ToList();
 				//Local Warning
-				if (sameProductLinked.Count > 0)
+				if (sameProductSelected.Count > 0)
 				{
 					warningDuplicateSelectedGameObject.SetActive(true);
 				}
@@ -613,9 +613,9 @@ public class LicenseManagerUI : DefaultPanel
 		RefreshLinkSelectedButton();
 
 		authorizedProducts.Clear();
-		foreach (var alreadyLincensesUI in selectedLicensesUI)
+		foreach (var selectedLicense in selectedLicensesUI)
 		{
-			authorizedProducts.AddRange(alreadyLincensesUI.data.authorizedProducts);
+			authorizedProducts.AddRange(selectedLicense.data.authorizedProducts);
 		}
 
 		authorizedProducts = authorizedProducts.Distinct().ToList();

@@ -299,8 +299,7 @@ public class LicenseUI : MonoBehaviour
 
             if (texture != null)
             {
-                Sprite s = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0f, 0f));
-                productImage.sprite = s;
+                productImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0f, 0f));
             }
             else
             {
