@@ -35,7 +35,7 @@ public class Header : MonoBehaviour
     {
         if (_quitAppText != null)
         {
-            _quitAppText.text = (string)_quitAppCode;
+            _quitAppText.text = _quitAppCode;
         }
     }
 

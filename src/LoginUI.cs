@@ -167,11 +167,9 @@ public class LoginUI : DefaultPanel
 
     public void ForgotPassword()
     {
-        string mail = inputMail.text.Trim();
-        
         POST_ForgotPassword cmd = new POST_ForgotPassword(new POST_ForgotPassword.Input()
         {
-            mail = mail,
+            mail = inputMail.text.Trim(),
         });
 
         cmd.Send(() =>
